@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Tools;
 
 /** A星网格节点 */
 public class ANode

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System;
 using System.Collections.Generic;
-using Tools;
 
 /// <summary>
 /// Per-type pools of A* nodes, so path searches during movement reuse nodes instead of allocating.

@@ -46,7 +46,7 @@ public class ResUpdate : MonoBehaviour
     private string serverResVersion;        //服务器版本资源文件
     private string originResVersion;        //原始版本文件
 
-    private string ServerAddrUrl = "http://resupdate.example:81/";
+    public string ServerAddrUrl = "http://resupdate.example:81/";
     private string ServerResURL = string.Empty;
     private string ServerVerURL = string.Empty;
     private string ServerOperURL = string.Empty;

@@ -1092,6 +1092,8 @@ public class baselogic
 		DontDeal,       // 特效不参与特效裁剪
 		Priority,       // 优先级插队播放
 		Preview,        // 预览特效
+		UI,
+		Update,
 	}
 	public static IEnumerator loadEffectAsyncHelper(GameObject slotObj, string name, string effectName, Vector3 pos, Quaternion quat, Vector3 scale,
 		float duration, effShowType showType, EffectCallback cb)

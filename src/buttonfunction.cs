@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using LuaInterface;
 using UnityEngine;
-using MuGame;
 /// <summary>
 /// Lua library "Button": static callbacks taking a window path as argument 1; each returns the
 /// count of values pushed back to Lua, and 0 when the path finds nothing.

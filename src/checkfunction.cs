@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using LuaInterface;
 using UnityEngine;
-using MuGame;
 /// <summary>
 /// Lua library "Check": a checkbox is expected as a window with a child "button" holding the box
 /// sprite and a grandchild "button/checkmark" holding the tick sprite.

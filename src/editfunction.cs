@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using LuaInterface;
 using UnityEngine;
-using MuGame;
 /// <summary>
 /// Lua library "Edit" for text inputs; a window counts as an edit only if it has both UILabel and
 /// UIInput.

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using LuaInterface;
 using UnityEngine;
-using MuGame;
 /// <summary>
 /// Lua library "Frame" for plain image widgets: artwork, size, fill, colour, collider, animation
 /// and tween.

@@ -273,7 +273,7 @@ public class localactor : MonoBehaviour
 			sprite.MakePixelPerfect();
 			height = sprite.height;
 			if (split.Length > 2) {
-                baselogic.createActorEffect(titleEffect, split[2], Vector3.zero, 0, baselogic.effShowType.DontDeal);
+                baselogic.createActorEffect(titleEffect, split[2], Vector3.zero, 0, baselogic.effShowType.DontDeal, null);
 			}
 		}
 		else if (mNameObject != null){
@@ -778,7 +778,7 @@ public class localactor : MonoBehaviour
 		if (split.Length == 4) {
 			dur = float.Parse(split[3]);
 		}
-        baselogic.createSceneEffect(mEntityID.ToString(), effect, bind, dur, baselogic.effShowType.Priority);
+        baselogic.createSceneEffect(mEntityID.ToString(), effect, bind, dur, baselogic.effShowType.Priority, null);
 	}
 	
 	
@@ -791,7 +791,7 @@ public class localactor : MonoBehaviour
 		if (split.Length == 4) {
 			dur = float.Parse(split[3]);
 		}
-        baselogic.createActorEffect(mEntityID.ToString(), effect, bind, Vector3.zero, dur, baselogic.effShowType.Priority);
+        baselogic.createActorEffect(mEntityID.ToString(), effect, bind, Vector3.zero, dur, baselogic.effShowType.Priority, null);
 	}
 
 	/// <summary>

@@ -493,9 +493,8 @@ public class luahelper
         if (ret != 0)
         {
             string msg = LuaDLL.lua_tostring(luaModule.L, -1);
-            // Restores the stack to its depth before the call, then pops one more slot below it.
+            // Restores the stack to its depth before the call.
             LuaDLL.lua_settop(luaModule.L, nTop);
-            LuaDLL.lua_pop(luaModule.L, 1);
             if (msg == null) msg = "Unknown Lua Error";
             throw new LuaScriptException(msg.ToString(), string.Empty);
         }
@@ -520,7 +519,6 @@ public class luahelper
             retObj = null;
         }
         LuaDLL.lua_settop(luaModule.L, nTop);
-        LuaDLL.lua_pop(luaModule.L, 1);
 
         return retObj;
     }
@@ -560,7 +558,6 @@ public class luahelper
         {
             string msg = LuaDLL.lua_tostring(luaModule.L, -1);
             LuaDLL.lua_settop(luaModule.L, nTop);
-            LuaDLL.lua_pop(luaModule.L, 1);
             if (msg == null) msg = "Unknown Lua Error";
             throw new LuaScriptException(msg.ToString(), string.Empty);
         }
@@ -584,7 +581,6 @@ public class luahelper
             retObj = null;
         }
         LuaDLL.lua_settop(luaModule.L, nTop);
-        LuaDLL.lua_pop(luaModule.L, 1);
 
         return retObj;
     }

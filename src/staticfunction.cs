@@ -5,7 +5,6 @@ using LuaInterface;
 
 using DG.Tweening;
 
-using AssemblyCSharp;
 using UnityEngine;
 
 /// <summary>

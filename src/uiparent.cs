@@ -6,7 +6,6 @@ using System.Threading;
 using UnityEngine;
 using LuaInterface;
 using ZalroRia;
-using TsiU3d;
 
 public class uiparent : MonoBehaviour
 {

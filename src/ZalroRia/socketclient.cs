@@ -5,7 +5,6 @@ using System.Threading;
 using System;
 using System.Collections.Generic;
 using ProtocolBuffer;
-using Tools;
 
 namespace ZalroRia {
 	/// <summary>
