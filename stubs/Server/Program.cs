@@ -13,14 +13,15 @@ namespace Server
 			int updatePort = 8081;
 			int gamePort = 8090;
 			string updateRoot = null;
-			for (int i = 0; i + 1 < args.Length; i += 2)
+			for (int i = 0; i < args.Length; i += 2)
 			{
-				if (args[i] == "--update-port")
-					updatePort = int.Parse(args[i + 1]);
-				else if (args[i] == "--game-port")
-					gamePort = int.Parse(args[i + 1]);
-				else if (args[i] == "--update-root")
-					updateRoot = args[i + 1];
+				string value = i + 1 < args.Length ? args[i + 1] : null;
+				if (args[i] == "--update-port" && value != null)
+					updatePort = int.Parse(value);
+				else if (args[i] == "--game-port" && value != null)
+					gamePort = int.Parse(value);
+				else if (args[i] == "--update-root" && value != null)
+					updateRoot = value;
 				else
 				{
 					Console.Error.WriteLine("usage: Server [--update-port N] [--game-port N] [--update-root DIR]");
