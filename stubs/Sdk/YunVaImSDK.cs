@@ -5,6 +5,8 @@
 // RecordStartRequest and the game seconds since it; speech-to-text -> result 0, empty text, url = the file
 // path; playback -> finished after the clip's recorded length (unknown clips: the next frame).
 // While recording, IM_RECORD_VOLUME_NOTIFY listeners get a volume of 50 every 0.2 s of game time.
+// Every request is recorded, in order, in YunVaImSDK.calls as "Name|arg|arg..." (e.g. "Init|0|<path>",
+// "Login|<tt>|1", "RecordStart|<path>", "RecordStop", "Play|<file>|<url>").
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
@@ -24,6 +26,8 @@ namespace YunvaIM
 			internal Action action;
 		}
 
+		public static readonly List<string> calls = new List<string>();
+
 		readonly List<Pending> pending = new List<Pending>();
 		readonly Dictionary<string, float> clipLengths = new Dictionary<string, float>();
 		long tick;
@@ -35,11 +39,13 @@ namespace YunvaIM
 
 		public int YunVa_Init(int context, uint appid, string path, bool isTest)
 		{
+			Record("Init", appid, path);
 			return 0;
 		}
 
 		public void YunVaOnLogin(string tt, string gameServerID, string[] wildCard, int readStatus, Action<ImThirdLoginResp> Response, Action<ImChannelLoginResp> ChannelLoginResp)
 		{
+			Record("Login", tt, gameServerID);
 			string nickName = string.Empty;
 			string uid = string.Empty;
 			Match m = Regex.Match(tt ?? string.Empty, "\"nickname\":\"(.*)\",\"uid\":\"([^\"]*)\"");
@@ -65,14 +71,17 @@ namespace YunvaIM
 
 		public void RecordSetInfoReq(bool isAutoLogin)
 		{
+			Record("RecordSetInfo", isAutoLogin ? "true" : "false");
 		}
 
 		public void SpeechSetLanguage(Yvimspeech_language langueage, yvimspeech_outlanguage outlanguage)
 		{
+			Record("SpeechSetLanguage", langueage, outlanguage);
 		}
 
 		public void RecordStartRequest(string filePath, string ext)
 		{
+			Record("RecordStart", filePath);
 			recording = true;
 			recordPath = filePath;
 			recordStartTime = Time.time;
@@ -81,6 +90,7 @@ namespace YunvaIM
 
 		public void RecordStopRequest(Action<ImRecordStopResp> Response)
 		{
+			Record("RecordStop");
 			ImRecordStopResp resp = new ImRecordStopResp { strfilepath = string.Empty, time = 0 };
 			if (recording) {
 				float seconds = Time.time - recordStartTime;
@@ -98,6 +108,7 @@ namespace YunvaIM
 
 		public void SpeechStartRequest(string filePath, string ext, Action<ImSpeechStopResp> Response, int type = 0, string url = "")
 		{
+			Record("SpeechStart", filePath);
 			ImSpeechStopResp resp = new ImSpeechStopResp { result = 0, text = string.Empty, url = filePath };
 			Later(0f, () => {
 				if (Response != null) Response(resp);
@@ -106,6 +117,7 @@ namespace YunvaIM
 
 		public void RecordStartPlayRequest(string filePath, string url, string ext, Action<ImRecordFinishPlayResp> Response)
 		{
+			Record("Play", filePath, url);
 			RecordStopPlayRequest();
 			float length;
 			string clip = string.IsNullOrEmpty(filePath) ? url : filePath;
@@ -123,6 +135,13 @@ namespace YunvaIM
 				pending.Remove(playing);
 				playing = null;
 			}
+		}
+
+		static void Record(string name, params object[] args)
+		{
+			string line = name;
+			foreach (object a in args) line += "|" + a;
+			lock (calls) calls.Add(line);
 		}
 
 		Pending Later(float seconds, Action action)
