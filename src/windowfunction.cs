@@ -836,13 +836,13 @@ public class windowfunction {
             return 0;
         }
         // -1 kills every DOTween tween in the game without completing them, not only this
-        // window's. Other values kill only the sequence with that id. The window still has to
-        // exist for either to happen.
+        // window's. Other values kill only the sequence with that id (cast back to the uint
+        // runAction tagged it with). The window still has to exist for either to happen.
         if (val1 == -1) {
             DOTween.KillAll(false);
         }
         else {
-            DOTween.Kill(val1);
+            DOTween.Kill((UInt32)val1);
         }
         return 0;
     }
