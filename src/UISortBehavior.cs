@@ -12,26 +12,43 @@ public class UISortBehavior : MonoBehaviour
 	public bool isMin = false;
 	public int mRenderQueue = 3000;
 
+	private int mApplied = -1;
+
 	void Start()
 	{
 		Init();
 	}
 
-	public void Init()
+	// The queue the flags and the widget ask for; mRenderQueue when neither does.
+	int wantedQueue()
 	{
 		if(isMax) {
-			mRenderQueue = 4000;
+			return 4000;
 		} else if(isMin) {
-			mRenderQueue = 2000;
+			return 2000;
 		} else if(RQ_Widget != null) {
-			mRenderQueue = 3000 + RQ_Widget.depth + 1;
+			return 3000 + RQ_Widget.depth + 1;
 		}
+		return mRenderQueue;
+	}
+
+	public void Init()
+	{
+		mApplied = wantedQueue();
 		Renderer[] renderers = gameObject.GetComponentsInChildren<Renderer>(true);
 		for(int i = 0; i < renderers.Length; i++) {
 			Material[] materials = renderers[i].materials;
 			for(int j = 0; j < materials.Length; j++) {
-				materials[j].renderQueue = mRenderQueue;
+				materials[j].renderQueue = mApplied;
 			}
+		}
+	}
+
+	// isMax (Window.setMostFront), isMin or the widget's depth changed after Start: follow them.
+	void LateUpdate()
+	{
+		if(mApplied >= 0 && wantedQueue() != mApplied) {
+			Init();
 		}
 	}
 

@@ -17,6 +17,14 @@ public class uinode : MonoBehaviour
 	public int mGroup = 0;
 	private static Dictionary<int, uinode> sHovered = new Dictionary<int, uinode>();
 
+	// A uinode added to a plain sprite (Node.setNodeFrame on a window without one) frames that sprite.
+	void Awake()
+	{
+		if(mFrame == null) {
+			mFrame = GetComponent<UISprite>();
+		}
+	}
+
 	private static void setSprite(UISprite sprite, string frame)
 	{
 		if(sprite == null) {
