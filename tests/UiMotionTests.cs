@@ -59,6 +59,9 @@ public class UiMotionTests
 		Harness.Lua("Window.runAction('u9b', 1, 'global:moveto', 'u9a', 0.3)");
 		Frames(15);
 		Assert.Equal(new Vector3(40, 60, 0), Win("u9b").transform.position);
+
+		// An unknown command is a Lua error naming it.
+		Assert.Contains("不支持动作命令 - spin", (string)Harness.Lua("local ok, e = pcall(Window.runAction, 'u9b', 1, 'spin', 1) return e"));
 	}
 
 	// C6: System.runAction runs on an object found by path: moveby with z, rotateby (added around
