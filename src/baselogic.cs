@@ -1160,10 +1160,9 @@ public class baselogic
 							effLoadRes.assetBundle.Unload(false);
 						} else {
 							Debug.Log("特效 - " + effQueue.m_effectName + " - 的粒子贴图 - " + effectInfo.parTex[i] + "加载失败");
-							if(effectQueue.Count > 0) {
-								effectQueue.RemoveAt(0);
-								continue;
-							}
+							// The entry is dropped once its clone is made, below.
+							loadSuccess = false;
+							break;
 						}
 					}
 				}
@@ -1181,10 +1180,9 @@ public class baselogic
 							effLoadRes.assetBundle.Unload(false);
 						} else {
 							Debug.Log("特效 - " + effQueue.m_effectName + " - 的模型贴图 - " + effectInfo.meshTex[i] + "加载失败");
-							if(effectQueue.Count > 0) {
-								effectQueue.RemoveAt(0);
-								continue;
-							}
+							// The entry is dropped once its clone is made, below.
+							loadSuccess = false;
+							break;
 						}
 					}
 				}
@@ -1202,10 +1200,9 @@ public class baselogic
 							effLoadRes.assetBundle.Unload(false);
 						} else {
 							Debug.Log("特效 - " + effQueue.m_effectName + " - 的拖尾贴图 - " + effectInfo.trailTex[i] + "加载失败");
-							if(effectQueue.Count > 0) {
-								effectQueue.RemoveAt(0);
-								continue;
-							}
+							// The entry is dropped once its clone is made, below.
+							loadSuccess = false;
+							break;
 						}
 					}
 				}
@@ -3261,10 +3258,9 @@ public class baselogic
             }
             xmlDoc.Save(path);
         } catch (SystemException) {
-            // On failure the default file is copied back and the call retried. Copy without
-            // overwrite fails when the file exists, which ends the retry.
+            // On failure the default file is copied back and the call retried.
             try {
-                File.Copy(getDataPath(fileName), Application.persistentDataPath + "/" + fileName);
+                File.Copy(getDataPath(fileName), Application.persistentDataPath + "/" + fileName, true);
                 soundSetting(soundType, mSoundVolume);
             } catch (SystemException) {
             }

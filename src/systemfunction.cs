@@ -2003,7 +2003,7 @@ public class systemfunction {
         Color color = Color.white;
         // Slot 6 is either a font key ("pt", "bj", "hx", "zy", "zm") or the red part of an RGB
         // colour in slots 6-8. An unknown key leaves the font null.
-        if (LuaDLL.lua_isstring(luaState, 6))
+        if (LuaDLL.lua_type(luaState, 6) == LuaTypes.LUA_TSTRING)
         {
             string fontName = LuaDLL.lua_tostring(luaState, 6);
             if (fontName == "pt")
