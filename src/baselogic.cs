@@ -3324,7 +3324,7 @@ public class baselogic
 		int skeletonNum=actorFiles.Length;
 		int weaponNum=weaponFiles.Length;
 		int atlasNum=atlasFiles.Length;
-		int dropNum = atlasFiles.Length;
+		int dropNum = dropFiles.Length;
 		int curLoad = 0;
 		setShowlevelByStartGame();
         soundSetting("none", 0f);

@@ -5,6 +5,7 @@
 //   http://... or https://...        GET on a background thread (isDone turns true when the answer is in).
 // Extra slashes after "file:" ("file:///" + "/abs/path") are folded into one leading '/'.
 // error is null on success, else a message (missing file or entry, HTTP status >= 400, network failure).
+// Each completed load logs one line: "WWW: <url> ok" or "WWW: <url> error: <message>".
 // assetBundle reads the bytes in the stand-in bundle format (see AssetBundle.cs), once.
 using System;
 using System.IO;
@@ -110,6 +111,7 @@ namespace UnityEngine
 		{
 			data = result;
 			failure = message;
+			Debug.Log("WWW: " + requestUrl + (message == null ? " ok" : " error: " + message));
 			done = true;
 		}
 
