@@ -109,12 +109,13 @@ public class AStarPathFinding
     // 读取运行时阻挡信息来检查是否被堵塞
     public bool isBlock(int x, int y)
     {
-        // Cells outside the terrain, or with no terrain, count as open.
-        if (x < 0) return false;
-        if (y < 0) return false;
+        // Cells outside the terrain count as blocked, as in isRuntimeBlock; with no terrain every
+        // cell is open.
+        if (x < 0) return true;
+        if (y < 0) return true;
         if (baselogic.terrain == null) return false;
-        if (x >= (int)baselogic.terrain.terrainData.size.x) return false;
-        if (y >= (int)baselogic.terrain.terrainData.size.z) return false;
+        if (x >= (int)baselogic.terrain.terrainData.size.x) return true;
+        if (y >= (int)baselogic.terrain.terrainData.size.z) return true;
         int mapw = (int)baselogic.terrain.terrainData.size.x;
         return baselogic.isRuntimeBlock(x, y);
     }

@@ -2941,8 +2941,8 @@ public class baselogic
 	
 	public static int areaState(int posX, int posY) {
 		int width = (int)terrain.terrainData.size.x;
-		// The height check uses terrainData.size.y.
-		int height = (int)terrain.terrainData.size.y;
+		// The map's depth is the terrain's z size (size.y is its height).
+		int height = (int)terrain.terrainData.size.z;
 		if(posX >= width || posX < 0 || posY >= height || posY < 0) {
 			return 0;
 		}

@@ -2936,8 +2936,7 @@ public class systemfunction {
     static int getBlockData(IntPtr luaState)
     {
         int x = (int)baselogic.terrain.terrainData.size.x;
-        // Unlike getSceneSize, this z value comes from the terrain's size.y.
-        int z = (int)baselogic.terrain.terrainData.size.y;
+        int z = (int)baselogic.terrain.terrainData.size.z;
         LuaDLL.lua_pushstring(luaState, baselogic.mBlock);
         LuaDLL.lua_pushnumber(luaState, x);
         LuaDLL.lua_pushnumber(luaState, z);
