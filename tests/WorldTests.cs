@@ -6,8 +6,9 @@ using UnityEngine;
 using Xunit;
 
 // Jobs D1-D3, D15, D16: the scene w10s (a 20 x 12 terrain, a block wall at x 10 from z 3 to the
-// map's far edge, area state 1 over x >= 13, z >= 6, a fence collider at x 1.5..2.5), the local
-// hero 10001 and a remote actor of the bare actor w10h. Lua globals start with w10.
+// map's far edge, area state 1 over x >= 13, z >= 6, a road (18,1)-(10,1)-(2,1), a fence collider
+// at x 1.5..2.5), the local hero 10001 and remote actors of the bare actor w10h. Lua globals start
+// with w10.
 public class WorldTests
 {
 	const string Rec =
@@ -201,6 +202,21 @@ public class WorldTests
 		Harness.Lua("System.stop(10001)");
 	}
 
+	// Past 15 cells the path goes by the road data: from (16, 8) to (1, 10) it passes the road
+	// node (10, 1) below the wall, which the grid search alone would cut past at (10, 2).
+	[Fact]
+	public void FarTargetGoesByTheRoad()
+	{
+		Setup();
+		LoadScene();
+		Actor("local", 10001, 16, 8);
+		Assert.Equal("1 10", Harness.Lua("local x, z = System.moveTarget(1, 10) return x .. ' ' .. z"));
+		string[] path = ((string)Harness.Lua("return w10path()")).Split(' ');
+		Assert.Contains("10,1", path);
+		Assert.Equal("1,10", path.Last());
+		Harness.Lua("System.stop(10001)");
+	}
+
 	// D3: dragging the pad left walks the hero left until the fence stops it; the drag's end stops
 	// it; with the pad off a drag does nothing.
 	[Fact]
@@ -281,11 +297,14 @@ public class WorldTests
 	}
 
 	// D16: both shakes move their camera over the shake's time and put it back; the demo camera's
-	// animator is paused meanwhile.
+	// animator is paused meanwhile. Then the animation event's shake.
 	[Fact]
 	public void CameraShakesAndComesBack()
 	{
 		Setup();
+		// No hero: its follow would put the main camera back each step.
+		Harness.Lua("System.clearScene(0)");
+		Harness.Frames(() => false, 1);
 		Animator anim = baselogic.mCGCamera.GetComponent<Animator>() ?? baselogic.mCGCamera.AddComponent<Animator>();
 		foreach (string call in new[] { "mainCameraShake", "demoCameraShake" }) {
 			Transform cam = (call == "mainCameraShake" ? baselogic.mCamera : baselogic.mCGCamera).transform;
@@ -304,5 +323,17 @@ public class WorldTests
 			Assert.Equal(origin, cam.position);
 			Assert.True(anim.enabled);
 		}
+
+		// An actor's animation event shakeCamera drifts the main camera; the hero's follow puts it back.
+		LoadScene();
+		Actor("local", 10001, 8, 10);
+		GameObject other = Actor("remote", 10002, 8, 6);
+		Harness.Frames(() => false, 1);
+		Vector3 at = baselogic.mCamera.transform.position;
+		other.SendMessage("shakeCamera", 0.2f);
+		Harness.Frames(() => false, 2);
+		Assert.NotEqual(at, baselogic.mCamera.transform.position);
+		Harness.Frames(() => false, 8);
+		Assert.Equal(at, baselogic.mCamera.transform.position);
 	}
 }
