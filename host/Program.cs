@@ -45,6 +45,9 @@ public static class FirstScene
 		uiCamera.transform.parent = root.transform;
 		uiCamera.AddComponent<Camera>();
 		uiCamera.AddComponent<UICamera>();
+		uiCamera.AddComponent<AudioListener>();
+		// The scene music's source (System.setSceneMusic plays on the UI root's AudioSource).
+		root.AddComponent<AudioSource>();
 		root.AddComponent<uiparent>();
 		return root;
 	}

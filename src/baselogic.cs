@@ -2941,8 +2941,8 @@ public class baselogic
 	
 	public static int areaState(int posX, int posY) {
 		int width = (int)terrain.terrainData.size.x;
-		// The height check uses terrainData.size.y.
-		int height = (int)terrain.terrainData.size.y;
+		// The map's rows run along z (posY is the world z), so its row count is terrainData.size.z.
+		int height = (int)terrain.terrainData.size.z;
 		if(posX >= width || posX < 0 || posY >= height || posY < 0) {
 			return 0;
 		}

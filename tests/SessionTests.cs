@@ -288,9 +288,10 @@ public class SessionTests
 	public void MovementSync()
 	{
 		long peerId = Harness.Game.AddRole("s7b6p", "s7b6pr", 1, 1);
+		long hero;
 		using (Peer peer = new Peer("s7b6p", Harness.Game.Port)) {
 			peer.Enter(20.5f, 30.25f);
-			EnterScene("s7b6");
+			hero = EnterScene("s7b6");
 			Assert.True(Until("onSeeEntity", peerId));
 			Harness.Lua("System.moveLogic(12.5, 6.25) System.moveSync(2, 3.5, 4.75)");
 			Assert.True(Received(15, new WireWriter().U16(1250).U16(625)));
@@ -303,6 +304,20 @@ public class SessionTests
 			Assert.Equal("1 21.5 30.25", Harness.Lua("local v = s7last('onRemoteMoving') return string.format('%d %g %g', v[3], v[4], v[5])"));
 			Assert.True(Harness.Frames(() => (bool)Harness.Lua("local x, z = System.getActorPosition(" + peerId + ") return math.abs(x - 21.5) < 1e-3 and math.abs(z - 30.25) < 1e-3"), 3000));
 		}
+
+		// A teleport moves the hero in the scene (s7s: a 16 x 16 map whose cell (10, 6) has area state 2).
+		Harness.Lua("System.createScene('s7s', 1)");
+		Assert.True(Harness.Frames(() => (double)Harness.Lua("return System.getLoadPercent()") >= 1, 3000));
+		Harness.Frames(() => false, 5);
+		Harness.Lua("System.createActorAsync('local', " + hero + ", 'user', 's7a', '', '', '', 2, 3, 0, 1, false, 5, nil, 1, 1, 1, '', '', '', '')");
+		Assert.True(Harness.Frames(() => (bool)Harness.Lua("return System.getActorPosition(" + hero + ") ~= nil"), 3000));
+		Harness.Lua("s7ev = {}");
+		Harness.Game.Teleport(hero, 10.5f, 6.25f);
+		Assert.True(Until("onTeleportSelfCallBack"));
+		Assert.Equal("onMoving onTeleportSelfCallBack", Names());
+		Assert.Equal("10.5 6.25 2", Harness.Lua("local v = s7last('onMoving') return string.format('%g %g %d', v[2], v[3], v[4])"));
+		Assert.Equal("10.5 6.25", Harness.Lua("return string.format('%g %g', System.getActorPosition(" + hero + "))"));
+		Harness.Lua("System.clearScene(1)");
 		Disconnect();
 	}
 }
