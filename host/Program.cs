@@ -45,6 +45,7 @@ public static class FirstScene
 		uiCamera.transform.parent = root.transform;
 		uiCamera.AddComponent<Camera>();
 		uiCamera.AddComponent<UICamera>();
+		uiCamera.AddComponent<AudioListener>();
 		root.AddComponent<uiparent>();
 		return root;
 	}
