@@ -1675,10 +1675,9 @@ public class systemfunction {
         {
             return 0;
         }
-        // Before the object loads this clears mCollect, not a battle flag.
         if (ab.mRoot == null)
         {
-            ab.mCollect = false;
+            ab.mInBattle = false;
             return 0;
         }
         if (actor == pad.sHeroID)
@@ -1751,10 +1750,9 @@ public class systemfunction {
         {
             return 0;
         }
-        // Before the object loads this sets mInBattle, not a collect flag.
         if (ab.mRoot == null)
         {
-            ab.mInBattle = true;
+            ab.mCollect = false;
             return 0;
         }
         if (actor == pad.sHeroID)
