@@ -243,7 +243,7 @@ public class ActorTests
 	}
 
 	// D9: a preview over a UI frame is drawn on the UI layer in the frame's order (UISortBehavior),
-	// keeps that order when re-dressed and for its weapon and wing, and goes with unPreview.
+	// keeps that order when re-dressed and for its weapon and wing, and goes with unPreview; bindUI.
 	[Fact]
 	public void D9_PreviewOverAWidget()
 	{
@@ -271,6 +271,12 @@ public class ActorTests
 		Lua("System.unPreview(8)");
 		Assert.True(obj == null);
 		Assert.Null(baselogic.getPreActor(8));
+
+		// bindUI puts a world actor into the frame, where windows find it and its slots by path.
+		actorbase a = Actor("remote", 11081, "npc");
+		Lua("System.bindUI(11081, 'w11win')");
+		Assert.Same(windowfunction.getWindowObject("w11win"), a.mRoot.transform.parent.gameObject);
+		Assert.Same(a.mRoot.transform.FindChild("slot_wing").gameObject, windowfunction.getWindowObject("w11win/11081/slot_wing"));
 	}
 
 	// D10: a precious appears beside its owner with its effect on its slot, catches up when the
