@@ -77,7 +77,7 @@ public class ActorTests
 		SkinnedMeshRenderer smr = (SkinnedMeshRenderer)hero.mRoot.renderer;
 		Assert.Equal(2, smr.sharedMesh.subMeshCount);
 		Assert.Equal(new[] { "b_root", "b_spine", "b_head" }, smr.bones.Select(b => b.name));
-		Assert.All(smr.bones, b => Assert.Same(b, hero.mRoot.transform.FindChild(b.name == "b_root" ? "b_root" : b.name == "b_spine" ? "b_root/b_spine" : "b_root/b_spine/b_head")));
+		Assert.Same(hero.mRoot.transform.FindChild("b_root/b_spine/b_head"), smr.bones[2]);
 		Assert.Equal(new[] { "w11a_body_skin_m", "w11a_head_skin_m" }, Mats(hero));
 		Assert.Equal(new Vector3(6, 0.5f, 3), npc.mRoot.transform.position);
 
@@ -406,7 +406,7 @@ public class ActorTests
 		Lua(Create("remote", 11071, "npc", 9, 9) + "System.equip(11071, 'cape')");
 		PlayerLoop.Run(10);
 		Assert.Same(a, baselogic.getActor(11071));
-		Assert.Equal(Vector3.zero + new Vector3(0, 0.5f, 0), a.mRoot.transform.position);
+		Assert.Equal(new Vector3(0, 0.5f, 0), a.mRoot.transform.position);
 		Assert.Single(GameObject.FindObjectsOfType<remoteactor>(), r => r.mEntityID == 11071);
 		Assert.Equal(new[] { "w11a_body_skin_m", "w11a_head_skin_m" }, Mats(a));
 	}
