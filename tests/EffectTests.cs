@@ -7,7 +7,7 @@ using Xunit;
 
 // Jobs D12, D13, D17, D18 (issue 12): effects, overhead UI and damage numbers, display quality,
 // sound. Globals, content, windows and entity ids of this file start with w12 / 12xxx. The actor
-// w12a is a skeleton with slots and no parts; the window "sceneframe" (layout w12scene) gives the
+// w12a is a skeleton with slots and no parts; the shared scene frame (Harness.SceneFrame) gives the
 // name list the overhead widgets hang under.
 public class EffectTests
 {
@@ -24,13 +24,12 @@ public class EffectTests
 			"function setShowLevelCallBack(show) w12_show = show; if old then old(show) end end\n");
 	}
 
-	// The name list window and the actor 12001 (a remote npc at (2, 3)).
+	// The name list window and the actor 12001 (a remote npc at (2, 3)), each made when missing.
 	static void World()
 	{
-		if (windowfunction.getWindowObject("sceneframe/sceneframe/namelist") == null)
-			Harness.Lua("Window.createWindow('w12scene', 'sceneframe', 0, 0, 0)");
+		Harness.SceneFrame();
 		if (baselogic.getActor(Actor) == null) {
-			Harness.Lua("System.createActorAsync('remote', 12001, 'npc', 'w12a', nil, nil, nil, 2, 3, 0, 1, false, 5, 'w12name', 1, 1, 1, nil, nil, nil, 'w12_onload')");
+			Harness.Lua("w12_loaded[12001] = nil System.createActorAsync('remote', 12001, 'npc', 'w12a', nil, nil, nil, 2, 3, 0, 1, false, 5, 'w12name', 1, 1, 1, nil, nil, nil, 'w12_onload')");
 			Assert.True(Harness.Frames(() => Lua("return w12_loaded[12001]") != null, 100));
 		}
 	}
@@ -162,8 +161,9 @@ public class EffectTests
 		World();
 		WithScene(() => {
 			List<string> served = new List<string>();
+			List<GameObject> made = new List<GameObject>();
 			Func<string, baselogic.effShowType, bool> request = (name, type) => {
-				baselogic.createSceneEffect(null, Vector3.zero, Quaternion.identity, Vector3.zero, name, 0.5f, type, go => served.Add(go.name));
+				baselogic.createSceneEffect(null, Vector3.zero, Quaternion.identity, Vector3.zero, name, 0.5f, type, go => { served.Add(go.name); made.Add(go); });
 				return true;
 			};
 			request("w12q", baselogic.effShowType.DontDeal);
@@ -182,6 +182,8 @@ public class EffectTests
 			Assert.Equal(false, Lua("return (pcall(System.createUIEffect, 'w12ui2', 'w12nowindow', 'w12c', 1))"));
 			Lua("System.createActorEffect(12001, 'slot_none', 'w12c', 1)");
 			Assert.Empty(baselogic.effectQueue);
+			// Not left in a loaded scene for the next test to find.
+			made.ForEach(UnityEngine.Object.DestroyImmediate);
 		});
 	}
 
@@ -355,6 +357,9 @@ public class EffectTests
 	public void SoundRules()
 	{
 		World();
+		// An earlier voice's cooldown has run out and its timer has ended (the frame after).
+		Harness.Frames(() => baselogic.actorSoundCoolDown <= 0, 200);
+		PlayerLoop.RunFrame();
 		AudioSource voice = null;
 		try {
 			Lua("System.actorSound(12001, 'w12snd')");

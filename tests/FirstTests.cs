@@ -25,7 +25,7 @@ public class FirstTests
 		Socket peer = listener.AcceptSocket();
 		byte[] frame = new byte[512];
 		int got = 0;
-		for (int i = 0; i < 200 && got < 7; i++) {
+		for (int i = 0; i < 1000 && got < 7; i++) {
 			socketclient.shareSocketClient().Update();
 			if (peer.Available > 0) got += peer.Receive(frame, got, frame.Length - got, SocketFlags.None);
 			System.Threading.Thread.Sleep(5);

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using LuaInterface;
 using Server;
@@ -57,6 +58,16 @@ public static class Harness
 		Assert(Frames(() => GameObject.Find("resupdateframe") != null, 100), "update screen");
 		GameObject.Find("resupdateframe").GetComponent<ResUpdate>().ServerAddrUrl = url;
 		Assert(Frames(() => baselogic.mScriptLoadOK, 3000), "launch");
+		// The launch's own login (the SDK's answer) is in before any test logs in (LaunchTests checks it).
+		Frames(() => Game.Received.Any(p => p.id == 1), 3000);
+	}
+
+	// The scene frame (layout sceneframe: the name list and the pad), made once as the window
+	// "sceneframe" and shared by every test; no test destroys it.
+	public static void SceneFrame()
+	{
+		if (windowfunction.getWindowObject("sceneframe") == null)
+			Lua("Window.createWindow('sceneframe', 'sceneframe', 0, 0, 1, nil)");
 	}
 
 	// Runs frames until done() holds, giving threads and sockets time between frames.

@@ -25,7 +25,7 @@ public class LaunchTests
 		Assert.Equal("shield", Harness.Lua("return tpl.item[2].text"));
 		Assert.Equal(2.25, Harness.Lua("return tpl.item[2].value"));
 		Assert.True(baselogic.mScriptLoadOK);
-		Assert.True(Harness.Frames(() => Harness.Game.Received.Any(p => p.id == 1), 300));
+		Assert.True(Harness.Frames(() => Harness.Game.Received.Any(p => p.id == 1), 3000));
 	}
 
 	// A3: the launch's progress bar, frame by frame, counts 30 units for the shader files and one

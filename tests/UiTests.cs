@@ -130,43 +130,50 @@ public class UiTests
 	// C3: a tap, press, drag and submit on widgets call their Lua handlers with the path and the
 	// event's values; OnUpdate runs each frame; a press plays the layout's click sound; push
 	// animation shrinks a pressed button (doubling its collider) and restores it on release.
+	// No hero meanwhile (one left by another test would add its freezing and facing to the values).
 	[Fact]
 	public void EventsReachTheirLuaHandlers()
 	{
 		Boot();
-		Lua("Window.createWindow('u8frame', 'u8ev', 0, 0, 1, nil)\n" +
-			"Window.enablePushAnim('u8ev/btn', true)\n" +
-			"Window.setWindowEvent('u8ev/btn', 'OnClick', 'u8_click')\n" +
-			"Window.setWindowEvent('u8ev/title', 'OnPress', 'u8_press')\n" +
-			"Window.setWindowEvent('u8ev/icon', 'OnDrag', 'u8_drag')\n" +
-			"Window.setWindowEvent('u8ev/input', 'OnSubmit', 'u8_submit')");
-		Log();
-		Input.mousePosition = new Vector3(650, 380, 0);
-		UICamera.Tap(Win("u8ev/title"));
-		Assert.Equal("press u8ev/title true 10 20 0 0;press u8ev/title false 10 20 0 0", Log());
-		Assert.Equal("u8click", GameObject.Find("NGUI Sound").GetComponent<AudioSource>().clip.name);
-		UICamera.Drag(Win("u8ev/icon"), new Vector2(5, -3));
-		UICamera.DragEnd(Win("u8ev/icon"));
-		UICamera.Submit(Win("u8ev/input"));
-		Assert.Equal("drag u8ev/icon 5 -3;submit u8ev/input", Log());
+		localactor hero = pad.sHeroComp;
+		pad.sHeroComp = null;
+		try {
+			Lua("Window.createWindow('u8frame', 'u8ev', 0, 0, 1, nil)\n" +
+				"Window.enablePushAnim('u8ev/btn', true)\n" +
+				"Window.setWindowEvent('u8ev/btn', 'OnClick', 'u8_click')\n" +
+				"Window.setWindowEvent('u8ev/title', 'OnPress', 'u8_press')\n" +
+				"Window.setWindowEvent('u8ev/icon', 'OnDrag', 'u8_drag')\n" +
+				"Window.setWindowEvent('u8ev/input', 'OnSubmit', 'u8_submit')");
+			Log();
+			Input.mousePosition = new Vector3(650, 380, 0);
+			UICamera.Tap(Win("u8ev/title"));
+			Assert.Equal("press u8ev/title true 10 20 0 0;press u8ev/title false 10 20 0 0", Log());
+			Assert.Equal("u8click", GameObject.Find("NGUI Sound").GetComponent<AudioSource>().clip.name);
+			UICamera.Drag(Win("u8ev/icon"), new Vector2(5, -3));
+			UICamera.DragEnd(Win("u8ev/icon"));
+			UICamera.Submit(Win("u8ev/input"));
+			Assert.Equal("drag u8ev/icon 5 -3;submit u8ev/input", Log());
 
-		GameObject btn = Win("u8ev/btn");
-		UICamera.Press(btn, true);
-		Assert.Equal(new Vector3(20, 20, 0), btn.GetComponent<BoxCollider>().size);
-		Harness.Frames(() => false, 10);
-		Assert.Equal(0.8f, btn.transform.localScale.x, 3);
-		UICamera.Press(btn, false);
-		// The touch point is in the shrunken button's local space.
-		Assert.Equal("click u8ev/btn 12.5 25 0 0", Log());
-		Assert.Equal(new Vector3(10, 10, 0), btn.GetComponent<BoxCollider>().size);
-		Input.mousePosition = Vector3.zero;
-		Harness.Frames(() => false, 30);
-		Assert.Equal(1f, btn.transform.localScale.x, 3);
+			GameObject btn = Win("u8ev/btn");
+			UICamera.Press(btn, true);
+			Assert.Equal(new Vector3(20, 20, 0), btn.GetComponent<BoxCollider>().size);
+			Harness.Frames(() => false, 10);
+			Assert.Equal(0.8f, btn.transform.localScale.x, 3);
+			UICamera.Press(btn, false);
+			// The touch point is in the shrunken button's local space.
+			Assert.Equal("click u8ev/btn 12.5 25 0 0", Log());
+			Assert.Equal(new Vector3(10, 10, 0), btn.GetComponent<BoxCollider>().size);
+			Input.mousePosition = Vector3.zero;
+			Harness.Frames(() => false, 30);
+			Assert.Equal(1f, btn.transform.localScale.x, 3);
 
-		Lua("Window.setWindowEvent('u8ev/bar', 'OnUpdate', 'u8_update')");
-		Harness.Frames(() => false, 2);
-		Lua("Window.destroyWindow('u8ev')");
-		Assert.Equal("update u8ev/bar;update u8ev/bar", Log());
+			Lua("Window.setWindowEvent('u8ev/bar', 'OnUpdate', 'u8_update')");
+			Harness.Frames(() => false, 2);
+			Lua("Window.destroyWindow('u8ev')");
+			Assert.Equal("update u8ev/bar;update u8ev/bar", Log());
+		} finally {
+			pad.sHeroComp = hero;
+		}
 	}
 
 	// C4: positions, visibility, styles, depths and colliders set from Lua and read back.

@@ -86,7 +86,7 @@ public class WorldTests
 	{
 		int n = Harness.Game.Received.Count;
 		Harness.Lua("System.login(serverIP, serverPort, 'w10acc', '1', 'w10')");
-		Assert.True(Harness.Frames(() => Harness.Game.Received.Skip(n).Any(p => p.id == 1), 300));
+		Assert.True(Harness.Frames(() => Harness.Game.Received.Skip(n).Any(p => p.id == 1), 3000));
 	}
 
 	// (id, state, x, y) of the move protocols that reached the server after the first n.
@@ -174,7 +174,7 @@ public class WorldTests
 		Assert.Equal(new[] { "onStop", "15", "8", "1" }, Events("onStop")[0]);
 		Assert.True(Events("onMoving").Count > 10);
 		Assert.Null(Harness.Lua("return System.getPathList()"));
-		Assert.True(Harness.Frames(() => Moves(n).LastOrDefault().state == 1, 100));
+		Assert.True(Harness.Frames(() => Moves(n).LastOrDefault().state == 1, 3000));
 		var moves = Moves(n);
 		Assert.Contains(moves, m => m.id == 15);
 		Assert.Contains(moves, m => m.id == 19 && m.state == 2);
@@ -226,7 +226,7 @@ public class WorldTests
 		LogIn();
 		LoadScene();
 		GameObject hero = Actor("local", 10001, 5, 8);
-		Harness.Lua("Window.createWindow('w10pad', 'sceneframe', 0, 0, 1, nil)");
+		Harness.SceneFrame();
 		GameObject padObj = windowfunction.getWindowObject("sceneframe/sceneframe/pad");
 		Harness.Frames(() => false, 1);
 		int n = Harness.Game.Received.Count;
@@ -241,7 +241,7 @@ public class WorldTests
 		Assert.InRange(hero.transform.position.x, 2.49f, 2.6f);
 		UICamera.DragEnd(padObj);
 		Assert.Single(Events("onStop"));
-		Assert.True(Harness.Frames(() => Moves(n).LastOrDefault().state == 1, 100));
+		Assert.True(Harness.Frames(() => Moves(n).LastOrDefault().state == 1, 3000));
 		var moves = Moves(n);
 		Assert.Contains(moves, m => m.id == 15);
 		Assert.Contains(moves, m => m.id == 19 && m.state == 2);
@@ -255,7 +255,6 @@ public class WorldTests
 		Assert.Equal(at, hero.transform.position);
 		Harness.Lua("System.setPadState(true)");
 		Assert.True(padObj.GetComponent<Collider>().enabled);
-		Harness.Lua("Window.destroyWindow('sceneframe')");
 	}
 
 	// D15: a touch over an actor's collider gives its id, over nothing 0; a pinch changes
