@@ -10,18 +10,13 @@ public class ActorTests
 {
 	const float Eps = 0.01f;
 
-	static object Lua(string chunk)
-	{
-		return Harness.Lua(chunk);
-	}
-
 	// A fresh world: the w11 scene loaded (its terrain stands at y 0.5), no actors left over.
 	static void Scene(uint id)
 	{
 		Harness.Boot();
-		Lua("w11log = {} function w11cb(id, kind, view, tag) w11log[#w11log + 1] = tag .. ':' .. id .. ':' .. kind .. ':' .. view end " +
+		Harness.Lua("w11log = {} function w11cb(id, kind, view, tag) w11log[#w11log + 1] = tag .. ':' .. id .. ':' .. kind .. ':' .. view end " +
 			"System.createScene('w11s', " + id + ")");
-		Assert.True(Harness.Frames(() => (double)Lua("return System.getLoadPercent()") >= 1, 200));
+		Assert.True(Harness.Frames(() => (double)Harness.Lua("return System.getLoadPercent()") >= 1, 200));
 		PlayerLoop.Run(3);
 	}
 
@@ -36,14 +31,14 @@ public class ActorTests
 	// The actor once its parts are on and the script callback has run.
 	static actorbase Loaded(long id)
 	{
-		Assert.True(Harness.Frames(() => (bool)Lua("for _, e in ipairs(w11log) do if e:find(':" + id + ":') then return true end end return false"), 200),
+		Assert.True(Harness.Frames(() => (bool)Harness.Lua("for _, e in ipairs(w11log) do if e:find(':" + id + ":') then return true end end return false"), 200),
 			"actor " + id + " loaded");
 		return baselogic.getActor(id);
 	}
 
 	static actorbase Actor(string kind, long id, string view, float x = 0, float z = 0)
 	{
-		Lua(Create(kind, id, view, x, z));
+		Harness.Lua(Create(kind, id, view, x, z));
 		return Loaded(id);
 	}
 
@@ -71,7 +66,7 @@ public class ActorTests
 		Scene(11);
 		actorbase hero = Actor("local", 11001, "user", 2, 3);
 		actorbase npc = Actor("remote", 11002, "npc", 6, 3);
-		Assert.Contains("c:11001:local:user", (string)Lua("return table.concat(w11log, ' ')"));
+		Assert.Contains("c:11001:local:user", (string)Harness.Lua("return table.concat(w11log, ' ')"));
 		Assert.Same(hero.mRoot, pad.sHero);
 		Assert.NotNull(npc.mRoot.GetComponent<remoteactor>());
 		SkinnedMeshRenderer smr = (SkinnedMeshRenderer)hero.mRoot.renderer;
@@ -82,27 +77,27 @@ public class ActorTests
 		Assert.Equal(new Vector3(6, 0.5f, 3), npc.mRoot.transform.position);
 
 		Vector3 eye = new Vector3(0, localactor.actorHeight, 0) + localactor.CamOffset.normalized * localactor.CamLength;
-		Lua("System.setHeroPosition(11001, 10, 12)");
+		Harness.Lua("System.setHeroPosition(11001, 10, 12)");
 		PlayerLoop.Run(1);
 		Assert.True((baselogic.mCamera.transform.position - (new Vector3(10, 0.5f, 12) + eye)).magnitude < Eps);
 
-		Lua("System.setEntityScale(11002, 2) System.setLayer(11002, 'scene')");
+		Harness.Lua("System.setEntityScale(11002, 2) System.setLayer(11002, 'scene')");
 		Assert.Equal(Vector3.one * 2, npc.mRoot.transform.localScale);
 		Assert.All(npc.mRoot.GetComponentsInChildren<Transform>(), t => Assert.Equal(8, t.gameObject.layer));
 
 		// shaderactor.txt's w11a_skin_gold block: <actor>_<third part of the material name>_<effect>.
-		Lua("System.setEntityShader(11001, 'gold')");
+		Harness.Lua("System.setEntityShader(11001, 'gold')");
 		Material gold = hero.mRoot.renderer.sharedMaterials[0];
 		Assert.Equal("w11/gold", gold.shader.name);
 		Assert.Equal(new Color(1, 128 / 255f, 0, 1), gold.color);
 		Assert.Equal(0.5f, gold.GetFloat("_RimWidth"));
-		Lua("System.setEntityShader(11001, 'default')");
+		Harness.Lua("System.setEntityShader(11001, 'default')");
 		Assert.Equal("Mobile/Diffuse", hero.mRoot.renderer.sharedMaterials[0].shader.name);
 
-		Lua("System.destroyActor(11002)");
-		Assert.False((bool)Lua("return System.isEntityExist(11002)"));
+		Harness.Lua("System.destroyActor(11002)");
+		Assert.False((bool)Harness.Lua("return System.isEntityExist(11002)"));
 		Assert.True(npc.mRoot == null);
-		Assert.True((bool)Lua("return System.isEntityExist(11001)"));
+		Assert.True((bool)Harness.Lua("return System.isEntityExist(11001)"));
 	}
 
 	// D4, the visible-actor cap: a player ("user") beyond the cap loads in simple mode and is not
@@ -112,20 +107,20 @@ public class ActorTests
 	public void VisiblePlayersAreCappedByTheActorLevel()
 	{
 		Scene(11);
-		object level = Lua("return System.getActorLevel()");
+		object level = Harness.Lua("return System.getActorLevel()");
 		Actor("local", 11001, "user");
-		Lua("System.setActorLevel(0)");
+		Harness.Lua("System.setActorLevel(0)");
 		actorbase user = Actor("remote", 11011, "user", 3, 0);
 		actorbase monster = Actor("remote", 11012, "monster", 5, 0);
-		Assert.False((bool)Lua("return System.isActorShowing(11011)"));
-		Assert.True((bool)Lua("return System.isActorShowing(11012)"));
-		Lua("System.actorShowing(false)");
+		Assert.False((bool)Harness.Lua("return System.isActorShowing(11011)"));
+		Assert.True((bool)Harness.Lua("return System.isActorShowing(11012)"));
+		Harness.Lua("System.actorShowing(false)");
 		Assert.False(user.mRoot.renderer.enabled);
 		Assert.True(monster.mRoot.renderer.enabled);
-		Lua("System.actorShowing(true) System.setActorLevel(1)");
-		Assert.True((bool)Lua("return System.isActorShowing(11011)"));
+		Harness.Lua("System.actorShowing(true) System.setActorLevel(1)");
+		Assert.True((bool)Harness.Lua("return System.isActorShowing(11011)"));
 		Assert.Equal(1, baselogic.curActorCount);
-		Lua("System.setActorLevel(" + level + ")");
+		Harness.Lua("System.setActorLevel(" + level + ")");
 	}
 
 	// D5: a part replaced and put back, a weapon on the back slot and moved to the hand by the
@@ -135,14 +130,14 @@ public class ActorTests
 	{
 		Scene(11);
 		actorbase hero = Actor("local", 11001, "user");
-		Lua("System.equip(11001, 'robe')");
+		Harness.Lua("System.equip(11001, 'robe')");
 		Assert.True(Harness.Frames(() => Mats(hero).Contains("w11a_robe_skin_m"), 50));
 		Assert.DoesNotContain("w11a_body_skin_m", Mats(hero));
-		Lua("System.unEquip(11001, 'robe')");
+		Harness.Lua("System.unEquip(11001, 'robe')");
 		Assert.True(Harness.Frames(() => Mats(hero).Contains("w11a_body_skin_m"), 50));
 
 		Transform root = hero.mRoot.transform;
-		Lua("System.equipWeapon(11001, 1, 'w11w') System.equipWing(11001, 'w11w|w11eff|/attach_w11w/slot_e')");
+		Harness.Lua("System.equipWeapon(11001, 1, 'w11w') System.equipWing(11001, 'w11w|w11eff|/attach_w11w/slot_e')");
 		Assert.True(Harness.Frames(() => root.FindChild("slot_rb/attach_w11w") != null
 			&& root.FindChild("slot_wing/attach_w11w/slot_e/w11eff/w11eff") != null, 100));
 		GameObject weapon = root.FindChild("slot_rb/attach_w11w").gameObject;
@@ -151,7 +146,7 @@ public class ActorTests
 		hero.mRoot.SendMessage("hangWeapon", "1|1");
 		Assert.Same(root.FindChild("slot_rw"), weapon.transform.parent);
 
-		Lua(Create("remote", 11003, "npc", battle: true, weapons: "2|w11w"));
+		Harness.Lua(Create("remote", 11003, "npc", battle: true, weapons: "2|w11w"));
 		actorbase fighter = Loaded(11003);
 		Assert.True(Harness.Frames(() => fighter.mRoot.transform.FindChild("slot_lw/attach_w11w") != null
 			&& fighter.mRoot.transform.FindChild("slot_rw/attach_w11w") != null, 100));
@@ -164,24 +159,24 @@ public class ActorTests
 	{
 		Scene(11);
 		actorbase a = Actor("remote", 11021, "npc");
-		Lua("System.remoteMove(11021, 2, 0, true, 5, 2, 3, false, 5)");
-		Assert.True(Harness.Frames(() => (double)Lua("local x, z = System.getActorPosition(11021) return math.abs(x - 2) + math.abs(z - 3)") < Eps, 60));
+		Harness.Lua("System.remoteMove(11021, 2, 0, true, 5, 2, 3, false, 5)");
+		Assert.True(Harness.Frames(() => (double)Harness.Lua("local x, z = System.getActorPosition(11021) return math.abs(x - 2) + math.abs(z - 3)") < Eps, 60));
 		Assert.Equal(0.5f, a.mRoot.transform.position.y, 3);
 		Assert.Equal(1, Anim(a).GetInteger("mState"));
 		Assert.False(Anim(a).GetBool("inBattle"));
 		PlayerLoop.Run(20);
-		Assert.Equal(2.0, (double)Lua("local x, z = System.getActorPosition(11021) return x"), 3);
-		Assert.InRange((double)Lua("return System.getActorDirection(11021)"), 175, 185);
+		Assert.Equal(2.0, (double)Harness.Lua("local x, z = System.getActorPosition(11021) return x"), 3);
+		Assert.InRange((double)Harness.Lua("return System.getActorDirection(11021)"), 175, 185);
 
-		Lua("System.moveInAnystate(11021, 4, 3, 'fly', 5, 2)");
+		Harness.Lua("System.moveInAnystate(11021, 4, 3, 'fly', 5, 2)");
 		Assert.True(Harness.Frames(() => (a.mRoot.transform.position - new Vector3(4, 2, 3)).magnitude < Eps, 40));
 
-		Lua("System.setActorDirection(11021, 1, 0)");
-		Assert.Equal(270.0, (double)Lua("return System.getActorDirection(11021)"), 2);
-		Lua("System.setActorEulerAngles(11021, 45) System.setActorEulerXAngles(11021, 10)");
+		Harness.Lua("System.setActorDirection(11021, 1, 0)");
+		Assert.Equal(270.0, (double)Harness.Lua("return System.getActorDirection(11021)"), 2);
+		Harness.Lua("System.setActorEulerAngles(11021, 45) System.setActorEulerXAngles(11021, 10)");
 		Assert.True((a.mRoot.transform.localEulerAngles - new Vector3(10, 45, 0)).magnitude < Eps);
-		Lua("System.remoteSetPosition(11021, 7, 0.5, 8)");
-		Assert.Equal(708.0, (double)Lua("local x, z = System.getActorPosition(11021) return x * 100 + z"), 2);
+		Harness.Lua("System.remoteSetPosition(11021, 7, 0.5, 8)");
+		Assert.Equal(708.0, (double)Harness.Lua("local x, z = System.getActorPosition(11021) return x * 100 + z"), 2);
 	}
 
 	// D7: skill actions, hit, death and relive, and the battle/collect/kneel/hold/wall states in the
@@ -192,34 +187,34 @@ public class ActorTests
 		Scene(11);
 		actorbase hero = Actor("local", 11001, "user");
 		actorbase m = Actor("remote", 11031, "monster", 4, 0);
-		Lua("System.localSkillAction('attack1', 7, 2) System.enterBattle(11001)");
+		Harness.Lua("System.localSkillAction('attack1', 7, 2) System.enterBattle(11001)");
 		Assert.Equal(State("attack1"), Anim(hero).GetCurrentAnimatorStateInfo(0).nameHash);
 		Assert.Equal(7u, pad.sHeroComp.mSkillID);
 		Assert.True(Anim(hero).GetBool("inBattle"));
 
-		Lua("System.remoteSkillAction(11031, 'skill2') System.behit(11031)");
+		Harness.Lua("System.remoteSkillAction(11031, 'skill2') System.behit(11031)");
 		Assert.Equal(State("skill2"), Anim(m).GetCurrentAnimatorStateInfo(0).nameHash);
-		Lua("System.death(11031)");
+		Harness.Lua("System.death(11031)");
 		Assert.Equal(State("death"), Anim(m).GetCurrentAnimatorStateInfo(0).nameHash);
-		Lua("System.relive(11031) System.behit(11031)");
+		Harness.Lua("System.relive(11031) System.behit(11031)");
 		Assert.Equal(State("wounded"), Anim(m).GetCurrentAnimatorStateInfo(0).nameHash);
 
-		Lua("System.enterBattle(11031) System.enterCollect(11031) System.enterKneel(11031) System.enterHold(11031) System.changeWallState(11031, 3)");
+		Harness.Lua("System.enterBattle(11031) System.enterCollect(11031) System.enterKneel(11031) System.enterHold(11031) System.changeWallState(11031, 3)");
 		Assert.True(Anim(m).GetBool("inBattle") && Anim(m).GetBool("mCollect") && Anim(m).GetBool("mKneel") && Anim(m).GetBool("mHold"));
 		Assert.Equal(3, Anim(m).GetInteger("wallState"));
-		Lua("System.leaveBattle(11031) System.leaveCollect(11031) System.leaveHold(11031)");
+		Harness.Lua("System.leaveBattle(11031) System.leaveCollect(11031) System.leaveHold(11031)");
 		Assert.False(Anim(m).GetBool("inBattle") || Anim(m).GetBool("mCollect") || Anim(m).GetBool("mHold"));
 
-		Lua("System.setAnimator('11031', 'w11ctl') System.runAnimation('11031', 'dance')");
+		Harness.Lua("System.setAnimator('11031', 'w11ctl') System.runAnimation('11031', 'dance')");
 		Assert.Equal("w11ctl", Anim(m).runtimeAnimatorController.name);
 		Assert.Equal(State("dance"), Anim(m).GetCurrentAnimatorStateInfo(0).nameHash);
-		Lua("System.clearAnimator('11031')");
+		Harness.Lua("System.clearAnimator('11031')");
 		Assert.Null(Anim(m).runtimeAnimatorController);
 
 		Transform marker = m.mRoot.transform.FindChild("slot_selecteffect");
-		Lua("System.selectEntity(11031, 'w11eff', 0)");
+		Harness.Lua("System.selectEntity(11031, 'w11eff', 0)");
 		Assert.True(Harness.Frames(() => marker.FindChild("w11eff/w11eff") != null, 30));
-		Lua("System.unSelectEntity(11031)");
+		Harness.Lua("System.unSelectEntity(11031)");
 		PlayerLoop.Run(1);
 		Assert.Null(marker.FindChild("w11eff/w11eff"));
 	}
@@ -233,10 +228,10 @@ public class ActorTests
 		actorbase man = Actor("remote", 11041, "npc", 2, 2);
 		actorbase woman = Actor("remote", 11042, "npc", 5, 5);
 		Transform slot = man.mRoot.transform.FindChild("slot_hold");
-		Lua("System.hangActor(11041, 11042, 'slot_hold')");
+		Harness.Lua("System.hangActor(11041, 11042, 'slot_hold')");
 		Assert.Same(slot, woman.mRoot.transform.parent);
 		Assert.Equal(slot.position, woman.mRoot.transform.position);
-		Lua("System.unhangActor(11042, 11041)");
+		Harness.Lua("System.unhangActor(11042, 11041)");
 		Assert.Null(woman.mRoot.transform.parent);
 		Assert.Equal(man.mRoot.transform.position, woman.mRoot.transform.position);
 		Assert.Equal(State("stand"), Anim(woman).GetCurrentAnimatorStateInfo(0).nameHash);
@@ -248,16 +243,16 @@ public class ActorTests
 	public void D9_PreviewOverAWidget()
 	{
 		Scene(11);
-		Lua("Window.createWindow('w11ui', 'w11win', 0, 0, 5, nil)");
-		Lua("System.preview('w11win', 8, 'w11a', '', '', '', 0, 0, 0, 180, 1, '', 'w11cb', 'p')");
+		Harness.Lua("Window.createWindow('w11ui', 'w11win', 0, 0, 5, nil)");
+		Harness.Lua("System.preview('w11win', 8, 'w11a', '', '', '', 0, 0, 0, 180, 1, '', 'w11cb', 'p')");
 		actorbase p = null;
 		Assert.True(Harness.Frames(() => (p = baselogic.getPreActor(8)) != null && p.mRoot != null && p.mRoot.GetComponent<UISortBehavior>() != null, 100));
-		Assert.Contains("p:8:preview:preview", (string)Lua("return table.concat(w11log, ' ')"));
+		Assert.Contains("p:8:preview:preview", (string)Harness.Lua("return table.concat(w11log, ' ')"));
 		PlayerLoop.Run(1);
 		Assert.Equal(5, p.mRoot.layer);
 		Assert.All(p.mRoot.renderer.sharedMaterials, m => Assert.Equal(3006, m.renderQueue));
 
-		Lua("System.previewActorEquip(8, 'robe') System.previewActorEquipWeapon(8, 0, 'w11w') " +
+		Harness.Lua("System.previewActorEquip(8, 'robe') System.previewActorEquipWeapon(8, 0, 'w11w') " +
 			"System.previewActorEquipWing(8, 'w11w|w11eff|/attach_w11w/slot_e') System.setPreviewShader(8, 'gold')");
 		Transform root = p.mRoot.transform;
 		Assert.True(Harness.Frames(() => Mats(p).Any(m => m.StartsWith("w11a_robe")) && root.FindChild("slot_lb/attach_w11w") != null
@@ -268,13 +263,13 @@ public class ActorTests
 		Assert.Equal("w11/gold", p.mRoot.renderer.sharedMaterials[0].shader.name);
 
 		GameObject obj = p.mRoot;
-		Lua("System.unPreview(8)");
+		Harness.Lua("System.unPreview(8)");
 		Assert.True(obj == null);
 		Assert.Null(baselogic.getPreActor(8));
 
 		// bindUI puts a world actor into the frame, where windows find it and its slots by path.
 		actorbase a = Actor("remote", 11081, "npc");
-		Lua("System.bindUI(11081, 'w11win')");
+		Harness.Lua("System.bindUI(11081, 'w11win')");
 		Assert.Same(windowfunction.getWindowObject("w11win"), a.mRoot.transform.parent.gameObject);
 		Assert.Same(a.mRoot.transform.FindChild("slot_wing").gameObject, windowfunction.getWindowObject("w11win/11081/slot_wing"));
 	}
@@ -286,21 +281,21 @@ public class ActorTests
 	{
 		Scene(11);
 		actorbase owner = Actor("remote", 11051, "npc");
-		Lua("System.createPrecious(11051, '11051_baoju', 'w11w', 1, 1, 0, 1, 'slot_e', 'w11eff', '', 'actor')");
+		Harness.Lua("System.createPrecious(11051, '11051_baoju', 'w11w', 1, 1, 0, 1, 'slot_e', 'w11eff', '', 'actor')");
 		Assert.True(Harness.Frames(() => GameObject.Find("11051_baoju/slot_e/star/w11eff") != null, 100));
 		GameObject pet = GameObject.Find("11051_baoju");
 		Assert.NotNull(pet.GetComponent<preciousactor>());
 
-		Lua("System.remoteSetPosition(11051, 10, 0.5, 0)");
+		Harness.Lua("System.remoteSetPosition(11051, 10, 0.5, 0)");
 		PlayerLoop.Run(90);
 		Vector3 d = pet.transform.position - owner.mRoot.transform.position;
 		d.y = 0;
 		Assert.True(d.magnitude < 3f, "precious at " + d.magnitude);
 
 		GameObject oldStar = GameObject.Find("11051_baoju/slot_e/star");
-		Lua("System.createPreciousEffect('11051_baoju', 'slot_e', 'w11eff')");
+		Harness.Lua("System.createPreciousEffect('11051_baoju', 'slot_e', 'w11eff')");
 		Assert.True(Harness.Frames(() => oldStar == null && GameObject.Find("11051_baoju/slot_e/star/w11eff") != null, 30));
-		Lua("System.destroyPrecious('11051_baoju')");
+		Harness.Lua("System.destroyPrecious('11051_baoju')");
 		Assert.True(pet == null);
 	}
 
@@ -310,7 +305,7 @@ public class ActorTests
 	public void D11_DemoActorsOfSceneZero()
 	{
 		Harness.Boot();
-		Lua("System.unPreloadActor()");
+		Harness.Lua("System.unPreloadActor()");
 		Scene(0);
 		string[] names = { "zsh", "fsh", "gjsh", "ltsh" };
 		for (int i = 0; i < 4; i++) {
@@ -321,18 +316,18 @@ public class ActorTests
 		}
 		actorbase zsh = baselogic.preloadCache["zsh"];
 		Assert.Equal("attach_zscbxr", zsh.mWing.mRoot.name);
-		Lua("System.setActorActive('zsh', true)");
+		Harness.Lua("System.setActorActive('zsh', true)");
 		Assert.False(zsh.mWing.mRoot.renderer.enabled);
-		Lua("System.demoEquipWing('zsh')");
+		Harness.Lua("System.demoEquipWing('zsh')");
 		Assert.True(zsh.mWing.mRoot.renderer.enabled);
 
-		Lua("System.demoSkillAction('zsh', 'xrjm') System.demoFadeAction('fsh', 'run', 0.3) System.demoSetPosition('gjsh', 1, 2, 3)");
+		Harness.Lua("System.demoSkillAction('zsh', 'xrjm') System.demoFadeAction('fsh', 'run', 0.3) System.demoSetPosition('gjsh', 1, 2, 3)");
 		Assert.Equal(State("xrjm"), Anim(zsh).GetCurrentAnimatorStateInfo(0).nameHash);
 		Assert.Equal(State("run"), Anim(baselogic.preloadCache["fsh"]).GetCurrentAnimatorStateInfo(0).nameHash);
 		Assert.Equal(new Vector3(1, 2, 3), baselogic.preloadCache["gjsh"].mRoot.transform.position);
 
 		GameObject obj = zsh.mRoot;
-		Lua("System.unPreloadActor()");
+		Harness.Lua("System.unPreloadActor()");
 		Assert.True(obj == null);
 		Assert.Empty(baselogic.preloadCache);
 	}
@@ -344,12 +339,12 @@ public class ActorTests
 	{
 		Scene(11);
 		Actor("local", 11001, "user");
-		Lua("System.createDropAsync('remote', 11201, 'dropnpc', 'ddjb', 3, 4, 0, 1, nil, 1, 1, 1, 'w11cb', 'd')");
-		Assert.Contains("d:11201:remote:dropnpc", (string)Lua("return table.concat(w11log, ' ')"));
+		Harness.Lua("System.createDropAsync('remote', 11201, 'dropnpc', 'ddjb', 3, 4, 0, 1, nil, 1, 1, 1, 'w11cb', 'd')");
+		Assert.Contains("d:11201:remote:dropnpc", (string)Harness.Lua("return table.concat(w11log, ' ')"));
 		GameObject drop = baselogic.getActor(11201).mRoot;
 		Assert.Equal(new Vector3(3, 0.5f, 4), drop.transform.position);
 
-		Lua("System.dropAni(11201, 3, 4, 3, 4)");
+		Harness.Lua("System.dropAni(11201, 3, 4, 3, 4)");
 		float top = 0;
 		for (int i = 0; i < 40; i++) {
 			PlayerLoop.Run(1);
@@ -358,7 +353,7 @@ public class ActorTests
 		Assert.Equal(1.7f, top, 1);
 		Assert.Equal(0.5f, drop.transform.position.y, 3);
 
-		Lua("System.pickAni(11201, 11001, 'w11eff', 6, 0.9)");
+		Harness.Lua("System.pickAni(11201, 11001, 'w11eff', 6, 0.9)");
 		GameObject fly = GameObject.Find("11201_pick");
 		Assert.True(Harness.Frames(() => fly.transform.FindChild("slot_dropeffect/w11eff/w11eff") != null, 10));
 		Vector3 aim = pad.sHero.transform.position + new Vector3(0, 0.9f, 0);
@@ -372,7 +367,7 @@ public class ActorTests
 	public void CallsWhileLoadingAreReplayed()
 	{
 		Scene(11);
-		Lua(Create("remote", 11061, "npc") + Create("remote", 11062, "npc", battle: true) + "System.leaveBattle(11062) System.changeWallState(11062, 2) " +
+		Harness.Lua(Create("remote", 11061, "npc") + Create("remote", 11062, "npc", battle: true) + "System.leaveBattle(11062) System.changeWallState(11062, 2) " +
 			"System.remoteSkillAction(11062, 's1') System.remoteSkillAction(11062, 's2') " +
 			Create("remote", 11063, "npc") + "System.leaveCollect(11063) System.death(11063) " +
 			Create("remote", 11064, "npc") + "System.hangActor(11061, 11064, 'slot_hold') " +
@@ -387,7 +382,7 @@ public class ActorTests
 		Assert.Same(man.mRoot.transform.FindChild("slot_hold"), c.mRoot.transform.parent);
 		Assert.True(Anim(c).GetBool("mHold"));
 		PlayerLoop.Run(5);
-		Assert.False((bool)Lua("return System.isEntityExist(11065)"));
+		Assert.False((bool)Harness.Lua("return System.isEntityExist(11065)"));
 		Assert.Null(GameObject.Find("11065"));
 	}
 
@@ -398,12 +393,12 @@ public class ActorTests
 	{
 		Scene(11);
 		actorbase a = Actor("remote", 11071, "npc");
-		Lua("System.death(11999) System.equip(11999, 'robe') System.remoteMove(11999, 1, 1, true, 5) System.setEntityShader(11999, 'gold')");
-		Assert.False((bool)Lua("return System.isEntityExist(11999)"));
-		Assert.Equal(0.0, Lua("return System.getActorDirection(11999)"));
-		Assert.Null(Lua("return System.isActorShowing(11999)"));
+		Harness.Lua("System.death(11999) System.equip(11999, 'robe') System.remoteMove(11999, 1, 1, true, 5) System.setEntityShader(11999, 'gold')");
+		Assert.False((bool)Harness.Lua("return System.isEntityExist(11999)"));
+		Assert.Equal(0.0, Harness.Lua("return System.getActorDirection(11999)"));
+		Assert.Null(Harness.Lua("return System.isActorShowing(11999)"));
 
-		Lua(Create("remote", 11071, "npc", 9, 9) + "System.equip(11071, 'cape')");
+		Harness.Lua(Create("remote", 11071, "npc", 9, 9) + "System.equip(11071, 'cape')");
 		PlayerLoop.Run(10);
 		Assert.Same(a, baselogic.getActor(11071));
 		Assert.Equal(new Vector3(0, 0.5f, 0), a.mRoot.transform.position);

@@ -30,7 +30,7 @@ public class EffectTests
 		Harness.SceneFrame();
 		if (baselogic.getActor(Actor) == null) {
 			Harness.Lua("w12_loaded[12001] = nil System.createActorAsync('remote', 12001, 'npc', 'w12a', nil, nil, nil, 2, 3, 0, 1, false, 5, 'w12name', 1, 1, 1, nil, nil, nil, 'w12_onload')");
-			Assert.True(Harness.Frames(() => Lua("return w12_loaded[12001]") != null, 100));
+			Assert.True(Harness.Frames(() => Harness.Lua("return w12_loaded[12001]") != null, 100));
 		}
 	}
 
@@ -56,11 +56,6 @@ public class EffectTests
 				baselogic.terrain = null;
 			}
 		}
-	}
-
-	static object Lua(string chunk)
-	{
-		return Harness.Lua(chunk);
 	}
 
 	static void Wait(float seconds)
@@ -113,14 +108,14 @@ public class EffectTests
 	{
 		World();
 		WithScene(() => {
-			Lua("System.preloadEffect('w12p')\n" +
+			Harness.Lua("System.preloadEffect('w12p')\n" +
 				"System.createActorEffect(12001, 'slot_eff', 'w12e', 1)\n" +
 				"System.createActorBuffEffect(12001, 'buff', 'w12c')\n" +
 				"System.createSceneEffect(12001, 'slot_eff', 'w12e', 1)\n" +
 				"System.createSceneEffectEx('w12x', 4, 5, 'w12p', 1, 0.5)\n" +
 				"System.createUIEffect('w12ui', 'sceneframe/sceneframe', 'w12e', 1, 'w12_uicb', 'a', 7)");
-			Assert.True(Harness.Frames(() => Lua("return w12_ui and #w12_ui") != null, 200));
-			Assert.Equal("a 7", Lua("return w12_ui[1] .. ' ' .. w12_ui[2]"));
+			Assert.True(Harness.Frames(() => Harness.Lua("return w12_ui and #w12_ui") != null, 200));
+			Assert.Equal("a 7", Harness.Lua("return w12_ui[1] .. ' ' .. w12_ui[2]"));
 
 			Transform slot = GameObject.Find("12001/slot_eff").transform;
 			GameObject actorEff = GameObject.Find("12001/slot_eff/w12e/w12e");
@@ -147,7 +142,7 @@ public class EffectTests
 			Assert.Null(GameObject.Find("12001/slot_eff/w12e"));
 			Assert.Null(GameObject.Find("sceneframe/sceneframe/w12ui"));
 
-			Lua("System.destroyBuffEffect(12001, 'buff', 'w12c')");
+			Harness.Lua("System.destroyBuffEffect(12001, 'buff', 'w12c')");
 			Assert.True(buff == null);
 		});
 	}
@@ -179,8 +174,8 @@ public class EffectTests
 			Assert.True(Harness.Frames(() => baselogic.effectQueue.Count == 0, 200));
 			Assert.Equal(new[] { "w12c" }, served);
 
-			Assert.Equal(false, Lua("return (pcall(System.createUIEffect, 'w12ui2', 'w12nowindow', 'w12c', 1))"));
-			Lua("System.createActorEffect(12001, 'slot_none', 'w12c', 1)");
+			Assert.Equal(false, Harness.Lua("return (pcall(System.createUIEffect, 'w12ui2', 'w12nowindow', 'w12c', 1))"));
+			Harness.Lua("System.createActorEffect(12001, 'slot_none', 'w12c', 1)");
 			Assert.Empty(baselogic.effectQueue);
 			// Not left in a loaded scene for the next test to find.
 			made.ForEach(UnityEngine.Object.DestroyImmediate);
@@ -193,7 +188,7 @@ public class EffectTests
 	public void NamesAndTitlesHangOverTheActor()
 	{
 		World();
-		Lua("System.hangName(12001, 'W12/nLord', 1, 0, 0, '3', 'w12rel')\n" +
+		Harness.Lua("System.hangName(12001, 'W12/nLord', 1, 0, 0, '3', 'w12rel')\n" +
 			"System.hangTitle(12001, 'w12hi', 5, nil, 'High', 0, 1, 0)\n" +
 			"System.hangTitle(12001, 'w12lo', 2, nil, 'Low', 'pt')\n" +
 			"System.hangTitle(12001, 'w12ic', 9, 'ui1:ui1')\n" +
@@ -216,12 +211,12 @@ public class EffectTests
 		float yUnion = union.localPosition.y, yLo = lo.localPosition.y, yHi = hi.localPosition.y;
 		Assert.True(yUnion < yLo && yLo < yHi && yHi < ic.localPosition.y);
 
-		Lua("System.unhangCrossRank(12001) System.unHangTitle(12001, 'w12lo')");
+		Harness.Lua("System.unhangCrossRank(12001) System.unHangTitle(12001, 'w12lo')");
 		Harness.Frames(() => false, 1);
 		Assert.Null(union.FindChild("12001_crossRank"));
 		Assert.Null(name.FindChild("w12lo"));
 		Assert.True(hi.localPosition.y < yHi);
-		Lua("System.unhangUnionTitle(12001) System.unHangTitle(12001, 'w12hi') System.unHangTitle(12001, 'w12ic')");
+		Harness.Lua("System.unhangUnionTitle(12001) System.unHangTitle(12001, 'w12hi') System.unHangTitle(12001, 'w12ic')");
 		Assert.Equal(2, name.childCount);
 	}
 
@@ -231,19 +226,19 @@ public class EffectTests
 	public void BarsBubblesAndDamageNumbersFollowTheActor()
 	{
 		World();
-		Lua("System.hangHPBar(12001, 0.5, 3)");
+		Harness.Lua("System.hangHPBar(12001, 0.5, 3)");
 		GameObject bar = Newest("hpbar"), back = Newest("hpbarback"), under = Newest("hpbarunder");
 		Assert.Equal("monsterhp3", bar.GetComponent<UISprite>().spriteName);
 		Assert.Equal("monsterhp2", back.GetComponent<UISprite>().spriteName);
 		Assert.Equal("hpbarframe", under.GetComponent<UISprite>().spriteName);
-		Lua("System.IncHPHangHPBar(12001, 0.25, 3)");
+		Harness.Lua("System.IncHPHangHPBar(12001, 0.25, 3)");
 		Assert.Equal(0.25f, bar.GetComponent<UISprite>().fillAmount);
 		Harness.Frames(() => false, 1);
 		Assert.NotEqual(5000f, bar.transform.localPosition.x);
-		Lua("System.hangHPBar(12001, 0, 0) System.IncHPHangHPBar(12001, 0.9, 0)");
+		Harness.Lua("System.hangHPBar(12001, 0, 0) System.IncHPHangHPBar(12001, 0.9, 0)");
 		Assert.False(bar.activeSelf || back.activeSelf || under.activeSelf);
 
-		Lua("System.talk(12001, 'hi/nthere') System.battleTextEffect(12001, 123, 0, 0, 0, 1)");
+		Harness.Lua("System.talk(12001, 'hi/nthere') System.battleTextEffect(12001, 123, 0, 0, 0, 1)");
 		GameObject talk = Newest("talkframe"), number = Newest(baselogic.textValRoot);
 		Assert.Equal("hi\nthere", talk.transform.FindChild("talk").GetComponent<UILabel>().text);
 		UILabel text = number.GetComponent<UILabel>();
@@ -277,7 +272,7 @@ public class EffectTests
 		Vector3 camPos = cam.position;
 		Quaternion camRot = cam.rotation;
 		try {
-			Lua("System.createActorAsync('local', 12100, 'npc', 'w12a', nil, nil, nil, 3000, 3000, 0, 1, false, 5, 'w12hero', 1, 1, 1, nil, nil, nil, 'w12_onload')\n" +
+			Harness.Lua("System.createActorAsync('local', 12100, 'npc', 'w12a', nil, nil, nil, 3000, 3000, 0, 1, false, 5, 'w12hero', 1, 1, 1, nil, nil, nil, 'w12_onload')\n" +
 				"System.setActorLevel(4)\n" +
 				"System.createActorAsync('remote', 12101, 'user', 'w12a', nil, nil, nil, 3001, 3000, 0, 1, false, 5, 'w12near', 1, 1, 1)\n" +
 				"System.createActorAsync('remote', 12102, 'user', 'w12a', nil, nil, nil, 3005, 3000, 0, 1, false, 5, 'w12far', 1, 1, 1)");
@@ -286,32 +281,32 @@ public class EffectTests
 			Assert.Equal(1, near.mShowing);
 
 			Screen.SetResolution(1920, 1080, true);
-			Lua("w12_show = nil System.setShowLevel(0)");
+			Harness.Lua("w12_show = nil System.setShowLevel(0)");
 			Assert.Equal(720, Screen.height);
 			Assert.Equal(1280, Screen.width);
-			Assert.Equal(false, Lua("return w12_show"));
+			Assert.Equal(false, Harness.Lua("return w12_show"));
 			Assert.True(near.mShowing == 0 && far.mShowing == 0);
 			Assert.Equal("0", Setting("showLevel"));
 			Assert.Equal("0", Setting("actorLevel"));
 
-			Lua("System.setActorLevel(1)");
+			Harness.Lua("System.setActorLevel(1)");
 			Assert.True(near.mShowing == 1 && far.mShowing == 1);
 			Assert.Equal("1", Setting("actorLevel"));
 
 			Setting("showLevel", "3");
-			Assert.Equal(3.0, Lua("return System.getShowLevel()"));
-			Assert.Equal(1.0, Lua("return System.getActorLevel()"));
-			Assert.Equal(1.0, Lua("return System.getDefaultShowLevel()"));
+			Assert.Equal(3.0, Harness.Lua("return System.getShowLevel()"));
+			Assert.Equal(1.0, Harness.Lua("return System.getActorLevel()"));
+			Assert.Equal(1.0, Harness.Lua("return System.getDefaultShowLevel()"));
 			File.WriteAllText(SettingsFile, "<Employees><employee");
-			Assert.Equal(2.0, Lua("return System.getShowLevel()"));
+			Assert.Equal(2.0, Harness.Lua("return System.getShowLevel()"));
 		} finally {
-			Lua("System.destroyActor(12101) System.destroyActor(12102) System.destroyActor(12100)");
+			Harness.Lua("System.destroyActor(12101) System.destroyActor(12102) System.destroyActor(12100)");
 			pad.sHero = hero;
 			pad.sHeroComp = heroComp;
 			pad.sHeroID = heroId;
 			cam.position = camPos;
 			cam.rotation = camRot;
-			Lua("System.setShowLevel(" + level + ")");
+			Harness.Lua("System.setShowLevel(" + level + ")");
 		}
 	}
 
@@ -322,7 +317,7 @@ public class EffectTests
 	{
 		World();
 		try {
-			Lua("System.setSoundEffectVolume(0.5) System.setMusicVolume(0.25)\n" +
+			Harness.Lua("System.setSoundEffectVolume(0.5) System.setMusicVolume(0.25)\n" +
 				"System.playSound('w12snd') System.setSceneMusic('w12snd') System.actorSound(12001, 'w12snd')");
 			AudioSource sound = GameObject.Find("NGUI Sound").GetComponent<AudioSource>();
 			AudioSource music = baselogic.mUIRoot.GetComponent<AudioSource>();
@@ -338,15 +333,15 @@ public class EffectTests
 			AudioSource cg = baselogic.mCGCamera.GetComponent<AudioSource>() ?? baselogic.mCGCamera.AddComponent<AudioSource>();
 			cg.clip = sound.clip;
 			cg.Play();
-			Lua("System.stopSound()");
+			Harness.Lua("System.stopSound()");
 			Assert.False(cg.isPlaying);
 
-			Lua("System.saveSoundVolumeFile('music', 0.25) System.saveSoundVolumeFile('effect', 0.5)");
+			Harness.Lua("System.saveSoundVolumeFile('music', 0.25) System.saveSoundVolumeFile('effect', 0.5)");
 			Assert.Equal("0.25", Setting("music"));
 			Assert.Equal("0.5", Setting("effect"));
-			Assert.Equal(true, Lua("local m, e, s = System.getSoundVolumeFile() return m == 0.25 and e == 0.5 and s == 0"));
+			Assert.Equal(true, Harness.Lua("local m, e, s = System.getSoundVolumeFile() return m == 0.25 and e == 0.5 and s == 0"));
 		} finally {
-			Lua("System.saveSoundVolumeFile('music', 1) System.saveSoundVolumeFile('effect', 1) System.setSceneMusic(nil)");
+			Harness.Lua("System.saveSoundVolumeFile('music', 1) System.saveSoundVolumeFile('effect', 1) System.setSceneMusic(nil)");
 		}
 	}
 
@@ -362,38 +357,38 @@ public class EffectTests
 		PlayerLoop.RunFrame();
 		AudioSource voice = null;
 		try {
-			Lua("System.actorSound(12001, 'w12snd')");
+			Harness.Lua("System.actorSound(12001, 'w12snd')");
 			voice = baselogic.mUICamera.GetComponent<AudioSource>();
 			Wait(0.3f);
-			Lua("System.actorSound(12001, 'w12snd')");
+			Harness.Lua("System.actorSound(12001, 'w12snd')");
 			float left = baselogic.actorSoundCoolDown;
 			Assert.True(left < 0.75f && left > 0.5f);
-			Lua("System.actorSound(12002, 'w12snd')");
+			Harness.Lua("System.actorSound(12002, 'w12snd')");
 			Assert.True(baselogic.actorSoundCoolDown > 0.95f);
 			Assert.Equal(12002L, baselogic.actorSoundLastID);
 
-			Lua("System.setSceneMusic('w12snd')");
+			Harness.Lua("System.setSceneMusic('w12snd')");
 			AudioSource music = baselogic.mUIRoot.GetComponent<AudioSource>();
 			Wait(0.5f);
-			Lua("System.setSceneMusic('w12snd')");
+			Harness.Lua("System.setSceneMusic('w12snd')");
 			Wait(0.6f);
 			Assert.False(music.isPlaying);
-			Lua("System.setSceneMusic('w12snd') System.setSceneMusic(nil)");
+			Harness.Lua("System.setSceneMusic('w12snd') System.setSceneMusic(nil)");
 			Assert.Null(music.clip);
 
-			Lua("System.saveSoundVolumeFile('silentMode', 1)");
+			Harness.Lua("System.saveSoundVolumeFile('silentMode', 1)");
 			AudioSource sound = GameObject.Find("NGUI Sound")?.GetComponent<AudioSource>();
 			sound?.Stop();
-			Lua("System.playSound('w12snd') System.actorSound(12003, 'w12snd')");
+			Harness.Lua("System.playSound('w12snd') System.actorSound(12003, 'w12snd')");
 			Assert.True(sound == null || !sound.isPlaying);
 			Assert.Equal(0f, voice.volume);
-			Lua("System.saveSoundVolumeFile('silentMode', 0)");
+			Harness.Lua("System.saveSoundVolumeFile('silentMode', 0)");
 
 			File.WriteAllText(SettingsFile, "<Employees><employee");
-			Lua("System.saveSoundVolumeFile('music', 0.75)");
+			Harness.Lua("System.saveSoundVolumeFile('music', 0.75)");
 			Assert.Equal("0.75", Setting("music"));
 		} finally {
-			Lua("System.saveSoundVolumeFile('silentMode', 0) System.saveSoundVolumeFile('music', 1) System.actorSound(12003, nil)");
+			Harness.Lua("System.saveSoundVolumeFile('silentMode', 0) System.saveSoundVolumeFile('music', 1) System.actorSound(12003, nil)");
 		}
 	}
 }

@@ -76,6 +76,17 @@ public static class Harness
 		return PlayerLoop.RunUntil(() => { Thread.Sleep(1); return done(); }, maxFrames);
 	}
 
+	// A window element by its path, as the Lua libraries find it.
+	public static GameObject Win(string path)
+	{
+		return windowfunction.getWindowObject(path);
+	}
+
+	public static T Get<T>(string path) where T : Component
+	{
+		return Win(path).GetComponent<T>();
+	}
+
 	public static object Lua(string chunk)
 	{
 		object[] r = luahelper.luaModule.DoString(chunk, "test");

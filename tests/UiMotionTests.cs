@@ -15,16 +15,6 @@ public class UiMotionTests
 			"function u9_win(layout, name, x, y) Window.createWindow(layout, name, x or 0, y or 0, 1) end");
 	}
 
-	static GameObject Win(string path)
-	{
-		return windowfunction.getWindowObject(path);
-	}
-
-	static T Comp<T>(string path) where T : Component
-	{
-		return Win(path).GetComponent<T>();
-	}
-
 	static void Frames(int n)
 	{
 		Harness.Frames(() => false, n);
@@ -45,7 +35,7 @@ public class UiMotionTests
 			"u9_id = Window.runAction('u9a', 1, 'moveto', 0.5, 30, 60, 'moveby', 0.5, 10, 0, 'scaleto', 0.5, 2,\n" +
 			"  'rotateto', 0.5, 90, 'fadeout', 0.5, 'delay', 0.5, 'callback', 'u9_cb', 'k7')");
 		Assert.IsType<double>(Harness.Lua("return u9_id"));
-		Transform a = Win("u9a").transform;
+		Transform a = Harness.Win("u9a").transform;
 		Frames(8);
 		Assert.InRange(a.localPosition.x, 1f, 29f);
 		Assert.Null(Harness.Lua("return u9_got"));
@@ -54,11 +44,11 @@ public class UiMotionTests
 		Assert.Equal(new Vector3(40, 60, 0), a.localPosition);
 		Assert.Equal(new Vector3(2, 2, 0), a.localScale);
 		Near(90f, a.rotation.eulerAngles.z);
-		Assert.Equal(0f, Comp<UISprite>("u9a").alpha);
+		Assert.Equal(0f, Harness.Get<UISprite>("u9a").alpha);
 
 		Harness.Lua("Window.runAction('u9b', 1, 'global:moveto', 'u9a', 0.3)");
 		Frames(15);
-		Assert.Equal(new Vector3(40, 60, 0), Win("u9b").transform.position);
+		Assert.Equal(new Vector3(40, 60, 0), Harness.Win("u9b").transform.position);
 
 		// An unknown command is a Lua error naming it.
 		Assert.Contains("不支持动作命令 - spin", (string)Harness.Lua("local ok, e = pcall(Window.runAction, 'u9b', 1, 'spin', 1) return e"));
@@ -73,7 +63,7 @@ public class UiMotionTests
 			"System.runAction('u9s', 1, 'moveby', 0.3, 5, 6, 7, 'rotateby', 0.3, 0, 0, 45, 'callback', 'u9_cb', 's')");
 		Assert.True(Harness.Frames(() => Harness.Lua("return u9_got") != null, 60));
 		Assert.Equal("u9s:s", Harness.Lua("return u9_got"));
-		Transform s = Win("u9s").transform;
+		Transform s = Harness.Win("u9s").transform;
 		Assert.Equal(new Vector3(15, 6, 7), s.localPosition);
 		Near(45f, s.rotation.eulerAngles.z);
 	}
@@ -85,7 +75,7 @@ public class UiMotionTests
 	{
 		Harness.Lua("u9_win('u9box', 'u9t1') u9_win('u9box', 'u9t2')\n" +
 			"u9_id = Window.runAction('u9t1', 1, 'moveby', 1, 100, 0, 'fadein', 1)");
-		Transform t1 = Win("u9t1").transform;
+		Transform t1 = Harness.Win("u9t1").transform;
 		Frames(3);
 		Harness.Lua("Window.stopAction('u9t1', u9_id)");
 		float x = t1.localPosition.x;
@@ -96,11 +86,11 @@ public class UiMotionTests
 		Harness.Lua("Window.runAction('u9t1', 1, 'moveby', 1, 100, 0) Window.runAction('u9t2', 1, 'moveby', 1, 0, 100)");
 		Frames(3);
 		Harness.Lua("Window.stopAction('u9t1', -1)");
-		Vector3 p1 = t1.localPosition, p2 = Win("u9t2").transform.localPosition;
+		Vector3 p1 = t1.localPosition, p2 = Harness.Win("u9t2").transform.localPosition;
 		Assert.True(p1.x > x && p2.y > 0);
 		Frames(40);
 		Assert.Equal(p1, t1.localPosition);
-		Assert.Equal(p2, Win("u9t2").transform.localPosition);
+		Assert.Equal(p2, Harness.Win("u9t2").transform.localPosition);
 	}
 
 	// C9: playUIAnimate plays the window's uianimate frame by frame, stopUIAnimate holds the
@@ -109,7 +99,7 @@ public class UiMotionTests
 	public void UIAnimateAndTweenPlayAndStop()
 	{
 		Harness.Lua("u9_win('u9box', 'u9c') Frame.playUIAnimate('u9c')");
-		UISprite sprite = Comp<UISprite>("u9c");
+		UISprite sprite = Harness.Get<UISprite>("u9c");
 		Assert.Equal("u9a1", sprite.spriteName);
 		Frames(4);
 		Assert.Equal("u9a2", sprite.spriteName);
@@ -120,7 +110,7 @@ public class UiMotionTests
 		Assert.Equal("u9a1", sprite.spriteName);
 
 		Frames(2);
-		TweenAlpha tween = Comp<TweenAlpha>("u9c/fade");
+		TweenAlpha tween = Harness.Get<TweenAlpha>("u9c/fade");
 		Harness.Lua("Frame.playTween('u9c', false)");
 		float paused = tween.tweenFactor;
 		Frames(5);
@@ -128,7 +118,7 @@ public class UiMotionTests
 		Harness.Lua("Frame.playTween('u9c', true)");
 		Frames(5);
 		Assert.True(tween.tweenFactor > paused);
-		Assert.True(Comp<UISprite>("u9c/fade").alpha < 1f);
+		Assert.True(Harness.Get<UISprite>("u9c/fade").alpha < 1f);
 	}
 
 	// C10: setText lays a text (wrapped at the width of 100: 9 characters of 10.5), an image
@@ -140,7 +130,7 @@ public class UiMotionTests
 		Harness.Lua("u9_win('u9rich', 'u9r') u9_link_got = nil\n" +
 			"RichStatic.setText('u9r', \"<TextNode Text='abcdefghijkl' FontSize='20' Callback='u9_link' Param='p1'/>\" ..\n" +
 			"  \"<TexNode Tex='u9atlas:u9img'/><BR/><AniNode AniTex='u9atlas:u9ani' FPS='10'/>\")");
-		Transform content = Win("u9r").transform.FindChild("content");
+		Transform content = Harness.Win("u9r").transform.FindChild("content");
 		Assert.Equal(4, content.childCount);
 		Assert.Equal("abcdefghi", content.FindChild("rs1").GetComponent<UILabel>().text);
 		Assert.Equal("jkl", content.FindChild("rs2").GetComponent<UILabel>().text);
@@ -170,7 +160,7 @@ public class UiMotionTests
 			"Node.showNodeRedFrame('u9n1', true)\n" +
 			"Node.setItemNode('u9n2', 'u9img', 1, 2, false, false, false, '', 1, 1, 1)\n" +
 			"Node.setNodeGroup('u9n1', 7) Node.setNodeGroup('u9n2', 7) Node.setNodeHover('u9n1') Node.setNodeHover('u9n2')");
-		uinode n1 = Comp<uinode>("u9n1"), n2 = Comp<uinode>("u9n2");
+		uinode n1 = Harness.Get<uinode>("u9n1"), n2 = Harness.Get<uinode>("u9n2");
 		Assert.Equal("u9frame", n1.mFrame.spriteName);
 		Assert.Equal("u9img", n1.mDisplay.spriteName);
 		Assert.Equal("5", n1.mNumber.text);
@@ -193,7 +183,7 @@ public class UiMotionTests
 
 		// A window without a uinode gets one from setNodeFrame, on its own sprite.
 		Harness.Lua("u9_win('u9box', 'u9n3') Node.setNodeFrame('u9n3', 'u9frame')");
-		Assert.Equal("u9frame", Comp<UISprite>("u9n3").spriteName);
+		Assert.Equal("u9frame", Harness.Get<UISprite>("u9n3").spriteName);
 	}
 
 	// C12: Lucky.addItem fills the draw; startLucky runs the marker one full turn and on to slot 3,
@@ -204,7 +194,7 @@ public class UiMotionTests
 		Harness.Lua("u9_win('u9lucky', 'u9lk')\n" +
 			"for i = 1, 4 do Lucky.addItem('u9lk', 100 + i, 'item' .. i) end\n" +
 			"Lucky.startLucky('u9lk', 3, 1, 1)");
-		uilucky lucky = Comp<uilucky>("u9lk");
+		uilucky lucky = Harness.Get<uilucky>("u9lk");
 		Assert.Equal(new uint[] { 101, 102, 103, 104 }, lucky.mItems.ToArray());
 		Frames(6);
 		Assert.Equal("", lucky.mPopLabel.text);
@@ -220,11 +210,11 @@ public class UiMotionTests
 	{
 		Harness.Lua("u9_win('u9view', 'u9v') View.setContentSize('u9v', 200, 100) View.setMovement('u9v', 'vert')");
 		Frames(2);
-		UIPanel panel = Comp<UIPanel>("u9v/content");
+		UIPanel panel = Harness.Get<UIPanel>("u9v/content");
 		Transform content = panel.transform;
-		Assert.Equal(200, Comp<UIWidget>("u9v").width);
+		Assert.Equal(200, Harness.Get<UIWidget>("u9v").width);
 		Assert.Equal(new Vector4(100, -50, 200, 100), panel.baseClipRegion);
-		Assert.Equal(UIScrollView.Movement.Vertical, Comp<UIScrollView>("u9v/content").movement);
+		Assert.Equal(UIScrollView.Movement.Vertical, Harness.Get<UIScrollView>("u9v/content").movement);
 
 		Harness.Lua("View.setPosition('u9v', 0, 30)");
 		Assert.Equal(new Vector3(0, 30, 0), content.localPosition);
@@ -257,7 +247,7 @@ public class UiMotionTests
 	{
 		Harness.Lua("u9_win('u9view', 'u9w') View.setContentSize('u9w', 200, 100)");
 		Frames(2);
-		UIPanel panel = Comp<UIPanel>("u9w/content");
+		UIPanel panel = Harness.Get<UIPanel>("u9w/content");
 		Harness.Lua("Window.setViewInRightPosition('u9w/content', 50)");
 		Assert.Equal(new Vector2(0, 50), panel.clipOffset);
 		Assert.Equal(-50f, panel.transform.localPosition.y);
@@ -269,7 +259,7 @@ public class UiMotionTests
 		Assert.Equal(200f, panel.transform.localPosition.y);
 		Assert.Equal(-200f, panel.clipOffset.y);
 
-		Renderer model = Win("u9w/content/model").GetComponent<Renderer>();
+		Renderer model = Harness.Win("u9w/content/model").GetComponent<Renderer>();
 		Assert.Equal(3000, model.sharedMaterial.renderQueue);
 		Harness.Lua("Window.setMostFront('u9w/content', true)");
 		Frames(1);

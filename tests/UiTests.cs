@@ -39,16 +39,6 @@ public class UiTests
 		return (string)Harness.Lua(chunk);
 	}
 
-	static GameObject Win(string path)
-	{
-		return windowfunction.getWindowObject(path);
-	}
-
-	static T Get<T>(string path) where T : Component
-	{
-		return Win(path).GetComponent<T>();
-	}
-
 	static uint Refs(string atlas)
 	{
 		baselogic.atlasLoad load;
@@ -72,21 +62,21 @@ public class UiTests
 			"return u8_fmt(n, w, h, Window.isExist('u8win/view/content/u8in'), Window.isExist('u8win/own'))");
 		Screen.SetResolution(1280, 720, true);
 		Assert.Equal("u8win 854 720 true true", made);
-		Assert.Equal(new Vector3(7, 8, 0), Win("u8win").transform.localPosition);
-		Assert.Same(Win("u8win/view/content"), Win("u8win/view/content/u8in").transform.parent.gameObject);
+		Assert.Equal(new Vector3(7, 8, 0), Harness.Win("u8win").transform.localPosition);
+		Assert.Same(Harness.Win("u8win/view/content"), Harness.Win("u8win/view/content/u8in").transform.parent.gameObject);
 		Assert.NotNull(baselogic.mFontObj);
-		Assert.Same(baselogic.mFontObj, Get<UILabel>("u8win/title").trueTypeFont);
+		Assert.Same(baselogic.mFontObj, Harness.Get<UILabel>("u8win/title").trueTypeFont);
 		UIAtlas atlas = baselogic.sAtlas["u8atlas"].mAtlas;
-		Assert.Same(atlas, Get<UISprite>("u8win/icon").atlas);
-		Assert.Same(atlas, Get<UISprite>("u8win/check/button/checkmark").atlas);
-		Assert.Equal("u8own", Get<UISprite>("u8win/own").atlas.name);
-		Assert.Equal(new[] { "u8atlas" }, Get<uidata>("u8win").mAtlas);
+		Assert.Same(atlas, Harness.Get<UISprite>("u8win/icon").atlas);
+		Assert.Same(atlas, Harness.Get<UISprite>("u8win/check/button/checkmark").atlas);
+		Assert.Equal("u8own", Harness.Get<UISprite>("u8win/own").atlas.name);
+		Assert.Equal(new[] { "u8atlas" }, Harness.Get<uidata>("u8win").mAtlas);
 		Assert.Equal(refs + 1, Refs("u8atlas"));
 
 		Assert.Equal("true false false true", Lua("Window.cleanParent('u8win/view/content/u8in2')\n" +
 			"Window.destroyChildren('u8win/view/content')\n" +
 			"return u8_fmt(Window.isExist('u8in2'), Window.isExist('u8win/view/content/u8in2'), Window.isExist('u8win/view/content/u8in'), Window.isExist('u8win/view/content'))"));
-		Assert.Equal(0, Win("u8win/view/content").transform.childCount);
+		Assert.Equal(0, Harness.Win("u8win/view/content").transform.childCount);
 		Lua("Window.destroyWindow('u8in2') Window.destroyWindow('u8win')");
 		Assert.Equal("false false", Lua("return u8_fmt(Window.isExist('u8win'), Window.isExist('u8win/title'))"));
 		Assert.Equal(refs, Refs("u8atlas"));
@@ -102,18 +92,18 @@ public class UiTests
 		Lua("Window.createWindow('u8frame', 'u8grid', 0, 0, 1, nil)\n" +
 			"Window.createMultiItemNode('u8n', 10, 20, 5, 'u8grid', 50, -60, 0, 5, 2, 'OnClick', 'u8_click', 3, true, 'bind|u8atlas:b|1|2|30|40', '', '')\n" +
 			"Window.createOneItemNode('u8one', 4, 5, 2, 'u8grid', '', '', 7, '', '', '')");
-		Assert.Equal(new Vector3(10, 20, 0), Win("u8grid/u8n1").transform.localPosition);
-		Assert.Equal(new Vector3(60, 20, 0), Win("u8grid/u8n2").transform.localPosition);
-		Assert.Equal(new Vector3(60, -40, 0), Win("u8grid/u8n4").transform.localPosition);
-		Assert.Equal(new Vector3(10, -100, 0), Win("u8grid/u8n5").transform.localPosition);
-		Assert.Null(Win("u8grid/u8n6"));
-		Assert.Equal(new Vector3(4, 5, 0), Win("u8grid/u8one").transform.localPosition);
-		Assert.Equal(7, Get<uinode>("u8grid/u8one").mGroup);
-		Assert.Equal(3, Get<uinode>("u8grid/u8n4").mGroup);
-		Assert.Same(Get<UILabel>("u8grid/u8n4/num"), Get<uinode>("u8grid/u8n4").mNumber);
-		Assert.Equal(5, Get<UISprite>("u8grid/u8n1").depth);
+		Assert.Equal(new Vector3(10, 20, 0), Harness.Win("u8grid/u8n1").transform.localPosition);
+		Assert.Equal(new Vector3(60, 20, 0), Harness.Win("u8grid/u8n2").transform.localPosition);
+		Assert.Equal(new Vector3(60, -40, 0), Harness.Win("u8grid/u8n4").transform.localPosition);
+		Assert.Equal(new Vector3(10, -100, 0), Harness.Win("u8grid/u8n5").transform.localPosition);
+		Assert.Null(Harness.Win("u8grid/u8n6"));
+		Assert.Equal(new Vector3(4, 5, 0), Harness.Win("u8grid/u8one").transform.localPosition);
+		Assert.Equal(7, Harness.Get<uinode>("u8grid/u8one").mGroup);
+		Assert.Equal(3, Harness.Get<uinode>("u8grid/u8n4").mGroup);
+		Assert.Same(Harness.Get<UILabel>("u8grid/u8n4/num"), Harness.Get<uinode>("u8grid/u8n4").mNumber);
+		Assert.Equal(5, Harness.Get<UISprite>("u8grid/u8n1").depth);
 		foreach (string n in new[] { "u8grid/u8n1/bind", "u8grid/u8n4/bind" }) {
-			UISprite bind = Get<UISprite>(n);
+			UISprite bind = Harness.Get<UISprite>(n);
 			Assert.Equal("b", bind.spriteName);
 			Assert.Equal(new Vector2(30, 40), bind.localSize);
 			Assert.Equal(new Vector3(1, 2, 0), bind.transform.localPosition);
@@ -122,7 +112,7 @@ public class UiTests
 		}
 		Assert.Equal("bag 1 bag 4", Lua("return u8_fmt(Window.getUserData('u8grid/u8n1', 0)) .. ' ' .. u8_fmt(Window.getUserData('u8grid/u8n4', 0))"));
 		Log();
-		UICamera.Tap(Win("u8grid/u8n4"));
+		UICamera.Tap(Harness.Win("u8grid/u8n4"));
 		Assert.StartsWith("click u8grid/u8n4 ", Log());
 		Lua("Window.destroyWindow('u8grid')");
 	}
@@ -146,15 +136,15 @@ public class UiTests
 				"Window.setWindowEvent('u8ev/input', 'OnSubmit', 'u8_submit')");
 			Log();
 			Input.mousePosition = new Vector3(650, 380, 0);
-			UICamera.Tap(Win("u8ev/title"));
+			UICamera.Tap(Harness.Win("u8ev/title"));
 			Assert.Equal("press u8ev/title true 10 20 0 0;press u8ev/title false 10 20 0 0", Log());
 			Assert.Equal("u8click", GameObject.Find("NGUI Sound").GetComponent<AudioSource>().clip.name);
-			UICamera.Drag(Win("u8ev/icon"), new Vector2(5, -3));
-			UICamera.DragEnd(Win("u8ev/icon"));
-			UICamera.Submit(Win("u8ev/input"));
+			UICamera.Drag(Harness.Win("u8ev/icon"), new Vector2(5, -3));
+			UICamera.DragEnd(Harness.Win("u8ev/icon"));
+			UICamera.Submit(Harness.Win("u8ev/input"));
 			Assert.Equal("drag u8ev/icon 5 -3;submit u8ev/input", Log());
 
-			GameObject btn = Win("u8ev/btn");
+			GameObject btn = Harness.Win("u8ev/btn");
 			UICamera.Press(btn, true);
 			Assert.Equal(new Vector3(20, 20, 0), btn.GetComponent<BoxCollider>().size);
 			Harness.Frames(() => false, 10);
@@ -203,21 +193,21 @@ public class UiTests
 		Lua("Window.setWinShowAll(true)");
 		Assert.Equal("7 8 30 false true 9 12", got);
 		Assert.False(showAll);
-		Assert.Equal(new Vector3(7, 8, 9), Win("u8prop/btn").transform.localPosition);
-		Assert.Equal(new Vector3(1, 2, 0), Win("u8prop/icon").transform.localPosition);
-		Assert.Equal(new Vector3(2, 2, 0), Win("u8prop/icon").transform.localScale);
-		Assert.False(Get<UISprite>("u8prop/check/button/checkmark").enabled);
-		Assert.False(Get<BoxCollider>("u8prop/check").enabled);
-		Assert.Equal(0f, Get<UISprite>("u8prop/own").alpha);
-		Assert.True(Get<UISprite>("u8prop/own").enabled);
-		UISprite btn = Get<UISprite>("u8prop/btn");
+		Assert.Equal(new Vector3(7, 8, 9), Harness.Win("u8prop/btn").transform.localPosition);
+		Assert.Equal(new Vector3(1, 2, 0), Harness.Win("u8prop/icon").transform.localPosition);
+		Assert.Equal(new Vector3(2, 2, 0), Harness.Win("u8prop/icon").transform.localScale);
+		Assert.False(Harness.Get<UISprite>("u8prop/check/button/checkmark").enabled);
+		Assert.False(Harness.Get<BoxCollider>("u8prop/check").enabled);
+		Assert.Equal(0f, Harness.Get<UISprite>("u8prop/own").alpha);
+		Assert.True(Harness.Get<UISprite>("u8prop/own").enabled);
+		UISprite btn = Harness.Get<UISprite>("u8prop/btn");
 		Assert.Equal(4, btn.depth);
 		Assert.Equal(0.5f, btn.alpha);
-		BoxCollider box = Get<BoxCollider>("u8prop/title");
+		BoxCollider box = Harness.Get<BoxCollider>("u8prop/title");
 		Assert.Equal(new Vector3(50, 60, 0), box.size);
 		Assert.Equal(new Vector3(1, 2, 0), box.center);
 		Assert.False(box.enabled);
-		Assert.Equal(new Vector3(5, 6, 0), Get<BoxCollider>("u8prop/icon").size);
+		Assert.Equal(new Vector3(5, 6, 0), Harness.Get<BoxCollider>("u8prop/icon").size);
 		Lua("Window.destroyWindow('u8prop')");
 	}
 
@@ -258,11 +248,11 @@ public class UiTests
 			"Edit.setEditSize('u8txt/input', 80, 30)\n" +
 			"return r .. ' ' .. Edit.getText('u8txt/input')");
 		Assert.Equal("true 100 50 15 20 40 10 typed", got);
-		UILabel title = Get<UILabel>("u8txt/title");
+		UILabel title = Harness.Get<UILabel>("u8txt/title");
 		Assert.Equal(new Color(1, 0.5f, 0, 1), title.color);
 		Assert.Equal(NGUIText.Alignment.Right, title.alignment);
 		Assert.Same(baselogic.mZLFont, title.bitmapFont);
-		UILabel input = Get<UILabel>("u8txt/input");
+		UILabel input = Harness.Get<UILabel>("u8txt/input");
 		Assert.Equal(new Color(0, 1, 0, 1), input.color);
 		Assert.Equal("typed", input.text);
 		Assert.Equal(new Vector2(80, 30), input.localSize);
@@ -296,7 +286,7 @@ public class UiTests
 			"return r .. ' ' .. u8_fmt(Check.isCheck('u8spr/check'), System.checkAtlas('u8atlas:b'), System.checkAtlas('u8atlas:zz'))");
 		Assert.Equal("120 60 true true false", got);
 		UIAtlas atlas = baselogic.sAtlas["u8atlas"].mAtlas;
-		UISprite icon = Get<UISprite>("u8spr/icon");
+		UISprite icon = Harness.Get<UISprite>("u8spr/icon");
 		Assert.Same(atlas, icon.atlas);
 		Assert.Equal("b", icon.spriteName);
 		Assert.Equal(new Vector2(40, 24), icon.localSize);
@@ -304,26 +294,26 @@ public class UiTests
 		Assert.Equal(UIBasicSprite.Flip.Vertically, icon.flip);
 		Assert.Equal(0.25f, icon.fillAmount);
 		Assert.Equal(new Color(0, 0, 1, 1), icon.color);
-		UISprite own = Get<UISprite>("u8spr/own");
+		UISprite own = Harness.Get<UISprite>("u8spr/own");
 		Assert.Same(atlas, own.atlas);
 		Assert.Equal("a", own.spriteName);
-		Assert.Equal(new Vector3(120, 60, 0), Get<BoxCollider>("u8spr/own").size);
-		UISprite btn = Get<UISprite>("u8spr/btn");
+		Assert.Equal(new Vector3(120, 60, 0), Harness.Get<BoxCollider>("u8spr/own").size);
+		UISprite btn = Harness.Get<UISprite>("u8spr/btn");
 		Assert.Equal("c", btn.spriteName);
-		Assert.False(Get<UIButton>("u8spr/btn").isEnabled);
+		Assert.False(Harness.Get<UIButton>("u8spr/btn").isEnabled);
 		Assert.Equal(new Vector2(30, 20), btn.localSize);
 		Lua("Button.setEnable('u8spr/btn', true) Button.setButtonSize('u8spr/btn', 70, 35) Check.setCheckSize('u8spr/check', 50, 44)");
 		Assert.Equal("a", btn.spriteName);
 		Assert.Equal(new Vector2(70, 35), btn.localSize);
-		Assert.Equal("a", Get<UISprite>("u8spr/check/button").spriteName);
-		UISprite mark = Get<UISprite>("u8spr/check/button/checkmark");
+		Assert.Equal("a", Harness.Get<UISprite>("u8spr/check/button").spriteName);
+		UISprite mark = Harness.Get<UISprite>("u8spr/check/button/checkmark");
 		Assert.Equal("b", mark.spriteName);
 		Assert.Equal(new Vector2(50, 44), mark.localSize);
 		Assert.Equal(UIBasicSprite.Type.Sliced, mark.type);
-		Assert.Equal(new Vector2(40, 24), Get<UIWidget>("u8spr/check").localSize);
-		Assert.Equal(new Vector3(50, 44, 0), Get<BoxCollider>("u8spr/check").size);
-		Assert.True(Get<UIToggle>("u8spr/check").value);
-		Assert.Equal(0.4f, Get<UIProgressBar>("u8spr/bar").value);
+		Assert.Equal(new Vector2(40, 24), Harness.Get<UIWidget>("u8spr/check").localSize);
+		Assert.Equal(new Vector3(50, 44, 0), Harness.Get<BoxCollider>("u8spr/check").size);
+		Assert.True(Harness.Get<UIToggle>("u8spr/check").value);
+		Assert.Equal(0.4f, Harness.Get<UIProgressBar>("u8spr/bar").value);
 		Lua("Window.destroyWindow('u8spr')");
 	}
 
@@ -358,7 +348,7 @@ public class UiTests
 			"Window.setWindowEvent('u8mw/btn', 'OnClick', 'u8mod:u8_modClick')\n" +
 			"System.setGlobalEvent('u8_global', 'u8mod:u8_modGlobal')");
 		Log();
-		UICamera.Tap(Win("u8mw/btn"));
+		UICamera.Tap(Harness.Win("u8mw/btn"));
 		baselogic.fireGlobalEvent("u8_global", "g1");
 		Lua("Window.destroyWindow('u8mw')");
 		Assert.Equal("", Log());
