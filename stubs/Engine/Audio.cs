@@ -1,6 +1,6 @@
 // Stand-in for the engine's AudioSource, AudioClip and AudioListener (UnityEngine): no sound is made.
 // An AudioSource holds what is set on it and plays over game time: it stops by itself when its clip's
-// length has passed (unless it loops, or the clip's length is unknown, i.e. 0).
+// length has passed (unless the clip's length is unknown, i.e. 0).
 
 namespace UnityEngine
 {
@@ -16,7 +16,6 @@ namespace UnityEngine
 
 		public AudioClip clip { get; set; }
 		public float volume { get; set; } = 1f;
-		public bool loop { get; set; }
 
 		public bool isPlaying
 		{
@@ -24,7 +23,7 @@ namespace UnityEngine
 			{
 				if (!m_Playing || clip == null)
 					return false;
-				if (loop || clip.length <= 0f)
+				if (clip.length <= 0f)
 					return true;
 				return Time.time - m_StartTime < clip.length;
 			}

@@ -8,9 +8,8 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		// vertical field of view in degrees
-		public float fieldOfView { get; set; } = 60f;
-		public float nearClipPlane { get; set; } = 0.3f;
-		public float farClipPlane { get; set; } = 1000f;
+		const float fieldOfView = 60f;
+		const float nearClipPlane = 0.3f;
 
 		float Aspect()
 		{

@@ -12,11 +12,6 @@ namespace UnityEngine
 			Write(message == null ? "Null" : message.ToString());
 		}
 
-		public static void LogWarning(object message)
-		{
-			Write("Warning: " + (message == null ? "Null" : message.ToString()));
-		}
-
 		public static void LogError(object message)
 		{
 			Write("Error: " + (message == null ? "Null" : message.ToString()));

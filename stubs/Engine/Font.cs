@@ -57,16 +57,6 @@ namespace UnityEngine
 			return true;
 		}
 
-		public bool GetCharacterInfo(char ch, out CharacterInfo info, int size)
-		{
-			return GetCharacterInfo(ch, out info, size, FontStyle.Normal);
-		}
-
-		public bool GetCharacterInfo(char ch, out CharacterInfo info)
-		{
-			return GetCharacterInfo(ch, out info, 0, FontStyle.Normal);
-		}
-
 		static bool IsWide(char ch)
 		{
 			return (ch >= 0x1100 && ch <= 0x115F)

@@ -30,8 +30,6 @@ namespace UnityEngine
 			set { m_Mask = value; }
 		}
 
-		public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
-
 		public static implicit operator LayerMask(int intVal)
 		{
 			LayerMask m = new LayerMask();
@@ -46,13 +44,6 @@ namespace UnityEngine
 				if (names[i] != null && names[i] == layerName)
 					return i;
 			return -1;
-		}
-
-		public static string LayerToName(int layer)
-		{
-			if (layer < 0 || layer >= names.Length)
-				return "";
-			return names[layer] ?? "";
 		}
 	}
 }

@@ -82,7 +82,7 @@ namespace UnityEngine
 		public void SetTexture(string propertyName, Texture texture) { m_Textures[propertyName] = texture; }
 		public void SetVector(string propertyName, Vector4 vector) { m_Vectors[propertyName] = vector; }
 
-		public Color GetColor(string propertyName)
+		Color GetColor(string propertyName)
 		{
 			Color c;
 			return m_Colors.TryGetValue(propertyName, out c) ? c : new Color(0f, 0f, 0f, 0f);
@@ -94,16 +94,10 @@ namespace UnityEngine
 			return m_Floats.TryGetValue(propertyName, out f) ? f : 0f;
 		}
 
-		public Texture GetTexture(string propertyName)
+		Texture GetTexture(string propertyName)
 		{
 			Texture t;
 			return m_Textures.TryGetValue(propertyName, out t) ? t : null;
-		}
-
-		public Vector4 GetVector(string propertyName)
-		{
-			Vector4 v;
-			return m_Vectors.TryGetValue(propertyName, out v) ? v : Vector4.zero;
 		}
 	}
 }

@@ -13,16 +13,6 @@ namespace UnityEngine
 
 		public bool isPlaying { get { return m_Playing; } }
 
-		public void Play()
-		{
-			m_Playing = true;
-		}
-
-		public void Stop()
-		{
-			m_Playing = false;
-		}
-
 		// withChildren: also the particle systems below this object.
 		public void Stop(bool withChildren)
 		{

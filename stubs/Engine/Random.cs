@@ -19,7 +19,5 @@ namespace UnityEngine
 				return min;
 			return rng.Next(min, max);
 		}
-
-		public static float value { get { return Range(0f, 1f); } }
 	}
 }

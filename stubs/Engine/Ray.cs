@@ -26,11 +26,6 @@ namespace UnityEngine
 			set { m_Direction = value.normalized; }
 		}
 
-		public Vector3 GetPoint(float distance)
-		{
-			return m_Origin + m_Direction * distance;
-		}
-
 		public override string ToString()
 		{
 			return "Origin: " + m_Origin + ", Dir: " + m_Direction;
@@ -44,6 +39,5 @@ namespace UnityEngine
 		public Vector3 normal { get; internal set; }
 		public float distance { get; internal set; }
 		public Collider collider { get; internal set; }
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
 	}
 }

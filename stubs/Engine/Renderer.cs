@@ -1,6 +1,6 @@
 // Stand-in for the engine's Renderer, MeshRenderer, SkinnedMeshRenderer, TrailRenderer and SkinQuality
 // (UnityEngine): holders of what is set on them; nothing is drawn. As in the engine, reading
-// material/materials gives this renderer its own copies of the shared materials (made once).
+// materials gives this renderer its own copies of the shared materials (made once).
 
 namespace UnityEngine
 {
@@ -27,20 +27,6 @@ namespace UnityEngine
 		{
 			get { return (Material[])m_Materials.Clone(); }
 			set { m_Materials = value != null ? (Material[])value.Clone() : new Material[0]; }
-		}
-
-		public Material material
-		{
-			get
-			{
-				if (m_Materials.Length == 0)
-					return null;
-				Material[] a = (Material[])m_Materials.Clone();
-				a[0] = OwnCopy(a[0]);
-				m_Materials = a;
-				return a[0];
-			}
-			set { sharedMaterial = value; }
 		}
 
 		public Material[] materials

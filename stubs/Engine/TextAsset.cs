@@ -1,6 +1,5 @@
 // Stand-in for the engine's TextAsset (UnityEngine): a text file held in an asset bundle. The bundle loader
 // (AssetBundle.cs) fills it from a `@asset TextAsset <name> <<DELIM` block.
-using System.Text;
 
 namespace UnityEngine
 {
@@ -9,8 +8,6 @@ namespace UnityEngine
 		private string content = "";
 
 		public string text { get { return content; } }
-
-		public byte[] bytes { get { return Encoding.UTF8.GetBytes(content); } }
 
 		internal void SetText(string value)
 		{

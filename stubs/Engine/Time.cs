@@ -1,7 +1,6 @@
 // Stand-in for the engine's Time (UnityEngine): game time advances by a fixed step per frame of the
-// stand-in player loop (deterministic); realtimeSinceStartup is the real clock.
+// stand-in player loop (deterministic).
 using System;
-using System.Diagnostics;
 
 namespace UnityEngine
 {
@@ -11,7 +10,6 @@ namespace UnityEngine
 		internal static int s_frameCount;
 		static float s_deltaTime = 1f / 30f;
 		static float s_fixedDeltaTime = 1f / 30f;
-		static readonly Stopwatch s_clock = Stopwatch.StartNew();
 
 		public static float time
 		{
@@ -38,11 +36,6 @@ namespace UnityEngine
 		{
 			get { return s_fixedDeltaTime; }
 			set { s_fixedDeltaTime = value; }
-		}
-
-		public static float realtimeSinceStartup
-		{
-			get { return (float)s_clock.Elapsed.TotalSeconds; }
 		}
 
 		internal static void Advance(float step)

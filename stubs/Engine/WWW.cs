@@ -2,7 +2,7 @@
 // Forms the client builds:
 //   file://<path>                   reads the file (done at once);
 //   jar:file://<apk>!/<entry>        reads <entry> from the APK zip at <apk> (Application.dataPath; done at once);
-//   http://... or https://...        GET on a background thread (isDone turns true when the answer is in).
+//   http://... or https://...        GET on a background thread (done when the answer is in).
 // Extra slashes after "file:" ("file:///" + "/abs/path") are folded into one leading '/'.
 // error is null on success, else a message (missing file or entry, HTTP status >= 400, network failure).
 // Each completed load logs one line: "WWW: <url> ok" or "WWW: <url> error: <message>".
@@ -68,19 +68,15 @@ namespace UnityEngine
 			}
 		}
 
-		public bool isDone { get { return done; } }
-
 		public override bool keepWaiting { get { return !done; } }
 
 		public string error { get { return done ? failure : null; } }
-
-		public byte[] bytes { get { return done ? data : null; } }
 
 		public string text
 		{
 			get
 			{
-				byte[] b = bytes;
+				byte[] b = done ? data : null;
 				if (b == null)
 				{
 					return "";
