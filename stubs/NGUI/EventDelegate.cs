@@ -20,20 +20,11 @@ public class EventDelegate
 	}
 
 	// Calls the method; false when there is nothing to call.
-	internal bool Execute()
+	bool Execute()
 	{
 		if (mTarget == null || !mTarget.enabled || string.IsNullOrEmpty(mMethodName))
 			return false;
-		MethodInfo m = null;
-		for (Type t = mTarget.GetType(); t != null && m == null; t = t.BaseType) {
-			MethodInfo[] ms = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			for (int i = 0; i < ms.Length; i++) {
-				if (ms[i].Name == mMethodName && ms[i].GetParameters().Length == 0) {
-					m = ms[i];
-					break;
-				}
-			}
-		}
+		MethodInfo m = Messages.Find(mTarget.GetType(), mMethodName, 0);
 		if (m == null) {
 			Debug.LogError("EventDelegate: " + mTarget.GetType().Name + " has no method " + mMethodName + "()");
 			return false;

@@ -7,7 +7,6 @@
 // its collider (if it has one) is enabled and its layer is in the eventReceiverMask of a UICamera (when
 // any UICamera exists).
 using System;
-using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
@@ -30,7 +29,6 @@ public class UICamera : MonoBehaviour
 
 	static bool s_touching;
 	static int s_sending;
-	static readonly Dictionary<(Type, string, bool), MethodInfo> s_methods = new Dictionary<(Type, string, bool), MethodInfo>();
 
 	// True while a touch is held on a UI object, and while a UI event is being sent.
 	public static bool isOverUI
@@ -176,7 +174,7 @@ public class UICamera : MonoBehaviour
 			MonoBehaviour mb = all[i];
 			if (!ReferenceEquals(mb.gameObject, go) || mb == null)
 				continue;
-			MethodInfo m = FindMethod(mb.GetType(), message, hasArg);
+			MethodInfo m = Messages.Find(mb.GetType(), message, hasArg ? 1 : 0);
 			if (m == null)
 				continue;
 			try {
@@ -185,24 +183,5 @@ public class UICamera : MonoBehaviour
 				Debug.LogException(e.InnerException ?? e);
 			}
 		}
-	}
-
-	static MethodInfo FindMethod(Type type, string name, bool hasArg)
-	{
-		(Type, string, bool) key = (type, name, hasArg);
-		MethodInfo found;
-		if (s_methods.TryGetValue(key, out found))
-			return found;
-		for (Type t = type; t != null && t != typeof(MonoBehaviour) && found == null; t = t.BaseType) {
-			MethodInfo[] ms = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			for (int i = 0; i < ms.Length; i++) {
-				if (ms[i].Name == name && ms[i].GetParameters().Length == (hasArg ? 1 : 0)) {
-					found = ms[i];
-					break;
-				}
-			}
-		}
-		s_methods[key] = found;
-		return found;
 	}
 }
