@@ -85,8 +85,8 @@ namespace DG.Tweening
 
 	public abstract class Tweener : Tween
 	{
-		internal double duration;
-		internal bool startCaptured;
+		double duration;
+		bool startCaptured;
 		internal bool snapping;
 
 		internal Tweener(double duration)

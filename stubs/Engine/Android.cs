@@ -26,8 +26,8 @@ namespace UnityEngine
 	public class AndroidJavaObject
 	{
 		// "com.unity3d.player.UnityPlayer" (the class) or the activity; nothing else can exist.
-		internal readonly string javaClass;
-		internal readonly bool isActivity;
+		readonly string javaClass;
+		readonly bool isActivity;
 
 		public AndroidJavaObject(string className, params object[] args)
 		{

@@ -14,7 +14,7 @@ namespace UnityEngine
 
 		internal List<Component> m_components = new List<Component>();
 		internal Transform m_transform;
-		internal bool m_activeSelf = true;
+		bool m_activeSelf = true;
 		internal bool m_isAssetRoot;
 		int m_layer;
 		string m_tag = "Untagged";

@@ -29,7 +29,7 @@ namespace UnityEngine
 		}
 
 		// worldPositionStays false keeps the local values instead (stand-ins' own use).
-		internal void SetParentInternal(Transform newParent, bool worldPositionStays)
+		void SetParentInternal(Transform newParent, bool worldPositionStays)
 		{
 			if ((object)newParent != null && newParent.m_destroyed)
 				newParent = null;
@@ -202,14 +202,14 @@ namespace UnityEngine
 		}
 
 		// Local point of this transform -> world point.
-		internal Vector3 TransformPoint(Vector3 local)
+		Vector3 TransformPoint(Vector3 local)
 		{
 			Vector3 s = lossyScale;
 			return position + rotation * new Vector3(local.x * s.x, local.y * s.y, local.z * s.z);
 		}
 
 		// World point -> local point of this transform.
-		internal Vector3 InverseTransformPoint(Vector3 world)
+		Vector3 InverseTransformPoint(Vector3 world)
 		{
 			Vector3 s = lossyScale;
 			Vector3 v = Quaternion.Inverse(rotation) * (world - position);

@@ -21,14 +21,14 @@ public static class NGUIMath
 	}
 
 	// UI pixels per screen pixel.
-	internal static float PixelRatio(UIRoot root)
+	static float PixelRatio(UIRoot root)
 	{
 		if (root == null || Screen.height <= 0)
 			return 1f;
 		return (float)root.activeHeight / Screen.height;
 	}
 
-	internal static bool IsAncestorOrSelf(Transform ancestor, Transform t)
+	static bool IsAncestorOrSelf(Transform ancestor, Transform t)
 	{
 		for (; t != null; t = t.parent)
 			if (t == ancestor)
@@ -48,7 +48,7 @@ public static class NGUIMath
 	}
 
 	// A point in ancestor's local space (world space when ancestor is null) -> t's local space.
-	internal static Vector3 AncestorToLocal(Transform ancestor, Transform t, Vector3 p)
+	static Vector3 AncestorToLocal(Transform ancestor, Transform t, Vector3 p)
 	{
 		if (t == null || t == ancestor)
 			return p;

@@ -31,9 +31,9 @@ public abstract class UIBasicSprite : UIWidget
 	}
 
 	protected Type mType = Type.Simple;
-	protected FillDirection mFillDirection = FillDirection.Radial360;
-	protected float mFillAmount = 1f;
-	protected Flip mFlip = Flip.Nothing;
+	FillDirection mFillDirection = FillDirection.Radial360;
+	float mFillAmount = 1f;
+	Flip mFlip = Flip.Nothing;
 
 	public Type type
 	{

@@ -96,7 +96,7 @@ public class UIScrollView : MonoBehaviour
 
 	// Springs the content back so that it covers the clip region (content smaller than the region goes
 	// to its top / left side).
-	internal void RestrictWithinBounds()
+	void RestrictWithinBounds()
 	{
 		Vector4 b;
 		if (!ContentBounds(out b))
@@ -131,7 +131,7 @@ public class UIScrollView : MonoBehaviour
 	}
 
 	// The clip region in the panel's local space: (xMin, yMin, xMax, yMax).
-	internal Vector4 ClipRect()
+	Vector4 ClipRect()
 	{
 		UIPanel p = panel;
 		if (p == null)

@@ -27,7 +27,7 @@ public class UISprite : UIBasicSprite
 		set { mSpriteName = value ?? ""; }
 	}
 
-	internal UISpriteData GetAtlasSprite()
+	UISpriteData GetAtlasSprite()
 	{
 		return mAtlas == null ? null : mAtlas.GetSprite(mSpriteName);
 	}

@@ -1,6 +1,6 @@
 // Stand-in for NGUI 3.x's UISpriteAnimation (global namespace): plays the sprites of the atlas whose names
 // start with namePrefix (in name order) on its object's UISprite (added when missing, as NGUI requires
-// one), framesPerSecond frames a second of game time, looping unless loop is off.
+// one), framesPerSecond frames a second of game time, looping.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -8,14 +8,12 @@ public class UISpriteAnimation : MonoBehaviour
 {
 	int mFPS = 30;
 	string mPrefix = "";
-	bool mLoop = true;
 
 	UISprite mSprite;
 	UIAtlas mListAtlas;
 	List<string> mNames = new List<string>();
 	float mDelta;
 	int mIndex;
-	bool mActive = true;
 
 	public int framesPerSecond
 	{
@@ -33,12 +31,6 @@ public class UISpriteAnimation : MonoBehaviour
 		}
 	}
 
-	public bool loop
-	{
-		get { return mLoop; }
-		set { mLoop = value; }
-	}
-
 	void Awake()
 	{
 		if (GetComponent<UISprite>() == null)
@@ -54,18 +46,15 @@ public class UISpriteAnimation : MonoBehaviour
 	{
 		if (mSprite == null || mSprite.atlas != mListAtlas)
 			Rebuild();
-		if (!mActive || mNames.Count < 2 || mFPS <= 0)
+		if (mNames.Count < 2 || mFPS <= 0)
 			return;
 		mDelta += Time.deltaTime;
 		float rate = 1f / mFPS;
-		while (mDelta >= rate && mActive) {
+		while (mDelta >= rate) {
 			mDelta -= rate;
-			if (++mIndex >= mNames.Count) {
+			if (++mIndex >= mNames.Count)
 				mIndex = 0;
-				mActive = mLoop;
-			}
-			if (mActive)
-				mSprite.spriteName = mNames[mIndex];
+			mSprite.spriteName = mNames[mIndex];
 		}
 	}
 
@@ -85,6 +74,5 @@ public class UISpriteAnimation : MonoBehaviour
 		}
 		mIndex = 0;
 		mDelta = 0f;
-		mActive = true;
 	}
 }

@@ -29,9 +29,9 @@ public class UIWidget : UIRect
 
 	protected int mWidth = 100;
 	protected int mHeight = 100;
-	protected int mDepth = 0;
-	protected Color mColor = Color.white;
-	protected Pivot mPivot = Pivot.Center;
+	int mDepth = 0;
+	Color mColor = Color.white;
+	Pivot mPivot = Pivot.Center;
 	AspectRatioSource mKeepAspectRatio = AspectRatioSource.Free;
 	float mAspectRatio = 1f;
 
