@@ -196,7 +196,7 @@ public class baselogic
 			// that finishes loading after the scene has already gone back to day.
 			intMirrorDestroyed++;
 			Vector3 pos = new Vector3(posX, 0.0f, posY);
-			pos.y = terrain.SampleHeight(pos);
+			pos.y = terrain.SampleHeight(pos) + terrain.GetPosition().y;
 			createSceneEffect("mirror", pos, Quaternion.identity, Vector3.zero, "mirror", 0.0f, effShowType.DontDeal,
 				delegate(GameObject p) {
 		            if(intMirrorDestroyed <= 0) {

@@ -151,6 +151,28 @@ public class WorldTests
 		Assert.Null(baselogic.getActorObject(10009));
 	}
 
+	// D1: on a terrain raised to y 2 the night mirror stands on the terrain (its sampled height plus
+	// the terrain's y), not at the bare sampled height.
+	[Fact]
+	public void NightMirrorStandsOnARaisedTerrain()
+	{
+		Setup();
+		LoadScene();
+		Transform terrain = baselogic.terrain.transform;
+		Vector3 was = terrain.position;
+		try {
+			terrain.position = new Vector3(0, 2, 0);
+			Harness.Lua("System.switchNight(true, 4, 4)");
+			Transform scene = GameObject.Find("curscene").transform;
+			Assert.True(Harness.Frames(() => scene.FindChild("mirror") != null, 30));
+			Assert.Equal(2 + baselogic.terrain.SampleHeight(new Vector3(4, 0, 4)), scene.FindChild("mirror").position.y);
+		} finally {
+			Harness.Lua("System.switchNight(false, 4, 4)");
+			terrain.position = was;
+			Harness.Frames(() => false, 1);
+		}
+	}
+
 	// D2: moveTarget finds the path around the wall, on the map and through the gap; the hero
 	// walks it, the server gets 15 and 19, Lua gets onMoving and onStop (with the area state);
 	// stop, freezing and unFreezing.
