@@ -152,6 +152,23 @@ public class LaunchTests
 		}
 	}
 
+	// A4: the player gives focus at start, so the first focus loss ends the analytics session.
+	[Fact]
+	public void FocusAtStartLetsTheFirstLossEndTheSession()
+	{
+		Harness.Boot();
+		Assert.True(baselogic.onFocus);
+		int n = TalkingDataGA.calls.Count;
+		try {
+			PlayerLoop.SendApplicationFocus(false);
+			string[] td;
+			lock (TalkingDataGA.calls) td = TalkingDataGA.calls.Skip(n).ToArray();
+			Assert.Equal(new[] { "OnEnd" }, td);
+		} finally {
+			PlayerLoop.SendApplicationFocus(true);
+		}
+	}
+
 	// A4: quitting closes the socket, so a script message sent after it never reaches the server.
 	[Fact]
 	public void QuitClosesTheSocket()

@@ -278,7 +278,6 @@ public class WorldTests
 		Assert.Equal(new[] { "10002", "0" }, Events("onTouchEntity").Select(e => e[1]));
 		Assert.Equal(2, Events("onTouchEnd").Count);
 
-		PlayerLoop.SendApplicationFocus(true);
 		localactor.CamLength = 15f;
 		float[] lengths = new float[3];
 		int i = 0;

@@ -1,6 +1,7 @@
 // Stand-in for the engine's player loop (stand-in only; the engine has no such public class): the host and
-// the tests run frames on their own thread. One frame: advance Time by `step`, Start for new behaviours,
-// FixedUpdate, Start again, Update, resume coroutines, LateUpdate, end-of-frame coroutines, pending Destroys.
+// the tests run frames on their own thread. One frame: advance Time by `step`, Start for new behaviours
+// (on the first frame then OnApplicationFocus(true)), FixedUpdate, Start again, Update, resume coroutines,
+// LateUpdate, end-of-frame coroutines, pending Destroys.
 using System;
 using System.Collections.Generic;
 
@@ -10,6 +11,7 @@ namespace UnityEngine
 	{
 		public static float step = 1f / 30f;
 		public static bool quitRequested;
+		static bool s_focusSent;
 
 		internal static List<Coroutine> s_coroutines = new List<Coroutine>();
 
@@ -26,6 +28,10 @@ namespace UnityEngine
 			Time.Advance(step);
 			Input.BeginFrame();
 			RunStarts();
+			if (!s_focusSent) {
+				s_focusSent = true;
+				SendApplicationFocus(true);
+			}
 			CallAll("FixedUpdate");
 			RunStarts();
 			CallAll("Update");
