@@ -897,7 +897,7 @@ public class baselogic
 			// and starts disabled.
 			string[] datas = bindpic.Split('|');
 			string[] atlasdata = datas[1].Split(':');
-			GameObject frame = loadLayout("frame", parent + "/" + uiChild.name, datas[0]);
+			GameObject frame = loadLayout("frame", getUIFullPath(uiChild), datas[0]);
 			frame.transform.localPosition = new Vector3(int.Parse(datas[2]), int.Parse(datas[3]), 0);
 			UIWidget fwidget = frame.GetComponent<UIWidget>();
 			if(fwidget != null)
@@ -915,7 +915,7 @@ public class baselogic
 		{
 			string[] datas = alreadyin.Split('|');
 			string[] atlasdata = datas[1].Split(':');
-			GameObject frame = loadLayout("frame", parent + "/" + uiChild.name, datas[0]);
+			GameObject frame = loadLayout("frame", getUIFullPath(uiChild), datas[0]);
 			frame.transform.localPosition = new Vector3(int.Parse(datas[2]), int.Parse(datas[3]), 0);
 			UIWidget fwidget = frame.GetComponent<UIWidget>();
 			if(fwidget != null)
@@ -933,7 +933,7 @@ public class baselogic
 		{
 			string[] datas = fightstat.Split('|');
 			string[] atlasdata = datas[1].Split(':');
-			GameObject frame = loadLayout("frame", parent + "/" + uiChild.name, datas[0]);
+			GameObject frame = loadLayout("frame", getUIFullPath(uiChild), datas[0]);
 			frame.transform.localPosition = new Vector3(int.Parse(datas[2]), int.Parse(datas[3]), 0);
 			UIWidget fwidget = frame.GetComponent<UIWidget>();
 			if(fwidget != null)
@@ -977,7 +977,7 @@ public class baselogic
 		{
 			string[] datas = bindpic.Split('|');
 			string[] atlasdata = datas[1].Split(':');
-			GameObject frame = loadLayout("frame", parent + "/" + uiChild.name, datas[0]);
+			GameObject frame = loadLayout("frame", getUIFullPath(uiChild), datas[0]);
 			frame.transform.localPosition = new Vector3(int.Parse(datas[2]), int.Parse(datas[3]), 0);
 			UIWidget fwidget = frame.GetComponent<UIWidget>();
 			if(fwidget != null)
@@ -995,7 +995,7 @@ public class baselogic
 		{
 			string[] datas = alreadyin.Split('|');
 			string[] atlasdata = datas[1].Split(':');
-			GameObject frame = loadLayout("frame", parent + "/" + uiChild.name, datas[0]);
+			GameObject frame = loadLayout("frame", getUIFullPath(uiChild), datas[0]);
 			frame.transform.localPosition = new Vector3(int.Parse(datas[2]), int.Parse(datas[3]), 0);
 			UIWidget fwidget = frame.GetComponent<UIWidget>();
 			if(fwidget != null)
@@ -1013,7 +1013,7 @@ public class baselogic
 		{
 			string[] datas = fightstat.Split('|');
 			string[] atlasdata = datas[1].Split(':');
-			GameObject frame = loadLayout("frame", parent + "/" + uiChild.name, datas[0]);
+			GameObject frame = loadLayout("frame", getUIFullPath(uiChild), datas[0]);
 			frame.transform.localPosition = new Vector3(int.Parse(datas[2]), int.Parse(datas[3]), 0);
 			UIWidget fwidget = frame.GetComponent<UIWidget>();
 			if(fwidget != null)

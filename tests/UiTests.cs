@@ -117,6 +117,19 @@ public class UiTests
 		Lua("Window.destroyWindow('u8grid')");
 	}
 
+	// C2: item nodes made in a uiview sit in its content, and their marker frames go on them there,
+	// not at the root.
+	[Fact]
+	public void ItemNodeMarkersInAViewGoOnTheirNode()
+	{
+		Boot();
+		Lua("Window.createWindow('u8frame', 'u8vg', 0, 0, 1, nil)\n" +
+			"Window.createMultiItemNode('u8c', 0, 0, 5, 'u8vg/view', 50, -60, 0, 3, 3, '', '', 0, false, '', 'u8lk|u8atlas:b|1|2|30|40', '')");
+		Assert.NotNull(Harness.Win("u8vg/view/content/u8c3/u8lk"));
+		Assert.Null(Harness.Win("u8lk"));
+		Lua("Window.destroyWindow('u8vg')");
+	}
+
 	// C3: a tap, press, drag and submit on widgets call their Lua handlers with the path and the
 	// event's values; OnUpdate runs each frame; a press plays the layout's click sound; push
 	// animation shrinks a pressed button (doubling its collider) and restores it on release.
