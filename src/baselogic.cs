@@ -1138,7 +1138,7 @@ public class baselogic
 					effectInfo = effLoadRes.assetBundle.mainAsset as effectasset;
 					effLoadRes.assetBundle.Unload(false);
 				} else {
-					LuaInterface.LuaDLL.luaL_error(luahelper.luaModule.L, "特效 - " + effQueue.m_effectName + " - 的effectInfo加载失败");
+					Debug.Log("特效 - " + effQueue.m_effectName + " - 的effectInfo加载失败");
 					if(effectQueue.Count > 0) {
 						effectQueue.RemoveAt(0);
 						continue;

@@ -182,6 +182,24 @@ public class EffectTests
 		});
 	}
 
+	// D12 rules: a request whose effect info is missing is dropped alone; the next one is served.
+	[Fact]
+	public void AMissingEffectDropsOnlyItsOwnRequest()
+	{
+		World();
+		Transform slot = GameObject.Find("12001/slot_eff").transform;
+		try {
+			Harness.Lua("System.createActorEffect(12001, 'slot_eff', 'w12nosuchfx', 1) System.createActorEffect(12001, 'slot_eff', 'w12e', 1)");
+			Assert.True(Harness.Frames(() => slot.FindChild("w12e/w12e") != null, 200), "the good effect after the missing one appears");
+		} finally {
+			// A queue left stuck would hold up the other tests' effects.
+			baselogic.effectQueue.Clear();
+			foreach (string name in new[] { "w12nosuchfx", "w12e" })
+				if (slot.FindChild(name) != null)
+					UnityEngine.Object.DestroyImmediate(slot.FindChild(name).gameObject);
+		}
+	}
+
 	// D13: the name label from the pool, relation and realm icons; titles stacked by priority
 	// above it with the union title first, its cross-rank icon; titles taken down restack.
 	[Fact]
