@@ -1548,7 +1548,8 @@ public class actorbase
 
     public void unequip(string equipName, bool record, bool forceShow)
     {
-        actorequip equip = this.mEquips[equipName];
+        actorequip equip;
+        this.mEquips.TryGetValue(equipName, out equip);
         if (equip == null)
         {
             MonoBehaviour.print("装备["+equipName+"]没有找到");

@@ -152,6 +152,18 @@ public class ActorTests
 			&& fighter.mRoot.transform.FindChild("slot_rw/attach_w11w") != null, 100));
 	}
 
+	// D5: unequipping a part the actor does not know is no Lua error and leaves its parts as they were.
+	[Fact]
+	public void D5_UnequipOfAnUnknownPartChangesNothing()
+	{
+		Scene(11);
+		actorbase hero = Actor("local", 11001, "user");
+		string[] parts = Mats(hero);
+		Harness.Lua("System.unEquip(11001, 'w11nosuchpart')");
+		PlayerLoop.Run(3);
+		Assert.Equal(parts, Mats(hero));
+	}
+
 	// D6: a path of two waypoints walked over frames, ending facing its last leg; a flying leg keeps
 	// its height; positions and directions set and read back.
 	[Fact]
