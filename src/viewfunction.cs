@@ -124,11 +124,6 @@ public class viewfunction
             return 0;
         }
 
-        posX = posX - targetObj2.transform.localPosition.x;
-        posY = posY - targetObj2.transform.localPosition.y;
-
-        // This does the same path-relative adjustment as setPosition, but hands the move to the
-        // animated variant.
         obj.setPositionWithTween(posX, posY, 0f);
         return 0;
     }

@@ -239,6 +239,10 @@ public class UiMotionTests
 		Assert.Equal(true, Harness.Lua("return View.isZero('u9v/content')"));
 		Harness.Lua("View.setClipOffset('u9v/content', 0, -100)");
 		Assert.Equal(false, Harness.Lua("return View.isZero('u9v/content')"));
+		// With the content at 100, a tween still springs to the target itself.
+		Harness.Lua("View.setPositionWithTween('u9v', 0, 30)");
+		Frames(60);
+		Assert.Equal(new Vector3(0, 30, 0), content.localPosition);
 	}
 
 	// C13: Window.setViewInRightPosition, keepMoveView and setMostFront on a uiview's content panel.
