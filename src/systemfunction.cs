@@ -2242,7 +2242,7 @@ public class systemfunction {
     static int runAction(IntPtr luaState)
     {
         string path = LuaDLL.lua_tostring(luaState, 1);
-        uint loops = (uint)LuaDLL.lua_tonumber(luaState, 2);
+        uint loops = (uint)(int)LuaDLL.lua_tonumber(luaState, 2);
         GameObject obj = actorbase.getSlotObject(path);
         if (obj == null)
         {

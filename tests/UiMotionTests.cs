@@ -68,6 +68,18 @@ public class UiMotionTests
 		Near(45f, s.rotation.eulerAngles.z);
 	}
 
+	// C6: System.runAction with loops -1 plays for ever: past the end of one play the yoyo is on its
+	// way back.
+	[Fact]
+	public void SystemRunActionLoopsForEver()
+	{
+		Harness.Lua("u9_win('u9box', 'u9y', 10, 0) u9_id = System.runAction('u9y', -1, 'moveby', 0.3, 30, 0, 0)");
+		Frames(15);
+		float x = Harness.Win("u9y").transform.localPosition.x;
+		Harness.Lua("Window.stopAction('u9y', u9_id)");
+		Assert.InRange(x, 11f, 39f);
+	}
+
 	// C6: stopAction with the id runAction returned stops that sequence where it is; -1 stops
 	// every sequence.
 	[Fact]
