@@ -38,7 +38,7 @@ public class uilucky : MonoBehaviour
 		mStepsLeft = disccount * count + ((state - 1 - mCurrent) % count + count) % count;
 		mTime = 0f;
 		if(mPopLabel != null) {
-			mPopLabel.text = "";
+			mPopLabel.text = mStepsLeft == 0 && mCurrent < mPopTexts.Count ? mPopTexts[mCurrent] : "";
 		}
 	}
 

@@ -214,6 +214,11 @@ public class UiMotionTests
 		Assert.Equal(2, lucky.mCurrent);
 		Assert.Equal(new Vector3(100, 0, 0), lucky.mSelect.localPosition);
 		Assert.Equal("item3", lucky.mPopLabel.text);
+
+		// A draw onto the slot the marker stands on, with no turns, shows its pop text at once.
+		Harness.Lua("Lucky.startLucky('u9lk', 3, 1, 0)");
+		Frames(2);
+		Assert.Equal("item3", lucky.mPopLabel.text);
 	}
 
 	// C13: the View calls size, clip, move, reset and centre a uiview's content.
