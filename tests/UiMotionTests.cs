@@ -68,6 +68,18 @@ public class UiMotionTests
 		Near(45f, s.rotation.eulerAngles.z);
 	}
 
+	// C6: System.runAction with loops -1 plays for ever: past the end of one play the yoyo is on its
+	// way back.
+	[Fact]
+	public void SystemRunActionLoopsForEver()
+	{
+		Harness.Lua("u9_win('u9box', 'u9y', 10, 0) u9_id = System.runAction('u9y', -1, 'moveby', 0.3, 30, 0, 0)");
+		Frames(15);
+		float x = Harness.Win("u9y").transform.localPosition.x;
+		Harness.Lua("Window.stopAction('u9y', u9_id)");
+		Assert.InRange(x, 11f, 39f);
+	}
+
 	// C6: stopAction with the id runAction returned stops that sequence where it is; -1 stops
 	// every sequence.
 	[Fact]
@@ -202,6 +214,11 @@ public class UiMotionTests
 		Assert.Equal(2, lucky.mCurrent);
 		Assert.Equal(new Vector3(100, 0, 0), lucky.mSelect.localPosition);
 		Assert.Equal("item3", lucky.mPopLabel.text);
+
+		// A draw onto the slot the marker stands on, with no turns, shows its pop text at once.
+		Harness.Lua("Lucky.startLucky('u9lk', 3, 1, 0)");
+		Frames(2);
+		Assert.Equal("item3", lucky.mPopLabel.text);
 	}
 
 	// C13: the View calls size, clip, move, reset and centre a uiview's content.
@@ -239,6 +256,10 @@ public class UiMotionTests
 		Assert.Equal(true, Harness.Lua("return View.isZero('u9v/content')"));
 		Harness.Lua("View.setClipOffset('u9v/content', 0, -100)");
 		Assert.Equal(false, Harness.Lua("return View.isZero('u9v/content')"));
+		// With the content at 100, a tween still springs to the target itself.
+		Harness.Lua("View.setPositionWithTween('u9v', 0, 30)");
+		Frames(60);
+		Assert.Equal(new Vector3(0, 30, 0), content.localPosition);
 	}
 
 	// C13: Window.setViewInRightPosition, keepMoveView and setMostFront on a uiview's content panel.
