@@ -725,7 +725,8 @@ public class actorbase
             {
                 var loadRes = new WWW("file://" + baselogic.getFilePath(actorFile));
                 yield return loadRes;
-                // This load checks loadRes.error; when it is set, only a log line is written here.
+                // This load checks loadRes.error; when it is set, the failure is logged and the
+                // request leaves the queue, so the actor keeps no model and the next one loads.
                 if (loadRes.error == null)
                 {
                     AssetBundle _actorbundle = loadRes.assetBundle;
@@ -739,6 +740,8 @@ public class actorbase
                 else
                 {
                     Debug.Log(actorFile + " - 加载失败 - " + loadRes.error);
+                    sLoadQueue.RemoveAt(0);
+                    continue;
                 }
             }
             loadActor.mSkeleton = actor.mSkeleton;

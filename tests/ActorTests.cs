@@ -417,4 +417,14 @@ public class ActorTests
 		Assert.Single(GameObject.FindObjectsOfType<remoteactor>(), r => r.mEntityID == 11071);
 		Assert.Equal(new[] { "w11a_body_skin_m", "w11a_head_skin_m" }, Mats(a));
 	}
+
+	// D4: an actor whose actor file fails to load stays unbuilt; the actors queued after it load.
+	[Fact]
+	public void D4_ActorsAfterAFailedActorFileStillLoad()
+	{
+		Scene(11);
+		Harness.Lua(Create("remote", 21001, "npc").Replace("'w11a'", "'x21anone'") + Create("remote", 21002, "npc"));
+		Loaded(21002);
+		Assert.Null(baselogic.getActor(21001).mRoot);
+	}
 }
