@@ -1093,12 +1093,15 @@ public class actorbase
                     {
                         var loadRes = new WWW("file://" + baselogic.getFilePath(equipFile));
                         yield return loadRes;
-                        // The actor was unloaded while the bundle loaded, so the bundle is dropped
-                        // and the entry removed here. The continue skips the RemoveAt at the
-                        // bottom of the loop, so the entry is not removed twice.
+                        // The actor was unloaded while the bundle loaded, so the bundle (if it
+                        // loaded) is dropped and the entry removed here. The continue skips the
+                        // RemoveAt at the bottom of the loop, so the entry is not removed twice.
                         if (actor.mRoot == null)
                         {
-                            loadRes.assetBundle.Unload(false);
+                            if (loadRes.error == null)
+                            {
+                                loadRes.assetBundle.Unload(false);
+                            }
                             sEquipLoadQueue.RemoveAt(0);
                             continue;
                         }
@@ -1116,8 +1119,9 @@ public class actorbase
                         }
                     }
                     // The replaced part's bundle is not unloaded yet, only listed. The skinned
-                    // mesh still uses it until rebuild runs once the whole batch is in.
-                    if (actor.mCurEquip.ContainsKey(equip.mPartName))
+                    // mesh still uses it until rebuild runs once the whole batch is in. A part
+                    // that failed to load replaces nothing but still counts towards the batch.
+                    if (part != null && actor.mCurEquip.ContainsKey(equip.mPartName))
                     {
                         actorpart oldPart = actor.mCurEquip[equip.mPartName];
                         string oldEquipFile = actorpart.getEquipFile(actor.mActor, oldPart.mEquip.mBundleName);
@@ -1128,7 +1132,10 @@ public class actorbase
                     // is rebuilt, and the script callback fired, only when the last one lands. For
                     // example, 5 default parts give 5, 4 ... 0, and rebuild runs once, at 0.
                     actor.equipCounter--;
-                    actor.mCurEquip.Add(equip.mPartName, part);
+                    if (part != null)
+                    {
+                        actor.mCurEquip.Add(equip.mPartName, part);
+                    }
                     if (actor.equipCounter <= 0)
                     {
                         List<string>.Enumerator iter = actor.mUnloadEquip.GetEnumerator();

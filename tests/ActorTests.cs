@@ -427,4 +427,19 @@ public class ActorTests
 		Loaded(21002);
 		Assert.Null(baselogic.getActor(21001).mRoot);
 	}
+
+	// D5: an equip whose part bundle fails to load (x21a's x21agone) leaves no part behind, also
+	// when the actor goes during the load; the equips after it load.
+	[Fact]
+	public void D5_EquipsAfterAFailedPartStillLoad()
+	{
+		Scene(11);
+		actorbase a = Actor("remote", 21011, "npc");
+		Harness.Lua(Create("remote", 21012, "npc").Replace("'w11a'", "'x21a'"));
+		Loaded(21012);
+		Harness.Lua("System.equip(21012, 'x21agone') System.equip(21011, 'robe')");
+		Assert.True(Harness.Frames(() => Mats(a).Contains("w11a_robe_skin_m"), 50));
+		Harness.Lua("System.equip(21012, 'x21agone') System.destroyActor(21012) System.unEquip(21011, 'robe')");
+		Assert.True(Harness.Frames(() => Mats(a).Contains("w11a_body_skin_m"), 50));
+	}
 }
