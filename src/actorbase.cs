@@ -943,7 +943,7 @@ public class actorbase
                     textBuilder.Append(loadActor.mHoldSlot);
                     GameObject slotObjMan = actorbase.getSlotObject(textBuilder.ToString());
                     actorbase woman = baselogic.getActor(loadActor.mHoldWomanID);
-                    if (slotObjMan != null && woman.mRoot != null)
+                    if (slotObjMan != null && woman != null && woman.mRoot != null)
                     {
                         remoteactor ractor = loadActor.mRoot.GetComponent<remoteactor>();
                         ractor.enterHold();

@@ -442,4 +442,16 @@ public class ActorTests
 		Harness.Lua("System.equip(21012, 'x21agone') System.destroyActor(21012) System.unEquip(21011, 'robe')");
 		Assert.True(Harness.Frames(() => Mats(a).Contains("w11a_body_skin_m"), 50));
 	}
+
+	// D8: a carrier whose carried actor was destroyed while both loaded still loads, and so do the
+	// actors after it.
+	[Fact]
+	public void D8_CarrierOfADestroyedActorStillLoads()
+	{
+		Scene(11);
+		Harness.Lua(Create("remote", 21021, "npc") + Create("remote", 21022, "npc") +
+			"System.hangActor(21021, 21022, 'slot_hold') System.destroyActor(21022) " + Create("remote", 21023, "npc"));
+		Assert.Equal(0, Loaded(21021).mRoot.transform.FindChild("slot_hold").childCount);
+		Loaded(21023);
+	}
 }
