@@ -1266,7 +1266,7 @@ public class actorbase
         if (parentType == "actor")
         {
             actorbase loadParentActor = baselogic.getActor(actorID);
-            if (loadParentActor == null)
+            if (loadParentActor == null || loadParentActor.mRoot == null)
             {
                 return;
             }

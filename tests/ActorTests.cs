@@ -454,4 +454,13 @@ public class ActorTests
 		Assert.Equal(0, Loaded(21021).mRoot.transform.FindChild("slot_hold").childCount);
 		Loaded(21023);
 	}
+
+	// D10: a precious asked for while its owner is still loading is no Lua error; the owner loads.
+	[Fact]
+	public void D10_PreciousOfALoadingOwner()
+	{
+		Scene(11);
+		Harness.Lua(Create("remote", 21031, "npc") + "System.createPrecious(21031, '21031_baoju', 'w11w', 1, 1, 0, 1, 'slot_e', 'w11eff', '', 'actor')");
+		Loaded(21031);
+	}
 }
