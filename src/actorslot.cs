@@ -40,7 +40,7 @@ public class actorslot
 
         slotinfo boneinfo = null;
 
-        string[] linestr = s.Split(new string[] { "\r\n" }, System.StringSplitOptions.RemoveEmptyEntries);
+        string[] linestr = s.Split(new string[] { "\r\n", "\n" }, System.StringSplitOptions.RemoveEmptyEntries);
         for (int i = 0; i < linestr.Length; i++)
         {
             string[] temp = linestr[i].Split(':');

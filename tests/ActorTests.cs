@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -462,5 +463,18 @@ public class ActorTests
 		Scene(11);
 		Harness.Lua(Create("remote", 21031, "npc") + "System.createPrecious(21031, '21031_baoju', 'w11w', 1, 1, 0, 1, 'slot_e', 'w11eff', '', 'actor')");
 		Loaded(21031);
+	}
+
+	// A3/D5: a slotactor.txt with bare "\n" line endings, as an update may leave it in the write
+	// path, gives each skeleton its own slots.
+	[Fact]
+	public void SlotFileWithUnixLineEndingsIsReadByLine()
+	{
+		Harness.Boot();
+		string path = baselogic.getDataPath("slotactor.txt"), kept = File.ReadAllText(path);
+		File.WriteAllText(path, "name:x21ab\nwingslot:slot_x21ab\nname:x21ac\nwingslot:slot_x21ac\n");
+		try { actorslot.loadActorSlot(); } finally { File.WriteAllText(path, kept); }
+		Assert.Equal("slot_x21ab", actorslot.getSlotInfo("x21ab").slotItem["wingslot"]);
+		Assert.Equal("slot_x21ac", actorslot.getSlotInfo("x21ac").slotItem["wingslot"]);
 	}
 }
