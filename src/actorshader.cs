@@ -85,8 +85,8 @@ public class actorshader
 
         string s = File.ReadAllText(destPath);
 
-        // Only "\r\n" separates lines, so a file with bare "\n" endings reads as one line.
-        string[] linestr = s.Split(new string[] { "\r\n" }, System.StringSplitOptions.RemoveEmptyEntries);
+        // Lines end in "\r\n" or a bare "\n".
+        string[] linestr = s.Split(new string[] { "\r\n", "\n" }, System.StringSplitOptions.RemoveEmptyEntries);
 
         Dictionary<string, shaderParam> param = null;
 

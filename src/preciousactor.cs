@@ -98,11 +98,12 @@ public class preciousactor : MonoBehaviour {
                 AttackEffect tEffect = (AttackEffect)mEffectList[i];
                 if (tEffect.mEffect == null || tEffect.mEnemy == null) {
                     mEffectList.RemoveAt(i);
+                    Destroy(tEffect.mEffect);
                     continue;
                 }
                 Vector3 dir = tEffect.mEnemy.transform.position - tEffect.mEffect.transform.position;
-                // Effects within 0.3 of their target are destroyed; ones whose effect or target is
-                // gone are only dropped from the list.
+                // Effects within 0.3 of their target are destroyed, as are those whose target is
+                // gone.
                 if (dir.magnitude < 0.3) {
                     mEffectList.RemoveAt(i);
                     Destroy(tEffect.mEffect);
@@ -202,7 +203,7 @@ public class preciousactor : MonoBehaviour {
                             // with defaults each axis lies within ±1.3.
                             mDesPos2.x = (UnityEngine.Random.Range(0, 10000) - 5000) / 5000f * (mRotateRadius - mWalkGap);
                             mDesPos2.z = (UnityEngine.Random.Range(0, 10000) - 5000) / 5000f * (mRotateRadius - mWalkGap);
-                            mDesPos2.y = mParent.transform.position.y;
+                            mDesPos2.y = 0;
                             Vector3 temp2 = mParent.transform.position - mDesPos1;
                             Vector3 temp3 = (mParent.transform.position + mDesPos2) - mDesPos1;
                             temp3.y = temp2.y;
