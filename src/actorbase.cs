@@ -725,7 +725,8 @@ public class actorbase
             {
                 var loadRes = new WWW("file://" + baselogic.getFilePath(actorFile));
                 yield return loadRes;
-                // This load checks loadRes.error; when it is set, only a log line is written here.
+                // This load checks loadRes.error; when it is set, the failure is logged and the
+                // request leaves the queue, so the actor keeps no model and the next one loads.
                 if (loadRes.error == null)
                 {
                     AssetBundle _actorbundle = loadRes.assetBundle;
@@ -739,6 +740,8 @@ public class actorbase
                 else
                 {
                     Debug.Log(actorFile + " - 加载失败 - " + loadRes.error);
+                    sLoadQueue.RemoveAt(0);
+                    continue;
                 }
             }
             loadActor.mSkeleton = actor.mSkeleton;
@@ -940,7 +943,7 @@ public class actorbase
                     textBuilder.Append(loadActor.mHoldSlot);
                     GameObject slotObjMan = actorbase.getSlotObject(textBuilder.ToString());
                     actorbase woman = baselogic.getActor(loadActor.mHoldWomanID);
-                    if (slotObjMan != null && woman.mRoot != null)
+                    if (slotObjMan != null && woman != null && woman.mRoot != null)
                     {
                         remoteactor ractor = loadActor.mRoot.GetComponent<remoteactor>();
                         ractor.enterHold();
@@ -1090,12 +1093,15 @@ public class actorbase
                     {
                         var loadRes = new WWW("file://" + baselogic.getFilePath(equipFile));
                         yield return loadRes;
-                        // The actor was unloaded while the bundle loaded, so the bundle is dropped
-                        // and the entry removed here. The continue skips the RemoveAt at the
-                        // bottom of the loop, so the entry is not removed twice.
+                        // The actor was unloaded while the bundle loaded, so the bundle (if it
+                        // loaded) is dropped and the entry removed here. The continue skips the
+                        // RemoveAt at the bottom of the loop, so the entry is not removed twice.
                         if (actor.mRoot == null)
                         {
-                            loadRes.assetBundle.Unload(false);
+                            if (loadRes.error == null)
+                            {
+                                loadRes.assetBundle.Unload(false);
+                            }
                             sEquipLoadQueue.RemoveAt(0);
                             continue;
                         }
@@ -1113,8 +1119,9 @@ public class actorbase
                         }
                     }
                     // The replaced part's bundle is not unloaded yet, only listed. The skinned
-                    // mesh still uses it until rebuild runs once the whole batch is in.
-                    if (actor.mCurEquip.ContainsKey(equip.mPartName))
+                    // mesh still uses it until rebuild runs once the whole batch is in. A part
+                    // that failed to load replaces nothing but still counts towards the batch.
+                    if (part != null && actor.mCurEquip.ContainsKey(equip.mPartName))
                     {
                         actorpart oldPart = actor.mCurEquip[equip.mPartName];
                         string oldEquipFile = actorpart.getEquipFile(actor.mActor, oldPart.mEquip.mBundleName);
@@ -1125,7 +1132,10 @@ public class actorbase
                     // is rebuilt, and the script callback fired, only when the last one lands. For
                     // example, 5 default parts give 5, 4 ... 0, and rebuild runs once, at 0.
                     actor.equipCounter--;
-                    actor.mCurEquip.Add(equip.mPartName, part);
+                    if (part != null)
+                    {
+                        actor.mCurEquip.Add(equip.mPartName, part);
+                    }
                     if (actor.equipCounter <= 0)
                     {
                         List<string>.Enumerator iter = actor.mUnloadEquip.GetEnumerator();
@@ -1256,7 +1266,7 @@ public class actorbase
         if (parentType == "actor")
         {
             actorbase loadParentActor = baselogic.getActor(actorID);
-            if (loadParentActor == null)
+            if (loadParentActor == null || loadParentActor.mRoot == null)
             {
                 return;
             }

@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -416,5 +417,64 @@ public class ActorTests
 		Assert.Equal(new Vector3(0, 0.5f, 0), a.mRoot.transform.position);
 		Assert.Single(GameObject.FindObjectsOfType<remoteactor>(), r => r.mEntityID == 11071);
 		Assert.Equal(new[] { "w11a_body_skin_m", "w11a_head_skin_m" }, Mats(a));
+	}
+
+	// D4: an actor whose actor file fails to load stays unbuilt; the actors queued after it load.
+	[Fact]
+	public void D4_ActorsAfterAFailedActorFileStillLoad()
+	{
+		Scene(11);
+		Harness.Lua(Create("remote", 21001, "npc").Replace("'w11a'", "'x21anone'") + Create("remote", 21002, "npc"));
+		Loaded(21002);
+		Assert.Null(baselogic.getActor(21001).mRoot);
+	}
+
+	// D5: an equip whose part bundle fails to load (x21a's x21agone) leaves no part behind, also
+	// when the actor goes during the load; the equips after it load.
+	[Fact]
+	public void D5_EquipsAfterAFailedPartStillLoad()
+	{
+		Scene(11);
+		actorbase a = Actor("remote", 21011, "npc");
+		Harness.Lua(Create("remote", 21012, "npc").Replace("'w11a'", "'x21a'"));
+		Loaded(21012);
+		Harness.Lua("System.equip(21012, 'x21agone') System.equip(21011, 'robe')");
+		Assert.True(Harness.Frames(() => Mats(a).Contains("w11a_robe_skin_m"), 50));
+		Harness.Lua("System.equip(21012, 'x21agone') System.destroyActor(21012) System.unEquip(21011, 'robe')");
+		Assert.True(Harness.Frames(() => Mats(a).Contains("w11a_body_skin_m"), 50));
+	}
+
+	// D8: a carrier whose carried actor was destroyed while both loaded still loads, and so do the
+	// actors after it.
+	[Fact]
+	public void D8_CarrierOfADestroyedActorStillLoads()
+	{
+		Scene(11);
+		Harness.Lua(Create("remote", 21021, "npc") + Create("remote", 21022, "npc") +
+			"System.hangActor(21021, 21022, 'slot_hold') System.destroyActor(21022) " + Create("remote", 21023, "npc"));
+		Assert.Equal(0, Loaded(21021).mRoot.transform.FindChild("slot_hold").childCount);
+		Loaded(21023);
+	}
+
+	// D10: a precious asked for while its owner is still loading is no Lua error; the owner loads.
+	[Fact]
+	public void D10_PreciousOfALoadingOwner()
+	{
+		Scene(11);
+		Harness.Lua(Create("remote", 21031, "npc") + "System.createPrecious(21031, '21031_baoju', 'w11w', 1, 1, 0, 1, 'slot_e', 'w11eff', '', 'actor')");
+		Loaded(21031);
+	}
+
+	// A3/D5: a slotactor.txt with bare "\n" line endings, as an update may leave it in the write
+	// path, gives each skeleton its own slots.
+	[Fact]
+	public void SlotFileWithUnixLineEndingsIsReadByLine()
+	{
+		Harness.Boot();
+		string path = baselogic.getDataPath("slotactor.txt"), kept = File.ReadAllText(path);
+		File.WriteAllText(path, "name:x21ab\nwingslot:slot_x21ab\nname:x21ac\nwingslot:slot_x21ac\n");
+		try { actorslot.loadActorSlot(); } finally { File.WriteAllText(path, kept); }
+		Assert.Equal("slot_x21ab", actorslot.getSlotInfo("x21ab").slotItem["wingslot"]);
+		Assert.Equal("slot_x21ac", actorslot.getSlotInfo("x21ac").slotItem["wingslot"]);
 	}
 }
