@@ -606,12 +606,16 @@ public class systemfunction {
         string pKey = LuaDLL.lua_tostring(luaState, 2);
         string path = LuaDLL.lua_tostring(luaState, 3);
         // The part of oKey before the first '_' must be a numeric actor id; preview actors are
-        // checked when no regular actor matches.
+        // checked when no regular actor matches, and an id matching neither does nothing.
         string[] arr = oKey.Split('_');
         actorbase actor = baselogic.getActor(uint.Parse(arr[0]));
         if (actor == null)
         {
             actor = baselogic.getPreActor(uint.Parse(arr[0]));
+        }
+        if (actor == null)
+        {
+            return 0;
         }
         // The scale is the actor's local x scale; preview actors get UI display.
         baselogic.createPreciousEffect(actor.mUIWidget, oKey, pKey, path, actor.mRoot.transform.localScale.x, actor.mType == actorbase.previewActor ? baselogic.effShowType.UI : baselogic.effShowType.DontDeal);

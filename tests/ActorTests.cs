@@ -287,7 +287,8 @@ public class ActorTests
 	}
 
 	// D10: a precious appears beside its owner with its effect on its slot, catches up when the
-	// owner moves away, takes a new effect, and is destroyed.
+	// owner moves away, takes a new effect, and is destroyed; an effect for an unknown owner does
+	// nothing.
 	[Fact]
 	public void D10_PreciousFollowsItsOwner()
 	{
@@ -309,6 +310,7 @@ public class ActorTests
 		Assert.True(Harness.Frames(() => oldStar == null && GameObject.Find("11051_baoju/slot_e/star/w11eff") != null, 30));
 		Harness.Lua("System.destroyPrecious('11051_baoju')");
 		Assert.True(pet == null);
+		Harness.Lua("System.createPreciousEffect('11999_x23s', 'slot_e', 'w11eff')");
 	}
 
 	// D11: loading scene 0 preloads the four class demo actors (entities 1-4, high above the ground)
