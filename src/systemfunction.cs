@@ -606,14 +606,15 @@ public class systemfunction {
         string pKey = LuaDLL.lua_tostring(luaState, 2);
         string path = LuaDLL.lua_tostring(luaState, 3);
         // The part of oKey before the first '_' must be a numeric actor id; preview actors are
-        // checked when no regular actor matches, and an id matching neither does nothing.
+        // checked when no regular actor matches. An id matching neither, or an actor still
+        // loading, does nothing.
         string[] arr = oKey.Split('_');
         actorbase actor = baselogic.getActor(uint.Parse(arr[0]));
         if (actor == null)
         {
             actor = baselogic.getPreActor(uint.Parse(arr[0]));
         }
-        if (actor == null)
+        if (actor == null || actor.mRoot == null)
         {
             return 0;
         }
@@ -1505,8 +1506,13 @@ public class systemfunction {
             LuaDLL.lua_pushnumber(luaState, 0);
             return 1;
         }
-        // The actor may be registered before its object exists; mRoot is read here without that
-        // check.
+        // The actor may be registered before its object exists; it then has no direction yet and
+        // also returns 0.
+        if (ab.mRoot == null)
+        {
+            LuaDLL.lua_pushnumber(luaState, 0);
+            return 1;
+        }
         float angle = ab.mRoot.transform.rotation.eulerAngles.y;
         LuaDLL.lua_pushnumber(luaState, angle);
         return 1;

@@ -376,7 +376,8 @@ public class ActorTests
 	}
 
 	// Calls made while an actor is still loading are kept and applied when it loads: battle left,
-	// collect left, wall state, the latest skill, death, being hung on a loaded carrier, destroy.
+	// collect left, wall state, the latest skill, death, being hung on a loaded carrier, destroy;
+	// meanwhile its direction reads 0 and a precious effect for it does nothing.
 	[Fact]
 	public void CallsWhileLoadingAreReplayed()
 	{
@@ -387,6 +388,7 @@ public class ActorTests
 			Create("remote", 11064, "npc") + "System.hangActor(11061, 11064, 'slot_hold') " +
 			Create("remote", 11065, "npc") + "System.destroyActor(11065)");
 		Assert.True(new[] { 11061, 11062, 11063, 11064 }.All(id => baselogic.getActor(id).mRoot == null));
+		Assert.Equal(0.0, Harness.Lua("System.createPreciousEffect('11061_x23s', 'slot_e', 'w11eff') return System.getActorDirection(11061)"));
 		actorbase man = Loaded(11061), a = Loaded(11062), b = Loaded(11063), c = Loaded(11064);
 		Assert.False(Anim(a).GetBool("inBattle"));
 		Assert.Equal(2, Anim(a).GetInteger("wallState"));
