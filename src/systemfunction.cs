@@ -96,8 +96,8 @@ public class systemfunction {
     static float sEffectVolume = -1f;
     static float sMusicVolume = -1f;
     /// <summary>
-    /// True between recordStart and recordStop/createScene; recordPlay only queues clips while this
-    /// is set.
+    /// True between recordStart and recordStop/resumeValume/createScene; recordPlay only queues
+    /// clips while this is set.
     /// </summary>
     static bool sIsRecording = false;
 
@@ -2989,6 +2989,7 @@ public class systemfunction {
             sMusicVolume = -1;
             baselogic.SetVolume(baselogic.soundEffectList,baselogic.soundEffectVolume);
             baselogic.SetVolume(baselogic.musicList,baselogic.musicVolume);
+            sIsRecording = false;
         }
         return 0;
     }

@@ -103,7 +103,8 @@ public class ServiceTests
 
 	// recordStart ends a playing clip and clears the queue; while recording recordPlay only queues;
 	// a volume set while muted waits for the restore; resumeValume stops the recording without
-	// onRecordStop and restores sound; a third recordPlay argument cuts the queue short.
+	// onRecordStop and restores sound, and later clips play; a third recordPlay argument cuts the
+	// queue short.
 	[Fact]
 	public void RecordingAndPlaybackRules()
 	{
@@ -129,6 +130,11 @@ public class ServiceTests
 		Assert.True(WaitEvents(1, 20));
 		Assert.Equal("horn,end,s13e", Take());
 		Assert.Equal(0.25f, baselogic.musicVolume);
+
+		Harness.Lua("System.recordStart() System.resumeValume() System.recordPlay('s13w', 'x23sa')");
+		Assert.Equal("point,x23sa;horn,begin,x23sa", Take());
+		Assert.True(WaitEvents(1, 20));
+		Assert.Equal("horn,end,x23sa", Take());
 	}
 
 	// E2: after TDStart and TDSetAccount, each TD call reaches the analytics service with the
