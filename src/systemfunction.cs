@@ -870,6 +870,11 @@ public class systemfunction {
             baselogic.SetVolume(baselogic.musicList, sMusicVolume);
             sEffectVolume = -1;
             sMusicVolume = -1;
+            // Clips that came in during the recording were only queued; they play now.
+            if (mSoundPlayList.Count > 0)
+            {
+                recordPlaySound();
+            }
             sIsRecording = false;
         }
 
@@ -2989,6 +2994,11 @@ public class systemfunction {
             sMusicVolume = -1;
             baselogic.SetVolume(baselogic.soundEffectList,baselogic.soundEffectVolume);
             baselogic.SetVolume(baselogic.musicList,baselogic.musicVolume);
+            // Clips that came in during the recording were only queued; they play now.
+            if (sIsRecording && mSoundPlayList.Count > 0)
+            {
+                recordPlaySound();
+            }
             sIsRecording = false;
         }
         return 0;
@@ -3071,6 +3081,11 @@ public class systemfunction {
             baselogic.SetVolume(baselogic.musicList, baselogic.musicVolume);
         }
 
+        // Clips that came in during the recording were only queued; they play now.
+        if (sIsRecording && mSoundPlayList.Count > 0)
+        {
+            recordPlaySound();
+        }
         sIsRecording = false;
         
         // The callback runs after the SDK finishes the recording. An empty file path means nothing
@@ -3135,8 +3150,7 @@ public class systemfunction {
         // on the head being at key 0.
         mSoundPlayList.Add(mSoundPlayList.Count, new RecordData(url,yyPath));
 
-        // While recording, the clip is only queued; nothing plays it until another recordPlay call
-        // finds Count == 1.
+        // While recording, the clip is only queued; the end of the recording starts the queue.
         if (sIsRecording)
         {
             return 0;

@@ -101,10 +101,10 @@ public class ServiceTests
 		Assert.Equal(0.5f, baselogic.soundEffectVolume);
 	}
 
-	// recordStart ends a playing clip and clears the queue; while recording recordPlay only queues;
-	// a volume set while muted waits for the restore; resumeValume stops the recording without
-	// onRecordStop and restores sound, and later clips play; a third recordPlay argument cuts the
-	// queue short.
+	// recordStart ends a playing clip and clears the queue; while recording recordPlay only queues,
+	// and the clips play once resumeValume or recordStop ends the recording; a volume set while
+	// muted waits for the restore; resumeValume stops the recording without onRecordStop and
+	// restores sound, and later clips play; a third recordPlay argument cuts the queue short.
 	[Fact]
 	public void RecordingAndPlaybackRules()
 	{
@@ -123,10 +123,10 @@ public class ServiceTests
 		Assert.Equal(0.25f, baselogic.musicVolume);
 		Assert.Equal(0.5f, baselogic.soundEffectVolume);
 		Harness.Frames(() => false, 45);
-		Assert.Equal("", Take());
+		Assert.Equal("point,s13d;horn,begin,s13d;horn,end,s13d", Take());
 
-		Harness.Lua("System.recordStop() System.recordPlay('s13v', 's13e', true)");
-		Assert.Equal("horn,end,s13d;point,s13e;horn,begin,s13e", Take());
+		Harness.Lua("System.recordStop() System.recordPlay('s13t', 's13x') System.recordPlay('s13v', 's13e', true)");
+		Assert.Equal("point,s13x;horn,begin,s13x;horn,end,s13x;point,s13e;horn,begin,s13e", Take());
 		Assert.True(WaitEvents(1, 20));
 		Assert.Equal("horn,end,s13e", Take());
 		Assert.Equal(0.25f, baselogic.musicVolume);
@@ -135,6 +135,11 @@ public class ServiceTests
 		Assert.Equal("point,x23sa;horn,begin,x23sa", Take());
 		Assert.True(WaitEvents(1, 20));
 		Assert.Equal("horn,end,x23sa", Take());
+
+		Harness.Lua("System.recordStart() System.recordPlay('s13y', 'x23sb') System.recordStop() System.recordPlay('s13z', 'x23sc')");
+		Assert.Equal("point,x23sb;horn,begin,x23sb", Take());
+		Assert.True(WaitEvents(5, 20));
+		Assert.StartsWith("horn,end,x23sb;point,x23sc;horn,begin,x23sc;horn,end,x23sc;stop,", Take());
 	}
 
 	// E2: after TDStart and TDSetAccount, each TD call reaches the analytics service with the
