@@ -3491,7 +3491,7 @@ public class systemfunction {
         string filePath = Application.persistentDataPath + "/FB.txt";
         bool first = !File.Exists(filePath);
         if (first) {
-            File.Create(filePath);
+            File.Create(filePath).Close();
         }
 
         LuaDLL.lua_pushboolean(luaState, first);
