@@ -96,8 +96,8 @@ public class systemfunction {
     static float sEffectVolume = -1f;
     static float sMusicVolume = -1f;
     /// <summary>
-    /// True between recordStart and recordStop/createScene; recordPlay only queues clips while this
-    /// is set.
+    /// True between recordStart and recordStop/resumeValume/createScene; recordPlay only queues
+    /// clips while this is set.
     /// </summary>
     static bool sIsRecording = false;
 
@@ -606,12 +606,17 @@ public class systemfunction {
         string pKey = LuaDLL.lua_tostring(luaState, 2);
         string path = LuaDLL.lua_tostring(luaState, 3);
         // The part of oKey before the first '_' must be a numeric actor id; preview actors are
-        // checked when no regular actor matches.
+        // checked when no regular actor matches. An id matching neither, or an actor still
+        // loading, does nothing.
         string[] arr = oKey.Split('_');
         actorbase actor = baselogic.getActor(uint.Parse(arr[0]));
         if (actor == null)
         {
             actor = baselogic.getPreActor(uint.Parse(arr[0]));
+        }
+        if (actor == null || actor.mRoot == null)
+        {
+            return 0;
         }
         // The scale is the actor's local x scale; preview actors get UI display.
         baselogic.createPreciousEffect(actor.mUIWidget, oKey, pKey, path, actor.mRoot.transform.localScale.x, actor.mType == actorbase.previewActor ? baselogic.effShowType.UI : baselogic.effShowType.DontDeal);
@@ -865,6 +870,11 @@ public class systemfunction {
             baselogic.SetVolume(baselogic.musicList, sMusicVolume);
             sEffectVolume = -1;
             sMusicVolume = -1;
+            // Clips that came in during the recording were only queued; they play now.
+            if (mSoundPlayList.Count > 0)
+            {
+                recordPlaySound();
+            }
             sIsRecording = false;
         }
 
@@ -1501,8 +1511,13 @@ public class systemfunction {
             LuaDLL.lua_pushnumber(luaState, 0);
             return 1;
         }
-        // The actor may be registered before its object exists; mRoot is read here without that
-        // check.
+        // The actor may be registered before its object exists; it then has no direction yet and
+        // also returns 0.
+        if (ab.mRoot == null)
+        {
+            LuaDLL.lua_pushnumber(luaState, 0);
+            return 1;
+        }
         float angle = ab.mRoot.transform.rotation.eulerAngles.y;
         LuaDLL.lua_pushnumber(luaState, angle);
         return 1;
@@ -2979,6 +2994,12 @@ public class systemfunction {
             sMusicVolume = -1;
             baselogic.SetVolume(baselogic.soundEffectList,baselogic.soundEffectVolume);
             baselogic.SetVolume(baselogic.musicList,baselogic.musicVolume);
+            // Clips that came in during the recording were only queued; they play now.
+            if (sIsRecording && mSoundPlayList.Count > 0)
+            {
+                recordPlaySound();
+            }
+            sIsRecording = false;
         }
         return 0;
     }
@@ -3060,6 +3081,11 @@ public class systemfunction {
             baselogic.SetVolume(baselogic.musicList, baselogic.musicVolume);
         }
 
+        // Clips that came in during the recording were only queued; they play now.
+        if (sIsRecording && mSoundPlayList.Count > 0)
+        {
+            recordPlaySound();
+        }
         sIsRecording = false;
         
         // The callback runs after the SDK finishes the recording. An empty file path means nothing
@@ -3124,8 +3150,7 @@ public class systemfunction {
         // on the head being at key 0.
         mSoundPlayList.Add(mSoundPlayList.Count, new RecordData(url,yyPath));
 
-        // While recording, the clip is only queued; nothing plays it until another recordPlay call
-        // finds Count == 1.
+        // While recording, the clip is only queued; the end of the recording starts the queue.
         if (sIsRecording)
         {
             return 0;
@@ -3466,7 +3491,7 @@ public class systemfunction {
         string filePath = Application.persistentDataPath + "/FB.txt";
         bool first = !File.Exists(filePath);
         if (first) {
-            File.Create(filePath);
+            File.Create(filePath).Close();
         }
 
         LuaDLL.lua_pushboolean(luaState, first);
