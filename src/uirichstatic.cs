@@ -247,8 +247,8 @@ public class uirichstatic : MonoBehaviour
                             }
                             // The row is full, so the row advances and this segment stops. When
                             // nothing was placed yet (j is 0), the empty label is destroyed and
-                            // the node is dropped.
-                            if(mOffsetX+cwidth>width)
+                            // the node is dropped. A row still empty takes the character anyway.
+                            if(mOffsetX+cwidth>width&&mOffsetX>0)
                             {
                                 if(j==0)
                                 {

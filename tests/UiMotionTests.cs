@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -288,5 +289,26 @@ public class UiMotionTests
 		Harness.Lua("Window.setMostFront('u9w/content', false)");
 		Frames(1);
 		Assert.Equal(3000, model.sharedMaterial.renderQueue);
+	}
+
+	// C10: in fixed style a character wider than the box takes a row of its own (the layout looped for
+	// ever, adding rows); run on a thread, so that a loop ends at its next font lookup and fails.
+	[Fact]
+	public void RichTextPlacesACharacterWiderThanTheBox()
+	{
+		Harness.Lua("u9_win('u9rich', 'x23uw') RichStatic.setContentSize('x23uw', 10, 40)");
+		Font font = baselogic.mFontObj;
+		Thread t = new Thread(() => { try { Harness.Lua("RichStatic.setText('x23uw', \"<TextNode Text='\u00e9a' FontSize='40'/>\")"); } catch (Exception) { } });
+		t.Start();
+		if (!t.Join(2000)) {
+			baselogic.mFontObj = null;
+			t.Join();
+			baselogic.mFontObj = font;
+			Assert.Fail("the layout did not end");
+		}
+		Transform content = Harness.Win("x23uw").transform.FindChild("content");
+		Assert.Equal("\u00e9", content.FindChild("rs1").GetComponent<UILabel>().text);
+		Assert.Equal("a", content.FindChild("rs2").GetComponent<UILabel>().text);
+		Assert.Equal(80.0, Harness.Lua("return RichStatic.getHeight('x23uw')"));
 	}
 }
