@@ -75,7 +75,7 @@ public class uiview : MonoBehaviour {
 	{
 		string name = string.Empty;
 		UIScrollView scroll = content.GetComponent<UIScrollView>();
-		if(scroll.centerOnChild != null)
+		if(scroll.centerOnChild != null && scroll.centerOnChild.centeredObject != null)
 		{
 			GameObject obj = scroll.centerOnChild.centeredObject;
 			name = scroll.centerOnChild.centeredObject.name;
@@ -93,7 +93,7 @@ public class uiview : MonoBehaviour {
 	{
 		string name = string.Empty;
 		UIScrollView scroll = content.GetComponent<UIScrollView>();
-		if(scroll.centerOnChild != null)
+		if(scroll.centerOnChild != null && scroll.centerOnChild.centeredObject != null)
 		{
 			//在view中心的item,拿到grid
 			GameObject obj = scroll.centerOnChild.gameObject.transform.GetChild(0).gameObject;

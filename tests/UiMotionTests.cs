@@ -311,4 +311,15 @@ public class UiMotionTests
 		Assert.Equal("a", content.FindChild("rs2").GetComponent<UILabel>().text);
 		Assert.Equal(80.0, Harness.Lua("return RichStatic.getHeight('x23uw')"));
 	}
+
+	// C13: a view whose centring has centred nothing yet (an empty grid) gives an empty name (reading
+	// the unset centred item threw).
+	[Fact]
+	public void ViewCenterObjOfAnEmptyGridIsEmpty()
+	{
+		Harness.Lua("u9_win('x23uview', 'x23uv')");
+		Frames(2);
+		Assert.Equal("", Harness.Lua("return View.getViewCenterObj('x23uv')"));
+		Assert.Equal("", Harness.Lua("return View.getGridCenterObj('x23uv')"));
+	}
 }
