@@ -651,7 +651,7 @@ public class windowfunction {
                 Tweener tw = wnd.transform.DOMove(new Vector3(val3, val4, 0), val2, false);
                 tw = tw.SetEase(Ease.InSine, 0);
                 mySequence.Append(tw);
-                return 0;
+                index = 2;
             }
             if (cmd == "sinein:moveto") {
                 float val2 = (float)LuaDLL.lua_tonumber(luaState, i + 1);

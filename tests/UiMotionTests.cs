@@ -47,9 +47,12 @@ public class UiMotionTests
 		Near(90f, a.rotation.eulerAngles.z);
 		Assert.Equal(0f, Harness.Get<UISprite>("u9a").alpha);
 
-		Harness.Lua("Window.runAction('u9b', 1, 'global:moveto', 'u9a', 0.3)");
+		Harness.Lua("u9_id = Window.runAction('u9b', 1, 'global:moveto', 'u9a', 0.3, 'callback', 'u9_cb', 'g')");
 		Frames(15);
 		Assert.Equal(new Vector3(40, 60, 0), Harness.Win("u9b").transform.position);
+		// The commands after global:moveto run too, and the id comes back.
+		Assert.Equal("u9b:g", Harness.Lua("return u9_got"));
+		Assert.IsType<double>(Harness.Lua("return u9_id"));
 
 		// An unknown command is a Lua error naming it.
 		Assert.Contains("不支持动作命令 - spin", (string)Harness.Lua("local ok, e = pcall(Window.runAction, 'u9b', 1, 'spin', 1) return e"));
