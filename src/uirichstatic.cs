@@ -268,9 +268,9 @@ public class uirichstatic : MonoBehaviour
                             j++;
                         }
                         node.mText=ss.ToString();
-                        // For a closing tag, four glyph widths are subtracted, with "]" counted
-                        // twice. mOffsetX is then moved back to match.
-                        if(s.Contains("[/u]"))
+                        // For the segment holding the closing tag, four glyph widths are
+                        // subtracted, with "]" counted twice. mOffsetX is then moved back to match.
+                        if(node.mText.Contains("[/u]"))
                         {
                             node.mWidth-=allchar[0].width;
                             node.mWidth-=allchar[1].width;

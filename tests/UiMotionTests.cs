@@ -325,4 +325,16 @@ public class UiMotionTests
 		Assert.Equal("", Harness.Lua("return View.getViewCenterObj('x23uv')"));
 		Assert.Equal("", Harness.Lua("return View.getGridCenterObj('x23uv')"));
 	}
+
+	// C10: an underlined text wrapped in fixed style: only the segment holding the closing tag gives
+	// back its width, and the second row starts at the left (the first lost it too, shifting the rest).
+	[Fact]
+	public void RichTextUnderlineWrapsOntoTheNextRow()
+	{
+		Harness.Lua("u9_win('u9rich', 'x23uu') RichStatic.setText('x23uu', \"<TextNode Text='[u]abcdefghijkl[/u]' FontSize='20'/>\")");
+		Transform content = Harness.Win("x23uu").transform.FindChild("content");
+		Assert.Equal(new Vector3(48, -10, 0), content.FindChild("rs1").localPosition);
+		Assert.Equal("[u]jkl[/u]", content.FindChild("rs2").GetComponent<UILabel>().text);
+		Assert.Equal(new Vector3(17.5f, -30, 0), content.FindChild("rs2").localPosition);
+	}
 }
