@@ -554,9 +554,8 @@ public class uirichstatic : MonoBehaviour
                     {
                         mLineHeight=node.mFontSize;
                     }
-                    // Here the node height is the content panel's view height, not the font size.
-                    // This changes the vertical placement computed below.
-                    node.mHeight=contentPanel.GetViewSize().y;
+                    // As in fixed style, the node height is the font size.
+                    node.mHeight=node.mFontSize;
                     node.mLineHeight=mLineHeight;
                     GameObject go=new GameObject();
                     go.layer=baselogic.UILayer;

@@ -337,4 +337,15 @@ public class UiMotionTests
 		Assert.Equal("[u]jkl[/u]", content.FindChild("rs2").GetComponent<UILabel>().text);
 		Assert.Equal(new Vector3(17.5f, -30, 0), content.FindChild("rs2").localPosition);
 	}
+
+	// C10: in autoinc style a text sits on its row like a fixed one, centred a half font size down
+	// (it was placed by the panel's height).
+	[Fact]
+	public void RichTextAutoincPlacesPiecesOnTheRow()
+	{
+		Harness.Lua("u9_win('u9rich', 'x23ua') RichStatic.setStyle('x23ua', 'autoinc')\n" +
+			"RichStatic.setText('x23ua', \"<TextNode Text='ab' FontSize='20'/>\")");
+		Transform content = Harness.Win("x23ua").transform.FindChild("content");
+		Assert.Equal(new Vector3(15, -10, 0), content.FindChild("rs1").localPosition);
+	}
 }
