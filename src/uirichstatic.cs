@@ -716,6 +716,7 @@ public class uirichstatic : MonoBehaviour
                     {
                         UIAtlas spriteatlas=LoadAtlas(atlasprefix[0]);
                         (node.mUICtrl as UISprite).transform.parent=content.transform;
+                        (node.mUICtrl as UISprite).spriteName=atlasprefix[1]+"1";
                         (node.mUICtrl as UISprite).atlas=spriteatlas;
                         (node.mUICtrl as UISprite).MakePixelPerfect();
                     }

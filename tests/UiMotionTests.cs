@@ -339,13 +339,15 @@ public class UiMotionTests
 	}
 
 	// C10: in autoinc style a text sits on its row like a fixed one, centred a half font size down
-	// (it was placed by the panel's height).
+	// (it was placed by the panel's height); an animation is sized by its first frame, 24x24 (it took
+	// the atlas's first sprite, 40x30).
 	[Fact]
 	public void RichTextAutoincPlacesPiecesOnTheRow()
 	{
 		Harness.Lua("u9_win('u9rich', 'x23ua') RichStatic.setStyle('x23ua', 'autoinc')\n" +
-			"RichStatic.setText('x23ua', \"<TextNode Text='ab' FontSize='20'/>\")");
+			"RichStatic.setText('x23ua', \"<TextNode Text='ab' FontSize='20'/><BR/><AniNode AniTex='u9atlas:u9ani' FPS='10'/>\")");
 		Transform content = Harness.Win("x23ua").transform.FindChild("content");
 		Assert.Equal(new Vector3(15, -10, 0), content.FindChild("rs1").localPosition);
+		Assert.Equal(new Vector3(12, -32, 0), content.FindChild("rs2").localPosition);
 	}
 }
