@@ -520,7 +520,7 @@ public class windowfunction {
     [MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
     static int runAction(IntPtr luaState) {
         string strName = LuaDLL.lua_tostring(luaState, 1);
-        UInt32 val1 = (UInt32)LuaDLL.lua_tonumber(luaState, 2);
+        UInt32 val1 = (UInt32)(int)LuaDLL.lua_tonumber(luaState, 2);
 
         GameObject wnd = getWindowObject(strName);
         if (wnd == null) {

@@ -350,4 +350,15 @@ public class UiMotionTests
 		Assert.Equal(new Vector3(15, -10, 0), content.FindChild("rs1").localPosition);
 		Assert.Equal(new Vector3(12, -32, 0), content.FindChild("rs2").localPosition);
 	}
+
+	// C6: Window.runAction with loops -1 plays for ever, as System.runAction does (it played once).
+	[Fact]
+	public void WindowRunActionLoopsForEver()
+	{
+		Harness.Lua("u9_win('u9box', 'x23uy') u9_id = Window.runAction('x23uy', -1, 'moveby', 0.3, 30, 0)");
+		Frames(15);
+		float x = Harness.Win("x23uy").transform.localPosition.x;
+		Harness.Lua("Window.stopAction('x23uy', u9_id)");
+		Assert.InRange(x, 1f, 29f);
+	}
 }
