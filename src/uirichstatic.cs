@@ -159,6 +159,10 @@ public class uirichstatic : MonoBehaviour
                         {
                             print ("GetCharacterInfo Error");
                         }
+                        if(!baselogic.mFontObj.GetCharacterInfo('/',out allchar[3],fontsize,FontStyle.Normal))
+                        {
+                            print ("GetCharacterInfo Error");
+                        }
                     }
                     int j=0;
                     // Each pass makes one label for one row segment. j carries over, so the next
@@ -268,14 +272,14 @@ public class uirichstatic : MonoBehaviour
                             j++;
                         }
                         node.mText=ss.ToString();
-                        // For the segment holding the closing tag, four glyph widths are
-                        // subtracted, with "]" counted twice. mOffsetX is then moved back to match.
+                        // For the segment holding the closing tag, the widths of "[", "u", "]"
+                        // and "/" are subtracted. mOffsetX is then moved back to match.
                         if(node.mText.Contains("[/u]"))
                         {
                             node.mWidth-=allchar[0].width;
                             node.mWidth-=allchar[1].width;
                             node.mWidth-=allchar[2].width;
-                            node.mWidth-=allchar[2].width;
+                            node.mWidth-=allchar[3].width;
                             mOffsetX=node.mX+node.mWidth;
                         }
                         // The node is stored only if it still has a control. A segment whose label
@@ -541,6 +545,10 @@ public class uirichstatic : MonoBehaviour
                         {
                             print ("GetCharacterInfo Error");
                         }
+                        if(!baselogic.mFontObj.GetCharacterInfo('/',out allchar[3],fontsize,FontStyle.Normal))
+                        {
+                            print ("GetCharacterInfo Error");
+                        }
                     }
 
                     int j=0;
@@ -606,7 +614,7 @@ public class uirichstatic : MonoBehaviour
                         node.mWidth-=allchar[0].width;
                         node.mWidth-=allchar[1].width;
                         node.mWidth-=allchar[2].width;
-                        node.mWidth-=allchar[2].width;
+                        node.mWidth-=allchar[3].width;
                         mOffsetX=node.mX+node.mWidth;
                     }
                     (node.mUICtrl as UILabel).text=node.mText;

@@ -168,8 +168,8 @@ public class windowfunction {
             MonoBehaviour.print("窗口对象 - " + strName + "没有找到");
             return 0;
         }
-        // Only widget, panel and collider components of the object and its children are toggled;
-        // the GameObject itself stays active.
+        // Only widget, panel and collider components of the object and its children are toggled
+        // (a speakBtn collider stays as it is); the GameObject itself stays active.
         UIWidget[] widgetArray = wnd.GetComponentsInChildren<UIWidget>();
         foreach (UIWidget widget in widgetArray) {
             widget.enabled = val;
@@ -181,7 +181,7 @@ public class windowfunction {
 
         BoxCollider[] boxArray = wnd.GetComponentsInChildren<BoxCollider>();
         foreach (BoxCollider box in boxArray) {
-            if (box.name.IndexOf("speakBtn") != 1)  {
+            if (box.name.IndexOf("speakBtn") == -1)  {
                 box.enabled = val;
             }
         }
