@@ -159,6 +159,10 @@ public class uirichstatic : MonoBehaviour
                         {
                             print ("GetCharacterInfo Error");
                         }
+                        if(!baselogic.mFontObj.GetCharacterInfo('/',out allchar[3],fontsize,FontStyle.Normal))
+                        {
+                            print ("GetCharacterInfo Error");
+                        }
                     }
                     int j=0;
                     // Each pass makes one label for one row segment. j carries over, so the next
@@ -247,8 +251,8 @@ public class uirichstatic : MonoBehaviour
                             }
                             // The row is full, so the row advances and this segment stops. When
                             // nothing was placed yet (j is 0), the empty label is destroyed and
-                            // the node is dropped.
-                            if(mOffsetX+cwidth>width)
+                            // the node is dropped. A row still empty takes the character anyway.
+                            if(mOffsetX+cwidth>width&&mOffsetX>0)
                             {
                                 if(j==0)
                                 {
@@ -268,14 +272,14 @@ public class uirichstatic : MonoBehaviour
                             j++;
                         }
                         node.mText=ss.ToString();
-                        // For a closing tag, four glyph widths are subtracted, with "]" counted
-                        // twice. mOffsetX is then moved back to match.
-                        if(s.Contains("[/u]"))
+                        // For the segment holding the closing tag, the widths of "[", "u", "]"
+                        // and "/" are subtracted. mOffsetX is then moved back to match.
+                        if(node.mText.Contains("[/u]"))
                         {
                             node.mWidth-=allchar[0].width;
                             node.mWidth-=allchar[1].width;
                             node.mWidth-=allchar[2].width;
-                            node.mWidth-=allchar[2].width;
+                            node.mWidth-=allchar[3].width;
                             mOffsetX=node.mX+node.mWidth;
                         }
                         // The node is stored only if it still has a control. A segment whose label
@@ -541,6 +545,10 @@ public class uirichstatic : MonoBehaviour
                         {
                             print ("GetCharacterInfo Error");
                         }
+                        if(!baselogic.mFontObj.GetCharacterInfo('/',out allchar[3],fontsize,FontStyle.Normal))
+                        {
+                            print ("GetCharacterInfo Error");
+                        }
                     }
 
                     int j=0;
@@ -554,9 +562,8 @@ public class uirichstatic : MonoBehaviour
                     {
                         mLineHeight=node.mFontSize;
                     }
-                    // Here the node height is the content panel's view height, not the font size.
-                    // This changes the vertical placement computed below.
-                    node.mHeight=contentPanel.GetViewSize().y;
+                    // As in fixed style, the node height is the font size.
+                    node.mHeight=node.mFontSize;
                     node.mLineHeight=mLineHeight;
                     GameObject go=new GameObject();
                     go.layer=baselogic.UILayer;
@@ -607,7 +614,7 @@ public class uirichstatic : MonoBehaviour
                         node.mWidth-=allchar[0].width;
                         node.mWidth-=allchar[1].width;
                         node.mWidth-=allchar[2].width;
-                        node.mWidth-=allchar[2].width;
+                        node.mWidth-=allchar[3].width;
                         mOffsetX=node.mX+node.mWidth;
                     }
                     (node.mUICtrl as UILabel).text=node.mText;
@@ -717,6 +724,7 @@ public class uirichstatic : MonoBehaviour
                     {
                         UIAtlas spriteatlas=LoadAtlas(atlasprefix[0]);
                         (node.mUICtrl as UISprite).transform.parent=content.transform;
+                        (node.mUICtrl as UISprite).spriteName=atlasprefix[1]+"1";
                         (node.mUICtrl as UISprite).atlas=spriteatlas;
                         (node.mUICtrl as UISprite).MakePixelPerfect();
                     }

@@ -168,8 +168,8 @@ public class windowfunction {
             MonoBehaviour.print("窗口对象 - " + strName + "没有找到");
             return 0;
         }
-        // Only widget, panel and collider components of the object and its children are toggled;
-        // the GameObject itself stays active.
+        // Only widget, panel and collider components of the object and its children are toggled
+        // (a speakBtn collider stays as it is); the GameObject itself stays active.
         UIWidget[] widgetArray = wnd.GetComponentsInChildren<UIWidget>();
         foreach (UIWidget widget in widgetArray) {
             widget.enabled = val;
@@ -181,7 +181,7 @@ public class windowfunction {
 
         BoxCollider[] boxArray = wnd.GetComponentsInChildren<BoxCollider>();
         foreach (BoxCollider box in boxArray) {
-            if (box.name.IndexOf("speakBtn") != 1)  {
+            if (box.name.IndexOf("speakBtn") == -1)  {
                 box.enabled = val;
             }
         }
@@ -520,7 +520,7 @@ public class windowfunction {
     [MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
     static int runAction(IntPtr luaState) {
         string strName = LuaDLL.lua_tostring(luaState, 1);
-        UInt32 val1 = (UInt32)LuaDLL.lua_tonumber(luaState, 2);
+        UInt32 val1 = (UInt32)(int)LuaDLL.lua_tonumber(luaState, 2);
 
         GameObject wnd = getWindowObject(strName);
         if (wnd == null) {
@@ -651,7 +651,7 @@ public class windowfunction {
                 Tweener tw = wnd.transform.DOMove(new Vector3(val3, val4, 0), val2, false);
                 tw = tw.SetEase(Ease.InSine, 0);
                 mySequence.Append(tw);
-                return 0;
+                index = 2;
             }
             if (cmd == "sinein:moveto") {
                 float val2 = (float)LuaDLL.lua_tonumber(luaState, i + 1);

@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -46,9 +47,12 @@ public class UiMotionTests
 		Near(90f, a.rotation.eulerAngles.z);
 		Assert.Equal(0f, Harness.Get<UISprite>("u9a").alpha);
 
-		Harness.Lua("Window.runAction('u9b', 1, 'global:moveto', 'u9a', 0.3)");
+		Harness.Lua("u9_id = Window.runAction('u9b', 1, 'global:moveto', 'u9a', 0.3, 'callback', 'u9_cb', 'g')");
 		Frames(15);
 		Assert.Equal(new Vector3(40, 60, 0), Harness.Win("u9b").transform.position);
+		// The commands after global:moveto run too, and the id comes back.
+		Assert.Equal("u9b:g", Harness.Lua("return u9_got"));
+		Assert.IsType<double>(Harness.Lua("return u9_id"));
 
 		// An unknown command is a Lua error naming it.
 		Assert.Contains("不支持动作命令 - spin", (string)Harness.Lua("local ok, e = pcall(Window.runAction, 'u9b', 1, 'spin', 1) return e"));
@@ -288,5 +292,73 @@ public class UiMotionTests
 		Harness.Lua("Window.setMostFront('u9w/content', false)");
 		Frames(1);
 		Assert.Equal(3000, model.sharedMaterial.renderQueue);
+	}
+
+	// C10: in fixed style a character wider than the box takes a row of its own (the layout looped for
+	// ever, adding rows); run on a thread, so that a loop ends at its next font lookup and fails.
+	[Fact]
+	public void RichTextPlacesACharacterWiderThanTheBox()
+	{
+		Harness.Lua("u9_win('u9rich', 'x23uw') RichStatic.setContentSize('x23uw', 10, 40)");
+		Font font = baselogic.mFontObj;
+		Thread t = new Thread(() => { try { Harness.Lua("RichStatic.setText('x23uw', \"<TextNode Text='\u00e9a' FontSize='40'/>\")"); } catch (Exception) { } });
+		t.Start();
+		if (!t.Join(2000)) {
+			baselogic.mFontObj = null;
+			t.Join();
+			baselogic.mFontObj = font;
+			Assert.Fail("the layout did not end");
+		}
+		Transform content = Harness.Win("x23uw").transform.FindChild("content");
+		Assert.Equal("\u00e9", content.FindChild("rs1").GetComponent<UILabel>().text);
+		Assert.Equal("a", content.FindChild("rs2").GetComponent<UILabel>().text);
+		Assert.Equal(80.0, Harness.Lua("return RichStatic.getHeight('x23uw')"));
+	}
+
+	// C13: a view whose centring has centred nothing yet (an empty grid) gives an empty name (reading
+	// the unset centred item threw).
+	[Fact]
+	public void ViewCenterObjOfAnEmptyGridIsEmpty()
+	{
+		Harness.Lua("u9_win('x23uview', 'x23uv')");
+		Frames(2);
+		Assert.Equal("", Harness.Lua("return View.getViewCenterObj('x23uv')"));
+		Assert.Equal("", Harness.Lua("return View.getGridCenterObj('x23uv')"));
+	}
+
+	// C10: an underlined text wrapped in fixed style: only the segment holding the closing tag gives
+	// back its width, and the second row starts at the left (the first lost it too, shifting the rest).
+	[Fact]
+	public void RichTextUnderlineWrapsOntoTheNextRow()
+	{
+		Harness.Lua("u9_win('u9rich', 'x23uu') RichStatic.setText('x23uu', \"<TextNode Text='[u]abcdefghijkl[/u]' FontSize='20'/>\")");
+		Transform content = Harness.Win("x23uu").transform.FindChild("content");
+		Assert.Equal(new Vector3(48, -10, 0), content.FindChild("rs1").localPosition);
+		Assert.Equal("[u]jkl[/u]", content.FindChild("rs2").GetComponent<UILabel>().text);
+		Assert.Equal(new Vector3(17.5f, -30, 0), content.FindChild("rs2").localPosition);
+	}
+
+	// C10: in autoinc style a text sits on its row like a fixed one, centred a half font size down
+	// (it was placed by the panel's height); an animation is sized by its first frame, 24x24 (it took
+	// the atlas's first sprite, 40x30).
+	[Fact]
+	public void RichTextAutoincPlacesPiecesOnTheRow()
+	{
+		Harness.Lua("u9_win('u9rich', 'x23ua') RichStatic.setStyle('x23ua', 'autoinc')\n" +
+			"RichStatic.setText('x23ua', \"<TextNode Text='ab' FontSize='20'/><BR/><AniNode AniTex='u9atlas:u9ani' FPS='10'/>\")");
+		Transform content = Harness.Win("x23ua").transform.FindChild("content");
+		Assert.Equal(new Vector3(15, -10, 0), content.FindChild("rs1").localPosition);
+		Assert.Equal(new Vector3(12, -32, 0), content.FindChild("rs2").localPosition);
+	}
+
+	// C6: Window.runAction with loops -1 plays for ever, as System.runAction does (it played once).
+	[Fact]
+	public void WindowRunActionLoopsForEver()
+	{
+		Harness.Lua("u9_win('u9box', 'x23uy') u9_id = Window.runAction('x23uy', -1, 'moveby', 0.3, 30, 0)");
+		Frames(15);
+		float x = Harness.Win("x23uy").transform.localPosition.x;
+		Harness.Lua("Window.stopAction('x23uy', u9_id)");
+		Assert.InRange(x, 1f, 29f);
 	}
 }
