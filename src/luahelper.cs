@@ -283,6 +283,11 @@ public class luahelper
     /// </summary>
     static public void luaPopTable(IntPtr lua, ByteArray stream)
     {
+        // Reserves slots for the table, a key and a value; a nested table reserves its own.
+        if (!LuaDLL.lua_checkstack(lua, 3))
+        {
+            throw new LuaException("Lua stack overflow");
+        }
         luaBeginTable(lua);
         byte valueType = (byte)StreamValueType.SVT_None;
         stream.PopValue(ref valueType);
@@ -406,6 +411,11 @@ public class luahelper
     /// </summary>
     static public void luaPopData(IntPtr lua, ByteArray stream)
     {
+        // Reserves the slot for the entry, so any number of entries can be pushed.
+        if (!LuaDLL.lua_checkstack(lua, 1))
+        {
+            throw new LuaException("Lua stack overflow");
+        }
         byte valueType = (byte)StreamValueType.SVT_None;
         stream.PopValue(ref valueType);
         if (valueType == (byte)StreamValueType.SVT_Double)

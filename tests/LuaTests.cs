@@ -140,6 +140,26 @@ public class LuaTests
 		Assert.Equal(11.0, luahelper.callScript("lt_outer", 5));
 	}
 
+	// A stream of hundreds of values, and a table nested a hundred deep, reach the function whole.
+	[Fact]
+	public void ALongStreamReachesTheFunction()
+	{
+		luahelper.luaModule.DoString(
+			"function x22sum(...) local s = 0 for i = 1, select('#', ...) do s = s + select(i, ...) end return select('#', ...) .. ' ' .. s end\n" +
+			"function x22depth(t) local n = 0 while t[1] do n, t = n + 1, t[1] end return n end\n" +
+			"x22deep = {} local t = x22deep for i = 1, 100 do t[1] = {} t = t[1] end", "x22");
+		ByteArray stream = new ByteArray(16);
+		for (int i = 1; i <= 400; i++) {
+			stream.PushValue((byte)StreamValueType.SVT_Float);
+			stream.PushValue((float)i);
+		}
+		Assert.Equal("400 80200", luahelper.callScript("x22sum", stream));
+		LuaDLL.lua_getglobal(L, "x22deep");
+		luahelper.luaPushData(L, stream, LuaDLL.lua_gettop(L));
+		LuaDLL.lua_pop(L, 1);
+		Assert.Equal(100.0, luahelper.callScript("x22depth", stream));
+	}
+
 	static void WriteBundle(string name, string chunk)
 	{
 		Harness.Paths();
