@@ -320,4 +320,24 @@ public class SessionTests
 		Harness.Lua("System.clearScene(1)");
 		Disconnect();
 	}
+
+	// B4 rule: a frame with an id the client does not know is passed over; the logout behind it arrives.
+	[Fact]
+	public void UnknownFrameIsSkipped()
+	{
+		TcpListener server = new TcpListener(IPAddress.Loopback, 0);
+		server.Start();
+		try {
+			Reset();
+			Harness.Lua("System.login('127.0.0.1', " + ((IPEndPoint)server.LocalEndpoint).Port + ", 'x22', 'x22u', 'x22cert')");
+			using (TcpClient peer = server.AcceptTcpClient()) {
+				byte[] frames = Wire.Frame(99, new byte[] { 1, 2, 3 }).Concat(Wire.Frame(Wire.LogoutId, new WireWriter().Str("x22skip").ToArray())).ToArray();
+				peer.GetStream().Write(frames);
+				Assert.True(Until("onLogout", "x22skip"), Names());
+			}
+		} finally {
+			server.Stop();
+			Disconnect();
+		}
+	}
 }

@@ -170,7 +170,7 @@ namespace ZalroRia {
 					}
 					Protocol proto = null;
 					// Decodes every complete frame in the stream; Decode returns null when a frame
-					// is incomplete or its ID is unknown.
+					// is incomplete, and passes over a frame whose ID is unknown.
 					while((proto = Decode()) != null){
 						OnProtocol(proto);						
 					}
@@ -290,8 +290,8 @@ namespace ZalroRia {
 		private ByteArray data = new ByteArray(2048);
 		/// <summary>
 		/// Frame layout read here: one ID byte, then a length-prefixed body read by PopValueEx. The
-		/// first pass only peeks and rolls back, so no bytes are consumed until the ID is known and
-		/// the whole frame is present.
+		/// first pass only peeks and rolls back, so no bytes are consumed until the whole frame is
+		/// present.
 		/// </summary>
 		private Protocol Decode()
 		{
@@ -314,12 +314,10 @@ namespace ZalroRia {
 				}
 				mIStream.Rollback();
 				
-				// An unregistered ID leaves the stream untouched and stops all decoding; later
-				// frames wait behind it.
-				if(!ProtocolPolicy(protoID))
-					return null;
-				
-				mPolicyChecked = true;
+				// An unregistered ID is not refused here: its frame is read whole below and dropped,
+				// so later frames do not wait behind it.
+				if(ProtocolPolicy(protoID))
+					mPolicyChecked = true;
 			}
 			
 			data.Clear();
@@ -336,15 +334,15 @@ namespace ZalroRia {
 				return null;
 			}
 			
-			// A null result still commits, so the frame is skipped, but the decode loop then stops
-			// for this update.
+			// A null result still commits, so the frame is skipped, and decoding goes on with the
+			// next frame.
 			Protocol proto = CreateProtocol(protoID);
 	
 			if(proto != null)
 				proto.UnMarshal(data);
 			mIStream.Commit();
 			mPolicyChecked = false;
-			return proto;
+			return proto != null ? proto : Decode();
 		}
 		public void closeSocket()
 		{
