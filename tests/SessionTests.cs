@@ -340,4 +340,22 @@ public class SessionTests
 			Disconnect();
 		}
 	}
+
+	// B1/B4 rule: a disconnect while the connect is still pending ends that attempt; a later login
+	// to a closed port gets only onConnectFault.
+	[Fact]
+	public void DisconnectWhileConnectingEndsTheAttempt()
+	{
+		TcpListener closed = new TcpListener(IPAddress.Loopback, 0);
+		closed.Start();
+		int port = ((IPEndPoint)closed.LocalEndpoint).Port;
+		closed.Stop();
+		Reset();
+		Harness.Lua("System.login('127.0.0.1', " + Harness.Game.Port + ", 'x22d', 'x22du', 'x22cert') System.disconnect()");
+		System.Threading.Thread.Sleep(300);
+		Harness.Lua("System.login('127.0.0.1', " + port + ", 'x22d', 'x22du', 'x22cert')");
+		Assert.True(Until("onConnectFault"));
+		Harness.Frames(() => false, 20);
+		Assert.Equal("onConnecting onConnecting onConnectFault", Names());
+	}
 }

@@ -78,7 +78,7 @@ namespace ZalroRia {
 				client = new Socket(ipMode, SocketType.Stream, ProtocolType.Tcp);
 				client.SetSocketOption(SocketOptionLevel.Socket ,SocketOptionName.SendBuffer ,(int)mBufferSize );
 				client.SetSocketOption(SocketOptionLevel.Socket ,SocketOptionName.ReceiveBuffer ,(int)mBufferSize );
-				client.BeginConnect(realIp, port, new AsyncCallback(Connected), null);
+				client.BeginConnect(realIp, port, new AsyncCallback(Connected), client);
 				// Set after BeginConnect returns; a connect that completes at once only sets an
 				// event, and Update reads it on a later frame.
 				mState = SocketState.CONNECTING;
@@ -212,16 +212,22 @@ namespace ZalroRia {
 		
 		private void Connected(IAsyncResult iar)
 		{
+			// The socket that began this connect; closeSocket may have closed it since, and then
+			// its result is dropped.
+			Socket socket = (Socket)iar.AsyncState;
 			try{
-				client.EndConnect( iar );
+				socket.EndConnect( iar );
 			}catch(SocketException e)
 			{
+				if(socket != client)
+					return;
 				// Stored for the main thread, which reads it only after seeing the fail event.
 				mErrorCode = (int)e.ErrorCode;
 				mConnectFail.Set();
 				return;
 			}
-			mConnectSuccess.Set();
+			if(socket == client)
+				mConnectSuccess.Set();
 		}
 
 		/// <summary>
@@ -347,18 +353,20 @@ namespace ZalroRia {
 		public void closeSocket()
 		{
 			if(client != null){
-				// Buffers are cleared and the socket closed only when connected; in every case the
-				// state goes back to IDLE.
+				// Buffers are cleared only when connected; the socket is closed in every state, so
+				// a pending connect ends with it and its events are dropped.
 				if(mState == SocketState.CONNECTED)
 				{
 					mOBuffer.Clear();
 					mOStream.Clear();
 					mIBuffer.Clear();
 					mIStream.Clear();
-					client.Close();
-					client = null;
 				}
+				client.Close();
+				client = null;
 			}
+			mConnectSuccess.Reset();
+			mConnectFail.Reset();
 			mState = SocketState.IDLE;
 		}
 	}
