@@ -202,9 +202,9 @@ namespace ZalroRia {
 						closeSocket();
 						return;
 					}
-					// The whole buffer is dropped even if Send accepted fewer bytes than it holds;
-					// SendReady then refills from the queue.
-					mOBuffer.mPos = 0;
+					// Only the bytes Send accepted are dropped; the rest go first on a later update,
+					// and SendReady refills from the queue once the buffer is empty.
+					mOBuffer.Erase(0, (uint)bytesSent);
 					SendReady();
 				}
 			}
