@@ -158,7 +158,15 @@ namespace ZalroRia {
 					{
 						// Reads in chunks no larger than the buffer, appending each chunk to
 						// mIStream so partial frames wait for the next frame.
-						int bytesReceived = client.Receive(mIBuffer.GetBytes(), 0, (int)Math.Min(mIBuffer.GetSize(), client.Available), SocketFlags.None);
+						int bytesReceived = -1;
+						try{
+							bytesReceived = client.Receive(mIBuffer.GetBytes(), 0, (int)Math.Min(mIBuffer.GetSize(), client.Available), SocketFlags.None);
+						}
+						catch(SocketException e)
+						{
+							// A reset connection throws here; it is lost like any other.
+							Debug.Log(e.Message);
+						}
 						if(bytesReceived == -1)
 						{
 							baselogic.onConnectionLost();
