@@ -10,10 +10,11 @@ using ProtocolBuffer;
 public class luahelper
 {
     /// <summary>
-    /// Numbers at or above this are written as doubles; smaller ones are narrowed to float, so
-    /// values below it lose precision beyond about seven significant digits.
+    /// Numbers this large or larger (either sign) are written as doubles; smaller ones are narrowed
+    /// to float, which holds every whole number below it exactly but fractions only to about seven
+    /// significant digits.
     /// </summary>
-    static public int DOUBLE_LIMIT = 99999999;
+    static public int DOUBLE_LIMIT = 16777216;
     static public LuaState luaModule = new LuaState();
     /// <summary>
     /// Records script files already run so loadScript executes each name at most once.
@@ -43,7 +44,7 @@ public class luahelper
                     // Numeric keys follow the same double/float split as values, e.g. key 3 is
                     // written as a float.
                     double fieldIndex = LuaDLL.lua_tonumber(lua, -2);
-                    if (fieldIndex >= DOUBLE_LIMIT)
+                    if (Math.Abs(fieldIndex) >= DOUBLE_LIMIT)
                     {
                         stream.PushValue((byte)StreamValueType.SVT_Double);
                         stream.PushValue(fieldIndex);
@@ -61,7 +62,7 @@ public class luahelper
                 }
 
                 double v = LuaDLL.lua_tonumber(lua, -1);
-                if (v >= DOUBLE_LIMIT)
+                if (Math.Abs(v) >= DOUBLE_LIMIT)
                 {
                     stream.PushValue((byte)StreamValueType.SVT_Double);
                     stream.PushValue(v);
@@ -77,7 +78,7 @@ public class luahelper
                 if (t2 == LuaTypes.LUA_TNUMBER)
                 {
                     double fieldIndex = LuaDLL.lua_tonumber(lua, -2);
-                    if (fieldIndex >= DOUBLE_LIMIT)
+                    if (Math.Abs(fieldIndex) >= DOUBLE_LIMIT)
                     {
                         stream.PushValue((byte)StreamValueType.SVT_Double);
                         stream.PushValue(fieldIndex);
@@ -101,7 +102,7 @@ public class luahelper
                 if (t2 == LuaTypes.LUA_TNUMBER)
                 {
                     double fieldIndex = LuaDLL.lua_tonumber(lua, -2);
-                    if (fieldIndex >= DOUBLE_LIMIT)
+                    if (Math.Abs(fieldIndex) >= DOUBLE_LIMIT)
                     {
                         stream.PushValue((byte)StreamValueType.SVT_Double);
                         stream.PushValue(fieldIndex);
@@ -125,7 +126,7 @@ public class luahelper
                 if (t2 == LuaTypes.LUA_TNUMBER)
                 {
                     double fieldIndex = LuaDLL.lua_tonumber(lua, -2);
-                    if (fieldIndex >= DOUBLE_LIMIT)
+                    if (Math.Abs(fieldIndex) >= DOUBLE_LIMIT)
                     {
                         stream.PushValue((byte)StreamValueType.SVT_Double);
                         stream.PushValue(fieldIndex);
@@ -171,7 +172,7 @@ public class luahelper
         if (type == LuaTypes.LUA_TNUMBER)
         {
             double v = LuaDLL.lua_tonumber(lua, fieldIndex);
-            if (v >= DOUBLE_LIMIT)
+            if (Math.Abs(v) >= DOUBLE_LIMIT)
             {
                 stream.PushValue((byte)StreamValueType.SVT_Double);
                 stream.PushValue(v);

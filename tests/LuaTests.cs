@@ -29,7 +29,7 @@ public class LuaTests
 			"  for k in pairs(b) do if a[k] == nil then return false end end\n" +
 			"  return true\n" +
 			"end\n" +
-			"lt_src = { 7, -0.5, 'two', false, [123456789] = 123456789.25, name = 'lt', flag = true, sub = { 1, deep = { x = 'y', 3 } } }\n" +
+			"lt_src = { 7, -0.5, 'two', false, [123456789] = 123456789.25, [20000001] = -20000001, name = 'lt', flag = true, sub = { 1, deep = { x = 'y', 3 } } }\n" +
 			"function lt_same(t) return lt_deq(t, lt_src) end\n" +
 			"function lt_cb(x) return x * 2 end\n" +
 			"function lt_outer(x) return lt_lib.twice(x) + 1 end\n" +
