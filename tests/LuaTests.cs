@@ -29,7 +29,7 @@ public class LuaTests
 			"  for k in pairs(b) do if a[k] == nil then return false end end\n" +
 			"  return true\n" +
 			"end\n" +
-			"lt_src = { 7, -0.5, 'two', false, [123456789] = 123456789.25, name = 'lt', flag = true, sub = { 1, deep = { x = 'y', 3 } } }\n" +
+			"lt_src = { 7, -0.5, 'two', false, [123456789] = 123456789.25, [20000001] = -20000001, name = 'lt', flag = true, sub = { 1, deep = { x = 'y', 3 } } }\n" +
 			"function lt_same(t) return lt_deq(t, lt_src) end\n" +
 			"function lt_cb(x) return x * 2 end\n" +
 			"function lt_outer(x) return lt_lib.twice(x) + 1 end\n" +
@@ -138,6 +138,26 @@ public class LuaTests
 			Assert.Equal(top, LuaDLL.lua_gettop(L));
 		}
 		Assert.Equal(11.0, luahelper.callScript("lt_outer", 5));
+	}
+
+	// A stream of hundreds of values, and a table nested a hundred deep, reach the function whole.
+	[Fact]
+	public void ALongStreamReachesTheFunction()
+	{
+		luahelper.luaModule.DoString(
+			"function x22sum(...) local s = 0 for i = 1, select('#', ...) do s = s + select(i, ...) end return select('#', ...) .. ' ' .. s end\n" +
+			"function x22depth(t) local n = 0 while t[1] do n, t = n + 1, t[1] end return n end\n" +
+			"x22deep = {} local t = x22deep for i = 1, 100 do t[1] = {} t = t[1] end", "x22");
+		ByteArray stream = new ByteArray(16);
+		for (int i = 1; i <= 400; i++) {
+			stream.PushValue((byte)StreamValueType.SVT_Float);
+			stream.PushValue((float)i);
+		}
+		Assert.Equal("400 80200", luahelper.callScript("x22sum", stream));
+		LuaDLL.lua_getglobal(L, "x22deep");
+		luahelper.luaPushData(L, stream, LuaDLL.lua_gettop(L));
+		LuaDLL.lua_pop(L, 1);
+		Assert.Equal(100.0, luahelper.callScript("x22depth", stream));
 	}
 
 	static void WriteBundle(string name, string chunk)

@@ -78,7 +78,7 @@ namespace ZalroRia {
 				client = new Socket(ipMode, SocketType.Stream, ProtocolType.Tcp);
 				client.SetSocketOption(SocketOptionLevel.Socket ,SocketOptionName.SendBuffer ,(int)mBufferSize );
 				client.SetSocketOption(SocketOptionLevel.Socket ,SocketOptionName.ReceiveBuffer ,(int)mBufferSize );
-				client.BeginConnect(realIp, port, new AsyncCallback(Connected), null);
+				client.BeginConnect(realIp, port, new AsyncCallback(Connected), client);
 				// Set after BeginConnect returns; a connect that completes at once only sets an
 				// event, and Update reads it on a later frame.
 				mState = SocketState.CONNECTING;
@@ -158,7 +158,15 @@ namespace ZalroRia {
 					{
 						// Reads in chunks no larger than the buffer, appending each chunk to
 						// mIStream so partial frames wait for the next frame.
-						int bytesReceived = client.Receive(mIBuffer.GetBytes(), 0, (int)Math.Min(mIBuffer.GetSize(), client.Available), SocketFlags.None);
+						int bytesReceived = -1;
+						try{
+							bytesReceived = client.Receive(mIBuffer.GetBytes(), 0, (int)Math.Min(mIBuffer.GetSize(), client.Available), SocketFlags.None);
+						}
+						catch(SocketException e)
+						{
+							// A reset connection throws here; it is lost like any other.
+							Debug.Log(e.Message);
+						}
 						if(bytesReceived == -1)
 						{
 							baselogic.onConnectionLost();
@@ -170,7 +178,7 @@ namespace ZalroRia {
 					}
 					Protocol proto = null;
 					// Decodes every complete frame in the stream; Decode returns null when a frame
-					// is incomplete or its ID is unknown.
+					// is incomplete, and passes over a frame whose ID is unknown.
 					while((proto = Decode()) != null){
 						OnProtocol(proto);						
 					}
@@ -202,9 +210,9 @@ namespace ZalroRia {
 						closeSocket();
 						return;
 					}
-					// The whole buffer is dropped even if Send accepted fewer bytes than it holds;
-					// SendReady then refills from the queue.
-					mOBuffer.mPos = 0;
+					// Only the bytes Send accepted are dropped; the rest go first on a later update,
+					// and SendReady refills from the queue once the buffer is empty.
+					mOBuffer.Erase(0, (uint)bytesSent);
 					SendReady();
 				}
 			}
@@ -212,16 +220,22 @@ namespace ZalroRia {
 		
 		private void Connected(IAsyncResult iar)
 		{
+			// The socket that began this connect; closeSocket may have closed it since, and then
+			// its result is dropped.
+			Socket socket = (Socket)iar.AsyncState;
 			try{
-				client.EndConnect( iar );
+				socket.EndConnect( iar );
 			}catch(SocketException e)
 			{
+				if(socket != client)
+					return;
 				// Stored for the main thread, which reads it only after seeing the fail event.
 				mErrorCode = (int)e.ErrorCode;
 				mConnectFail.Set();
 				return;
 			}
-			mConnectSuccess.Set();
+			if(socket == client)
+				mConnectSuccess.Set();
 		}
 
 		/// <summary>
@@ -290,8 +304,8 @@ namespace ZalroRia {
 		private ByteArray data = new ByteArray(2048);
 		/// <summary>
 		/// Frame layout read here: one ID byte, then a length-prefixed body read by PopValueEx. The
-		/// first pass only peeks and rolls back, so no bytes are consumed until the ID is known and
-		/// the whole frame is present.
+		/// first pass only peeks and rolls back, so no bytes are consumed until the whole frame is
+		/// present.
 		/// </summary>
 		private Protocol Decode()
 		{
@@ -314,12 +328,10 @@ namespace ZalroRia {
 				}
 				mIStream.Rollback();
 				
-				// An unregistered ID leaves the stream untouched and stops all decoding; later
-				// frames wait behind it.
-				if(!ProtocolPolicy(protoID))
-					return null;
-				
-				mPolicyChecked = true;
+				// An unregistered ID is not refused here: its frame is read whole below and dropped,
+				// so later frames do not wait behind it.
+				if(ProtocolPolicy(protoID))
+					mPolicyChecked = true;
 			}
 			
 			data.Clear();
@@ -336,31 +348,33 @@ namespace ZalroRia {
 				return null;
 			}
 			
-			// A null result still commits, so the frame is skipped, but the decode loop then stops
-			// for this update.
+			// A null result still commits, so the frame is skipped, and decoding goes on with the
+			// next frame.
 			Protocol proto = CreateProtocol(protoID);
 	
 			if(proto != null)
 				proto.UnMarshal(data);
 			mIStream.Commit();
 			mPolicyChecked = false;
-			return proto;
+			return proto != null ? proto : Decode();
 		}
 		public void closeSocket()
 		{
 			if(client != null){
-				// Buffers are cleared and the socket closed only when connected; in every case the
-				// state goes back to IDLE.
+				// Buffers are cleared only when connected; the socket is closed in every state, so
+				// a pending connect ends with it and its events are dropped.
 				if(mState == SocketState.CONNECTED)
 				{
 					mOBuffer.Clear();
 					mOStream.Clear();
 					mIBuffer.Clear();
 					mIStream.Clear();
-					client.Close();
-					client = null;
 				}
+				client.Close();
+				client = null;
 			}
+			mConnectSuccess.Reset();
+			mConnectFail.Reset();
 			mState = SocketState.IDLE;
 		}
 	}
