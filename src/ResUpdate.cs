@@ -200,6 +200,7 @@ public class ResUpdate : MonoBehaviour
             {
                 ParameterizedThreadStart tMethod = new ParameterizedThreadStart(UnZipFile);
                 Thread t = new Thread(tMethod);
+                entryQueue = null;//the last unzip's set events must not count: wait for the new thread's own
                 t.Start(baselogic.writePath + "/" + resName + "|" + baselogic.writePath);
                 state = StartState.UnZipFile;
                 executed[6] = false;
@@ -214,6 +215,8 @@ public class ResUpdate : MonoBehaviour
                 GetLabel("progress/label").text = isApkRes ? rsConf.strExplain : rsConf.strUnZip;
                 executed[6] = true;
             }
+            if (entryQueue == null)//the unzip thread has not made its lists and events yet
+                return;
 
             int progressCall = 0;
             for (int i = 0; i < 4; i++)
