@@ -241,7 +241,11 @@ public class ResUpdate : MonoBehaviour
                 {
                     zpFile.Close();
                 }
-                if (isApkRes)
+                if (unzipFail)
+                {
+                    GetLabel("progress/label").text = rsConf.strUnZipFail;
+                }
+                else if (isApkRes)
                 {
                     mProgressBar.value = 1f;
                     FileStream fs = new FileStream(Application.persistentDataPath + "/done.txt", FileMode.Create);
@@ -786,6 +790,7 @@ public class ResUpdate : MonoBehaviour
 
     private ZipFile zpFile;
     private float zpCount = 0f;
+    private bool unzipFail = false;//set by the unzip thread when it fails
     public void UnZipFile(object arg)
     {
         string[] unzipPath = ((string)arg).Split('|');
@@ -852,7 +857,11 @@ public class ResUpdate : MonoBehaviour
         catch (IOException e)
         {
             UnityEngine.Debug.Log("解压错误" + e);
-            GetLabel("progress/label").text = rsConf.strUnZipFail;
+            unzipFail = true;
+            for (int i = 0; i < 4; i++)
+            {
+                writeEvent[i].Set();
+            }
         }
         finally
         {

@@ -209,6 +209,59 @@ public class LaunchTests
 		}
 	}
 
+	// A2, unzip error: a patch entry whose folder is a file in the write path fails the unzip; the
+	// unzip ends (its four events set), the screen says it failed, the version and the zip stay.
+	[Fact]
+	public void FailedUnzipIsShownAndKeepsTheVersion()
+	{
+		Harness.Boot();
+		UpdateServer server;
+		ResUpdate update = UpdateScreen("x20unzip", "1.0.0|1.0.1", out server);
+		string zipPath = Path.Combine(server.Root, "res", "android", "1.0.0-1.0.1.zip");
+		Directory.CreateDirectory(Path.GetDirectoryName(zipPath));
+		using (ZipArchive zip = ZipFile.Open(zipPath, ZipArchiveMode.Create)) zip.CreateEntry("assets/StreamingAssets/x20file/a.txt");
+		string blocker = baselogic.writePath + "/StreamingAssets/x20file";
+		File.WriteAllText(blocker, "");
+		try {
+			Assert.True(Harness.Frames(() => TipShown(update), 3000));
+			UICamera.Tap(update.transform.FindChild("tipframe/mButton_Update").gameObject);
+			string failed = new resupdateConfig().strUnZipFail;
+			Harness.Frames(() => update.GetLabel("progress/label").text == failed, 300);
+			Assert.True(update.writeEvent.All(e => e.WaitOne(0)));
+			Assert.Equal(failed, update.GetLabel("progress/label").text);
+			Assert.Equal("1.0.0", File.ReadAllText(Path.Combine(Application.persistentDataPath, "version.txt")));
+			Assert.True(File.Exists(baselogic.writePath + "/1.0.0-1.0.1.zip"));
+		} finally {
+			Close(update, server);
+			File.Delete(blocker);
+			File.Delete(baselogic.writePath + "/1.0.0-1.0.1.zip");
+		}
+	}
+
+	// A second update screen, window `name`, against its own update server at `versions`, after its
+	// first frame (which hides the tip and link frames).
+	static ResUpdate UpdateScreen(string name, string versions, out UpdateServer server)
+	{
+		server = new UpdateServer(Path.Combine(Harness.Run, name), 0);
+		server.Start();
+		ResUpdate update = baselogic.loadLayout("resupdateframe", null, name).GetComponent<ResUpdate>();
+		update.ServerAddrUrl = Harness.UpdateRoot(server.Root, server.Port, versions);
+		PlayerLoop.RunFrame();
+		return update;
+	}
+
+	static bool TipShown(ResUpdate update)
+	{
+		return update.transform.FindChild("tipframe").gameObject.activeSelf;
+	}
+
+	static void Close(ResUpdate update, UpdateServer server)
+	{
+		update.enabled = false;
+		baselogic.destroyWindow(update.name);
+		server.Stop();
+	}
+
 	static bool Received(int id, string text)
 	{
 		return Harness.Game.Received.Any(p => p.id == id && Encoding.UTF8.GetString(p.body).Contains(text));
