@@ -511,6 +511,7 @@ public class ResUpdate : MonoBehaviour
         else
         {
             print(downloadError);
+            GetLabel("progress/label").text = rsConf.strDownloadFail;
         }
     }
 

@@ -238,6 +238,25 @@ public class LaunchTests
 		}
 	}
 
+	// A2, newer major version: the update button downloads <version>.apk; when the server has none,
+	// the screen says the download failed.
+	[Fact]
+	public void FailedApkDownloadIsShown()
+	{
+		Harness.Boot();
+		UpdateServer server;
+		ResUpdate update = UpdateScreen("x20apk", "1.0.0|2.0.0", out server);
+		try {
+			Assert.True(Harness.Frames(() => TipShown(update), 3000));
+			UICamera.Tap(update.transform.FindChild("tipframe/mButton_Update").gameObject);
+			string failed = new resupdateConfig().strDownloadFail;
+			Assert.True(Harness.Frames(() => update.GetLabel("progress/label").text == failed, 300));
+		} finally {
+			Close(update, server);
+			File.Delete(baselogic.writePath + "/2.0.0.apk");
+		}
+	}
+
 	// A second update screen, window `name`, against its own update server at `versions`, after its
 	// first frame (which hides the tip and link frames).
 	static ResUpdate UpdateScreen(string name, string versions, out UpdateServer server)
