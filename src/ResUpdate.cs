@@ -128,6 +128,8 @@ public class ResUpdate : MonoBehaviour
         {
             if (!executed[2])
             {
+                compareResult = -1;//start clear: a channel address fetch that failed before the default one loaded set these
+                serverResVersion = null;
                 Thread getServerVersionThread = new Thread(new ThreadStart(GetServerVersion));
                 getServerVersionThread.Start();
                 GetLabel("progress/label").text = rsConf.strGetVer;

@@ -257,6 +257,25 @@ public class LaunchTests
 		}
 	}
 
+	// A2, a channel without its own ipconfig.txt: the default one is read and the version check
+	// offers the patch (no link frame).
+	[Fact]
+	public void MissingChannelAddressFileFallsBackToTheDefault()
+	{
+		Harness.Boot();
+		UpdateServer server;
+		UnityPlayerSdk.channelLabel = "x20chan";
+		ResUpdate update = UpdateScreen("x20chan", "1.0.0|1.0.1", out server);
+		GameObject link = update.transform.FindChild("linkframe").gameObject;
+		try {
+			Assert.True(Harness.Frames(() => TipShown(update) || link.activeSelf, 3000));
+			Assert.False(link.activeSelf);
+		} finally {
+			UnityPlayerSdk.channelLabel = "default";
+			Close(update, server);
+		}
+	}
+
 	// A second update screen, window `name`, against its own update server at `versions`, after its
 	// first frame (which hides the tip and link frames).
 	static ResUpdate UpdateScreen(string name, string versions, out UpdateServer server)
