@@ -226,7 +226,7 @@ public class ResUpdate : MonoBehaviour
                 progressCall += loadProgress[i];
             }
 
-            mProgressBar.value = loadProgress[4] / zpCount * 0.3f + (float)progressCall / entryQueue.Count * 0.7f;//解压进度
+            mProgressBar.value = loadProgress[4] / Mathf.Max(1f, zpCount) * 0.3f + (float)progressCall / Mathf.Max(1, entryQueue.Count) * 0.7f;//解压进度
 
             bool writeEnd = true;
 
@@ -917,6 +917,7 @@ public class ResUpdate : MonoBehaviour
                 }
                 fs.Flush();
                 fs.Close();
+                stream.Close();
 
                 selectEntryIndex++;
                 selectRead--;
@@ -977,7 +978,7 @@ public class ResUpdate : MonoBehaviour
             response.Close();
             return result;
         }
-        catch (WebException e)
+        catch (Exception e)
         {
             UnityEngine.Debug.Log(e);
             compareResult = 0;

@@ -410,7 +410,7 @@ public class uiparent : MonoBehaviour
 				Monitor.Exit (mLockHttp);
 				return;
 			}
-			catch (WebException e)
+			catch (Exception e)
 			{
 				Debug.Log(e);
 				myrq.Abort();
