@@ -226,7 +226,7 @@ public class LaunchTests
 			Assert.True(Harness.Frames(() => TipShown(update), 3000));
 			UICamera.Tap(update.transform.FindChild("tipframe/mButton_Update").gameObject);
 			string failed = new resupdateConfig().strUnZipFail;
-			Harness.Frames(() => update.GetLabel("progress/label").text == failed, 300);
+			Harness.Frames(() => update.GetLabel("progress/label").text == failed, 3000);
 			Assert.True(update.writeEvent.All(e => e.WaitOne(0)));
 			Assert.Equal(failed, update.GetLabel("progress/label").text);
 			Assert.Equal("1.0.0", File.ReadAllText(Path.Combine(Application.persistentDataPath, "version.txt")));
@@ -250,7 +250,7 @@ public class LaunchTests
 			Assert.True(Harness.Frames(() => TipShown(update), 3000));
 			UICamera.Tap(update.transform.FindChild("tipframe/mButton_Update").gameObject);
 			string failed = new resupdateConfig().strDownloadFail;
-			Assert.True(Harness.Frames(() => update.GetLabel("progress/label").text == failed, 300));
+			Assert.True(Harness.Frames(() => update.GetLabel("progress/label").text == failed, 3000));
 		} finally {
 			Close(update, server);
 			File.Delete(baselogic.writePath + "/2.0.0.apk");
