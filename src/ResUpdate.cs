@@ -128,6 +128,8 @@ public class ResUpdate : MonoBehaviour
         {
             if (!executed[2])
             {
+                compareResult = -1;//start clear: a channel address fetch that failed before the default one loaded set these
+                serverResVersion = null;
                 Thread getServerVersionThread = new Thread(new ThreadStart(GetServerVersion));
                 getServerVersionThread.Start();
                 GetLabel("progress/label").text = rsConf.strGetVer;
@@ -200,6 +202,7 @@ public class ResUpdate : MonoBehaviour
             {
                 ParameterizedThreadStart tMethod = new ParameterizedThreadStart(UnZipFile);
                 Thread t = new Thread(tMethod);
+                entryQueue = null;//the last unzip's set events must not count: wait for the new thread's own
                 t.Start(baselogic.writePath + "/" + resName + "|" + baselogic.writePath);
                 state = StartState.UnZipFile;
                 executed[6] = false;
@@ -214,6 +217,8 @@ public class ResUpdate : MonoBehaviour
                 GetLabel("progress/label").text = isApkRes ? rsConf.strExplain : rsConf.strUnZip;
                 executed[6] = true;
             }
+            if (entryQueue == null)//the unzip thread has not made its lists and events yet
+                return;
 
             int progressCall = 0;
             for (int i = 0; i < 4; i++)
@@ -221,7 +226,7 @@ public class ResUpdate : MonoBehaviour
                 progressCall += loadProgress[i];
             }
 
-            mProgressBar.value = loadProgress[4] / zpCount * 0.3f + (float)progressCall / entryQueue.Count * 0.7f;//解压进度
+            mProgressBar.value = loadProgress[4] / Mathf.Max(1f, zpCount) * 0.3f + (float)progressCall / Mathf.Max(1, entryQueue.Count) * 0.7f;//解压进度
 
             bool writeEnd = true;
 
@@ -238,7 +243,11 @@ public class ResUpdate : MonoBehaviour
                 {
                     zpFile.Close();
                 }
-                if (isApkRes)
+                if (unzipFail)
+                {
+                    GetLabel("progress/label").text = rsConf.strUnZipFail;
+                }
+                else if (isApkRes)
                 {
                     mProgressBar.value = 1f;
                     FileStream fs = new FileStream(Application.persistentDataPath + "/done.txt", FileMode.Create);
@@ -504,6 +513,7 @@ public class ResUpdate : MonoBehaviour
         else
         {
             print(downloadError);
+            GetLabel("progress/label").text = rsConf.strDownloadFail;
         }
     }
 
@@ -783,6 +793,7 @@ public class ResUpdate : MonoBehaviour
 
     private ZipFile zpFile;
     private float zpCount = 0f;
+    private bool unzipFail = false;//set by the unzip thread when it fails
     public void UnZipFile(object arg)
     {
         string[] unzipPath = ((string)arg).Split('|');
@@ -849,7 +860,11 @@ public class ResUpdate : MonoBehaviour
         catch (IOException e)
         {
             UnityEngine.Debug.Log("解压错误" + e);
-            GetLabel("progress/label").text = rsConf.strUnZipFail;
+            unzipFail = true;
+            for (int i = 0; i < 4; i++)
+            {
+                writeEvent[i].Set();
+            }
         }
         finally
         {
@@ -902,6 +917,7 @@ public class ResUpdate : MonoBehaviour
                 }
                 fs.Flush();
                 fs.Close();
+                stream.Close();
 
                 selectEntryIndex++;
                 selectRead--;
@@ -962,7 +978,7 @@ public class ResUpdate : MonoBehaviour
             response.Close();
             return result;
         }
-        catch (WebException e)
+        catch (Exception e)
         {
             UnityEngine.Debug.Log(e);
             compareResult = 0;
