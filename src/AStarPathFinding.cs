@@ -184,7 +184,8 @@ public class AStarPathFinding
             }
             mTempRoadList.Clear();
             mRoadStartNode.nextList.Sort(nodeCompare);
-            if (mRoadStartNode.nextList.Count > 0)
+            // Road search needs an end road node too; without one the grid search is used.
+            if (mRoadStartNode.nextList.Count > 0 && mRoadEndNode != null)
             {
                 mFindRoadNode = true;
             }

@@ -64,9 +64,9 @@ public class WorldTests
 		return double.Parse(s, CultureInfo.InvariantCulture);
 	}
 
-	static void LoadScene()
+	static void LoadScene(string res = "w10s")
 	{
-		Harness.Lua("System.createScene('w10s', 101)");
+		Harness.Lua("System.createScene('" + res + "', 101)");
 		Assert.True(Harness.Frames(() => Convert.ToDouble(Harness.Lua("return System.getLoadPercent()")) >= 1, 200));
 	}
 
@@ -236,6 +236,21 @@ public class WorldTests
 		string[] path = ((string)Harness.Lua("return w10path()")).Split(' ');
 		Assert.Contains("10,1", path);
 		Assert.Equal("1,10", path.Last());
+		Harness.Lua("System.stop(10001)");
+	}
+
+	// A far target with no road node nearer to the start than itself (scene x21b: a wall at x 8
+	// with a gap at z 3, a road only at the far corner) is found by the grid search.
+	[Fact]
+	public void FarTargetWithNoRoadEndTakesTheGrid()
+	{
+		Setup();
+		LoadScene("x21b");
+		Actor("local", 10001, 0, 0);
+		Harness.Lua("System.moveTarget(17, 0)");
+		string[] path = ((string)Harness.Lua("return w10path()")).Split(' ');
+		Assert.Contains("8,3", path);
+		Assert.Equal("17,0", path.Last());
 		Harness.Lua("System.stop(10001)");
 	}
 
