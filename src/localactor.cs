@@ -159,6 +159,10 @@ public class localactor : MonoBehaviour
 			mNameLabel.height = 66;
 			mNameLabel.depth = 2;
 		}
+		// A model without a name slot gets no label, and so no badges either.
+		if(mNameLabel == null) {
+			return;
+		}
 		mNameLabel.text = name;
 		mNameLabel.color = color;
 		// Titles stack from half the printed name height, so this must be refreshed whenever the

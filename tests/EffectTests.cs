@@ -409,4 +409,30 @@ public class EffectTests
 			Harness.Lua("System.saveSoundVolumeFile('silentMode', 0) System.saveSoundVolumeFile('music', 1) System.actorSound(12003, nil)");
 		}
 	}
+
+	// D13: a hero whose model (w10h) has no name slot takes a name without error and shows none.
+	[Fact]
+	public void OverheadUIOnActorsWithoutSlots()
+	{
+		World();
+		GameObject hero = pad.sHero;
+		localactor heroComp = pad.sHeroComp;
+		long heroId = pad.sHeroID;
+		Transform cam = baselogic.mCamera.transform;
+		Vector3 camPos = cam.position;
+		Quaternion camRot = cam.rotation;
+		try {
+			Harness.Lua("System.createActorAsync('local', 21001, 'npc', 'w10h', nil, nil, nil, 5, 5, 0, 1, false, 5, nil, 1, 1, 1, nil, nil, nil, 'w12_onload')");
+			Assert.True(Harness.Frames(() => Harness.Lua("return w12_loaded[21001]") != null, 100));
+			Assert.Equal(true, Harness.Lua("return (pcall(System.hangName, 21001, 'x21b', 1, 1, 1, '2', 'x21brel'))"));
+			Assert.Null(NameList.FindChild("21001_name"));
+		} finally {
+			Harness.Lua("System.destroyActor(21001)");
+			pad.sHero = hero;
+			pad.sHeroComp = heroComp;
+			pad.sHeroID = heroId;
+			cam.position = camPos;
+			cam.rotation = camRot;
+		}
+	}
 }
