@@ -643,7 +643,8 @@ public class remoteactor : MonoBehaviour
 		if (mHPBarSlot == null)
 		{
 			Transform trans = transform.FindChild("slot_hpbar");
-			mHPBarSlot = trans.gameObject;
+			if (trans != null)
+				mHPBarSlot = trans.gameObject;
 		}
 		
 		// Stage selects the bar colour: stages 1..n cycle through the four sprites, so stage 5
@@ -1031,7 +1032,7 @@ public class remoteactor : MonoBehaviour
 		}
 		
 		// HPBar
-		if (mHPBarShow && baselogic.mCamera != null && localactor.mUIParent != null)
+		if (mHPBarShow && mHPBarSlot != null && baselogic.mCamera != null && localactor.mUIParent != null)
 		{
 			// The three HP bar layers share one projected position so the fill, the previous-stage
 			// back layer and the frame stay stacked.

@@ -410,7 +410,8 @@ public class EffectTests
 		}
 	}
 
-	// D13: a hero whose model (w10h) has no name slot takes a name without error and shows none.
+	// D13: a hero and a remote actor whose model (w10h) has no name or hp bar slot take a name and
+	// an hp bar without error and show none; the remote one still walks.
 	[Fact]
 	public void OverheadUIOnActorsWithoutSlots()
 	{
@@ -426,8 +427,14 @@ public class EffectTests
 			Assert.True(Harness.Frames(() => Harness.Lua("return w12_loaded[21001]") != null, 100));
 			Assert.Equal(true, Harness.Lua("return (pcall(System.hangName, 21001, 'x21b', 1, 1, 1, '2', 'x21brel'))"));
 			Assert.Null(NameList.FindChild("21001_name"));
+
+			Harness.Lua("System.createActorAsync('remote', 21002, 'npc', 'w10h', nil, nil, nil, 5, 5, 0, 1, false, 5, nil, 1, 1, 1, nil, nil, nil, 'w12_onload')");
+			Assert.True(Harness.Frames(() => Harness.Lua("return w12_loaded[21002]") != null, 100));
+			Assert.Equal(true, Harness.Lua("return (pcall(System.hangHPBar, 21002, 0.5, 1))"));
+			Harness.Lua("System.remoteMove(21002, 6, 5, true, 5)");
+			WithScene(() => Assert.True(Harness.Frames(() => (double)Harness.Lua("return (System.getActorPosition(21002))") > 5.9, 40)));
 		} finally {
-			Harness.Lua("System.destroyActor(21001)");
+			Harness.Lua("System.destroyActor(21001) System.destroyActor(21002)");
 			pad.sHero = hero;
 			pad.sHeroComp = heroComp;
 			pad.sHeroID = heroId;
