@@ -230,7 +230,7 @@ public class localactor : MonoBehaviour
 
 	public void unHangTitle(string type)
 	{
-		if(type.CompareTo("Label") == 0){
+		if(type.CompareTo("Label") == 0 && mNameLabel != null){
 			titleInitHeight = mNameLabel.printedSize.y / 2;
 		}
 		for (int i = 0; i < mTitleObj.Count; i++){
@@ -259,6 +259,10 @@ public class localactor : MonoBehaviour
 				mTitleObj.RemoveAt(i);
 				break;
 			}
+		}
+		// Titles hang on the name label; an actor without one shows none.
+		if(mNameObject == null) {
+			return;
 		}
 		GameObject titleEffect = new GameObject(type);
 		titleEffect.layer = baselogic.UILayer;

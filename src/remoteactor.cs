@@ -397,7 +397,7 @@ public class remoteactor : MonoBehaviour
 	
 	public void unHangTitle(string type)
 	{
-		if (0 == type.CompareTo("Label"))
+		if (0 == type.CompareTo("Label") && mNameLabel != null)
 		{
 			titleInitHeight = mNameLabel.printedSize.y/2;
 		}
@@ -478,6 +478,10 @@ public class remoteactor : MonoBehaviour
 		      break;
 		    }
 		}	
+		
+		// Titles hang on the name label; an actor without one shows none.
+		if (mNameObject == null)
+			return;
 		
 		GameObject obj = new GameObject(type);
 		obj.layer = baselogic.UILayer;

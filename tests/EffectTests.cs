@@ -410,8 +410,8 @@ public class EffectTests
 		}
 	}
 
-	// D13: a hero and a remote actor whose model (w10h) has no name or hp bar slot take a name and
-	// an hp bar without error and show none; the remote one still walks.
+	// D13: a hero and a remote actor whose model (w10h) has no name or hp bar slot take a name,
+	// titles and an hp bar without error and show none; the remote one still walks.
 	[Fact]
 	public void OverheadUIOnActorsWithoutSlots()
 	{
@@ -433,6 +433,7 @@ public class EffectTests
 			Assert.Equal(true, Harness.Lua("return (pcall(System.hangHPBar, 21002, 0.5, 1))"));
 			Harness.Lua("System.remoteMove(21002, 6, 5, true, 5)");
 			WithScene(() => Assert.True(Harness.Frames(() => (double)Harness.Lua("return (System.getActorPosition(21002))") > 5.9, 40)));
+			Assert.Equal(true, Harness.Lua("return (pcall(function() for _, id in ipairs({ 21001, 21002 }) do System.hangTitle(id, 'x21bt', 1, 'ui1:ui1') System.unhangUnionTitle(id) end end))"));
 		} finally {
 			Harness.Lua("System.destroyActor(21001) System.destroyActor(21002)");
 			pad.sHero = hero;
