@@ -1046,6 +1046,13 @@ public class baselogic
 			nextChild.name = winName + (i+1);
 			nextChild.transform.localPosition = new Vector3(posx, posy, 0);
 			buildUICache(nextChild);
+			// A clone carries the first node's atlas names, so it takes its own reference to each.
+			uidata[] datas = nextChild.GetComponentsInChildren<uidata>();
+			for(int j = 0; j < datas.Length; j++) {
+				for(int k = 0; k < datas[j].mAtlas.Count; k++) {
+					getAtlas(datas[j].mAtlas[k]);
+				}
+			}
 
 			if(isbag)
 			{

@@ -84,11 +84,12 @@ public class UiTests
 
 	// C2: createMultiItemNode places `node` layouts row-major from the start position, names them
 	// from 1, puts the marker frame on each, binds the event and gives bag nodes their slot number;
-	// createOneItemNode places one node.
+	// createOneItemNode places one node. Destroying the grid gives back the node atlas's references.
 	[Fact]
 	public void ItemNodesFillAGrid()
 	{
 		Boot();
+		uint ui1 = Refs("ui1");
 		Lua("Window.createWindow('u8frame', 'u8grid', 0, 0, 1, nil)\n" +
 			"Window.createMultiItemNode('u8n', 10, 20, 5, 'u8grid', 50, -60, 0, 5, 2, 'OnClick', 'u8_click', 3, true, 'bind|u8atlas:b|1|2|30|40', '', '')\n" +
 			"Window.createOneItemNode('u8one', 4, 5, 2, 'u8grid', '', '', 7, '', '', '')");
@@ -115,6 +116,7 @@ public class UiTests
 		UICamera.Tap(Harness.Win("u8grid/u8n4"));
 		Assert.StartsWith("click u8grid/u8n4 ", Log());
 		Lua("Window.destroyWindow('u8grid')");
+		Assert.Equal(ui1, Refs("ui1"));
 	}
 
 	// C2: item nodes made in a uiview sit in its content, and their marker frames go on them there,
