@@ -906,6 +906,7 @@ public class baselogic
 			}
 			UISprite sprite = frame.GetComponent<UISprite>();
 			sprite.atlas = getAtlas(atlasdata[0]);
+			frame.GetComponent<uidata>().mAtlas.Add(atlasdata[0]);
 			sprite.spriteName = atlasdata[1];
 			sprite.width = int.Parse(datas[4]);
 			sprite.height = int.Parse(datas[5]);
@@ -924,6 +925,7 @@ public class baselogic
 			}
 			UISprite sprite = frame.GetComponent<UISprite>();
 			sprite.atlas = getAtlas(atlasdata[0]);
+			frame.GetComponent<uidata>().mAtlas.Add(atlasdata[0]);
 			sprite.spriteName = atlasdata[1];
 			sprite.width = int.Parse(datas[4]);
 			sprite.height = int.Parse(datas[5]);
@@ -942,6 +944,7 @@ public class baselogic
 			}
 			UISprite sprite = frame.GetComponent<UISprite>();
 			sprite.atlas = getAtlas(atlasdata[0]);
+			frame.GetComponent<uidata>().mAtlas.Add(atlasdata[0]);
 			sprite.spriteName = atlasdata[1];
 			sprite.width = int.Parse(datas[4]);
 			sprite.height = int.Parse(datas[5]);
@@ -986,6 +989,7 @@ public class baselogic
 			}
 			UISprite sprite = frame.GetComponent<UISprite>();
 			sprite.atlas = getAtlas(atlasdata[0]);
+			frame.GetComponent<uidata>().mAtlas.Add(atlasdata[0]);
 			sprite.spriteName = atlasdata[1];
 			sprite.width = int.Parse(datas[4]);
 			sprite.height = int.Parse(datas[5]);
@@ -1004,6 +1008,7 @@ public class baselogic
 			}
 			UISprite sprite = frame.GetComponent<UISprite>();
 			sprite.atlas = getAtlas(atlasdata[0]);
+			frame.GetComponent<uidata>().mAtlas.Add(atlasdata[0]);
 			sprite.spriteName = atlasdata[1];
 			sprite.width = int.Parse(datas[4]);
 			sprite.height = int.Parse(datas[5]);
@@ -1022,6 +1027,7 @@ public class baselogic
 			}
 			UISprite sprite = frame.GetComponent<UISprite>();
 			sprite.atlas = getAtlas(atlasdata[0]);
+			frame.GetComponent<uidata>().mAtlas.Add(atlasdata[0]);
 			sprite.spriteName = atlasdata[1];
 			sprite.width = int.Parse(datas[4]);
 			sprite.height = int.Parse(datas[5]);
@@ -3200,17 +3206,16 @@ public class baselogic
                             if (soundType == xe.GetAttribute("type") && soundType == "music")
                             {
                                 node.InnerText = mSoundVolume.ToString();
-                                // In silent mode musicVolume is kept at 0, but the music source is
-                                // still set to the new value.
+                                // In silent mode musicVolume and the music sources are kept at 0.
                                 musicVolume = silentMode == 1 ? 0f : mSoundVolume;
-                                baselogic.SetVolume(baselogic.musicList, mSoundVolume);
+                                baselogic.SetVolume(baselogic.musicList, musicVolume);
                                 break;
                             }
                             else if (soundType == xe.GetAttribute("type") && soundType == "effect")
                             {
                                 node.InnerText = mSoundVolume.ToString();
                                 baselogic.soundEffectVolume = mSoundVolume;
-                                baselogic.SetVolume(baselogic.soundEffectList, mSoundVolume);
+                                baselogic.SetVolume(baselogic.soundEffectList, silentMode == 1 ? 0f : mSoundVolume);
                                 break;
                             }
                             else if (soundType == xe.GetAttribute("type") && soundType == "silentMode")

@@ -245,7 +245,7 @@ public class localactor : MonoBehaviour
 		for (int i = 0; i < mTitleObj.Count; i++){
 			titleeffect effect = (titleeffect)mTitleObj[i];
 			effect.mTitle.transform.localPosition = new Vector3(0, lastTitleHeight + effect.mHeight * 0.5f, 0);
-			lastTitleHeight += effect.mHeight + 5;
+			lastTitleHeight += effect.mType == "Label" ? effect.mHeight + 5 : effect.mHeight;
 		}
 	}
 	

@@ -420,7 +420,7 @@ public class remoteactor : MonoBehaviour
 		    titleeffect effect = (titleeffect)mTitleObj[index];
 		    baselogic.tempVec.Set(0, height + effect.mHeight * 0.5f, 0);
 		    effect.mTitle.transform.localPosition = baselogic.tempVec;	
-		    height += effect.mHeight + 5;
+		    height += effect.mType == "Label" ? effect.mHeight + 5 : effect.mHeight;
 		}	
 	}
 	
@@ -904,6 +904,8 @@ public class remoteactor : MonoBehaviour
 			
 			if (mViewType == "dropnpc")
 			{
+				if (mBackSprite != null)
+					DestroyObject(mBackSprite);
 				mBackSprite = new GameObject("Background");
                 Transform trans = mBackSprite.transform;
                 trans.parent = mNameObject.transform;
