@@ -159,6 +159,10 @@ public class localactor : MonoBehaviour
 			mNameLabel.height = 66;
 			mNameLabel.depth = 2;
 		}
+		// A model without a name slot gets no label, and so no badges either.
+		if(mNameLabel == null) {
+			return;
+		}
 		mNameLabel.text = name;
 		mNameLabel.color = color;
 		// Titles stack from half the printed name height, so this must be refreshed whenever the
@@ -226,7 +230,7 @@ public class localactor : MonoBehaviour
 
 	public void unHangTitle(string type)
 	{
-		if(type.CompareTo("Label") == 0){
+		if(type.CompareTo("Label") == 0 && mNameLabel != null){
 			titleInitHeight = mNameLabel.printedSize.y / 2;
 		}
 		for (int i = 0; i < mTitleObj.Count; i++){
@@ -241,7 +245,7 @@ public class localactor : MonoBehaviour
 		for (int i = 0; i < mTitleObj.Count; i++){
 			titleeffect effect = (titleeffect)mTitleObj[i];
 			effect.mTitle.transform.localPosition = new Vector3(0, lastTitleHeight + effect.mHeight * 0.5f, 0);
-			lastTitleHeight += effect.mHeight + 5;
+			lastTitleHeight += effect.mType == "Label" ? effect.mHeight + 5 : effect.mHeight;
 		}
 	}
 	
@@ -255,6 +259,10 @@ public class localactor : MonoBehaviour
 				mTitleObj.RemoveAt(i);
 				break;
 			}
+		}
+		// Titles hang on the name label; an actor without one shows none.
+		if(mNameObject == null) {
+			return;
 		}
 		GameObject titleEffect = new GameObject(type);
 		titleEffect.layer = baselogic.UILayer;

@@ -397,7 +397,7 @@ public class remoteactor : MonoBehaviour
 	
 	public void unHangTitle(string type)
 	{
-		if (0 == type.CompareTo("Label"))
+		if (0 == type.CompareTo("Label") && mNameLabel != null)
 		{
 			titleInitHeight = mNameLabel.printedSize.y/2;
 		}
@@ -420,7 +420,7 @@ public class remoteactor : MonoBehaviour
 		    titleeffect effect = (titleeffect)mTitleObj[index];
 		    baselogic.tempVec.Set(0, height + effect.mHeight * 0.5f, 0);
 		    effect.mTitle.transform.localPosition = baselogic.tempVec;	
-		    height += effect.mHeight + 5;
+		    height += effect.mType == "Label" ? effect.mHeight + 5 : effect.mHeight;
 		}	
 	}
 	
@@ -478,6 +478,10 @@ public class remoteactor : MonoBehaviour
 		      break;
 		    }
 		}	
+		
+		// Titles hang on the name label; an actor without one shows none.
+		if (mNameObject == null)
+			return;
 		
 		GameObject obj = new GameObject(type);
 		obj.layer = baselogic.UILayer;
@@ -643,7 +647,8 @@ public class remoteactor : MonoBehaviour
 		if (mHPBarSlot == null)
 		{
 			Transform trans = transform.FindChild("slot_hpbar");
-			mHPBarSlot = trans.gameObject;
+			if (trans != null)
+				mHPBarSlot = trans.gameObject;
 		}
 		
 		// Stage selects the bar colour: stages 1..n cycle through the four sprites, so stage 5
@@ -899,6 +904,8 @@ public class remoteactor : MonoBehaviour
 			
 			if (mViewType == "dropnpc")
 			{
+				if (mBackSprite != null)
+					DestroyObject(mBackSprite);
 				mBackSprite = new GameObject("Background");
                 Transform trans = mBackSprite.transform;
                 trans.parent = mNameObject.transform;
@@ -1031,7 +1038,7 @@ public class remoteactor : MonoBehaviour
 		}
 		
 		// HPBar
-		if (mHPBarShow && baselogic.mCamera != null && localactor.mUIParent != null)
+		if (mHPBarShow && mHPBarSlot != null && baselogic.mCamera != null && localactor.mUIParent != null)
 		{
 			// The three HP bar layers share one projected position so the fill, the previous-stage
 			// back layer and the frame stay stacked.

@@ -409,4 +409,38 @@ public class EffectTests
 			Harness.Lua("System.saveSoundVolumeFile('silentMode', 0) System.saveSoundVolumeFile('music', 1) System.actorSound(12003, nil)");
 		}
 	}
+
+	// D13: a hero and a remote actor whose model (w10h) has no name or hp bar slot take a name,
+	// titles and an hp bar without error and show none; the remote one still walks.
+	[Fact]
+	public void OverheadUIOnActorsWithoutSlots()
+	{
+		World();
+		GameObject hero = pad.sHero;
+		localactor heroComp = pad.sHeroComp;
+		long heroId = pad.sHeroID;
+		Transform cam = baselogic.mCamera.transform;
+		Vector3 camPos = cam.position;
+		Quaternion camRot = cam.rotation;
+		try {
+			Harness.Lua("System.createActorAsync('local', 21001, 'npc', 'w10h', nil, nil, nil, 5, 5, 0, 1, false, 5, nil, 1, 1, 1, nil, nil, nil, 'w12_onload')");
+			Assert.True(Harness.Frames(() => Harness.Lua("return w12_loaded[21001]") != null, 100));
+			Assert.Equal(true, Harness.Lua("return (pcall(System.hangName, 21001, 'x21b', 1, 1, 1, '2', 'x21brel'))"));
+			Assert.Null(NameList.FindChild("21001_name"));
+
+			Harness.Lua("System.createActorAsync('remote', 21002, 'npc', 'w10h', nil, nil, nil, 5, 5, 0, 1, false, 5, nil, 1, 1, 1, nil, nil, nil, 'w12_onload')");
+			Assert.True(Harness.Frames(() => Harness.Lua("return w12_loaded[21002]") != null, 100));
+			Assert.Equal(true, Harness.Lua("return (pcall(System.hangHPBar, 21002, 0.5, 1))"));
+			Harness.Lua("System.remoteMove(21002, 6, 5, true, 5)");
+			WithScene(() => Assert.True(Harness.Frames(() => (double)Harness.Lua("return (System.getActorPosition(21002))") > 5.9, 40)));
+			Assert.Equal(true, Harness.Lua("return (pcall(function() for _, id in ipairs({ 21001, 21002 }) do System.hangTitle(id, 'x21bt', 1, 'ui1:ui1') System.unhangUnionTitle(id) end end))"));
+		} finally {
+			Harness.Lua("System.destroyActor(21001) System.destroyActor(21002)");
+			pad.sHero = hero;
+			pad.sHeroComp = heroComp;
+			pad.sHeroID = heroId;
+			cam.position = camPos;
+			cam.rotation = camRot;
+		}
+	}
 }
