@@ -423,19 +423,19 @@ public class EffectTests
 		Vector3 camPos = cam.position;
 		Quaternion camRot = cam.rotation;
 		try {
-			Harness.Lua("System.createActorAsync('local', 21001, 'npc', 'w10h', nil, nil, nil, 5, 5, 0, 1, false, 5, nil, 1, 1, 1, nil, nil, nil, 'w12_onload')");
-			Assert.True(Harness.Frames(() => Harness.Lua("return w12_loaded[21001]") != null, 100));
-			Assert.Equal(true, Harness.Lua("return (pcall(System.hangName, 21001, 'x21b', 1, 1, 1, '2', 'x21brel'))"));
-			Assert.Null(NameList.FindChild("21001_name"));
+			Harness.Lua("System.createActorAsync('local', 21101, 'npc', 'w10h', nil, nil, nil, 5, 5, 0, 1, false, 5, nil, 1, 1, 1, nil, nil, nil, 'w12_onload')");
+			Assert.True(Harness.Frames(() => Harness.Lua("return w12_loaded[21101]") != null, 100));
+			Assert.Equal(true, Harness.Lua("return (pcall(System.hangName, 21101, 'x21b', 1, 1, 1, '2', 'x21brel'))"));
+			Assert.Null(NameList.FindChild("21101_name"));
 
-			Harness.Lua("System.createActorAsync('remote', 21002, 'npc', 'w10h', nil, nil, nil, 5, 5, 0, 1, false, 5, nil, 1, 1, 1, nil, nil, nil, 'w12_onload')");
-			Assert.True(Harness.Frames(() => Harness.Lua("return w12_loaded[21002]") != null, 100));
-			Assert.Equal(true, Harness.Lua("return (pcall(System.hangHPBar, 21002, 0.5, 1))"));
-			Harness.Lua("System.remoteMove(21002, 6, 5, true, 5)");
-			WithScene(() => Assert.True(Harness.Frames(() => (double)Harness.Lua("return (System.getActorPosition(21002))") > 5.9, 40)));
-			Assert.Equal(true, Harness.Lua("return (pcall(function() for _, id in ipairs({ 21001, 21002 }) do System.hangTitle(id, 'x21bt', 1, 'ui1:ui1') System.unhangUnionTitle(id) end end))"));
+			Harness.Lua("System.createActorAsync('remote', 21102, 'npc', 'w10h', nil, nil, nil, 5, 5, 0, 1, false, 5, nil, 1, 1, 1, nil, nil, nil, 'w12_onload')");
+			Assert.True(Harness.Frames(() => Harness.Lua("return w12_loaded[21102]") != null, 100));
+			Assert.Equal(true, Harness.Lua("return (pcall(System.hangHPBar, 21102, 0.5, 1))"));
+			Harness.Lua("System.remoteMove(21102, 6, 5, true, 5)");
+			WithScene(() => Assert.True(Harness.Frames(() => (double)Harness.Lua("return (System.getActorPosition(21102))") > 5.9, 40)));
+			Assert.Equal(true, Harness.Lua("return (pcall(function() for _, id in ipairs({ 21101, 21102 }) do System.hangTitle(id, 'x21bt', 1, 'ui1:ui1') System.unhangUnionTitle(id) end end))"));
 		} finally {
-			Harness.Lua("System.destroyActor(21001) System.destroyActor(21002)");
+			Harness.Lua("System.destroyActor(21101) System.destroyActor(21102)");
 			pad.sHero = hero;
 			pad.sHeroComp = heroComp;
 			pad.sHeroID = heroId;
