@@ -870,12 +870,7 @@ public class systemfunction {
             baselogic.SetVolume(baselogic.musicList, sMusicVolume);
             sEffectVolume = -1;
             sMusicVolume = -1;
-            // Clips that came in during the recording were only queued; they play now.
-            if (mSoundPlayList.Count > 0)
-            {
-                recordPlaySound();
-            }
-            sIsRecording = false;
+            endRecording();
         }
 
         return 0;
@@ -2994,12 +2989,7 @@ public class systemfunction {
             sMusicVolume = -1;
             baselogic.SetVolume(baselogic.soundEffectList,baselogic.soundEffectVolume);
             baselogic.SetVolume(baselogic.musicList,baselogic.musicVolume);
-            // Clips that came in during the recording were only queued; they play now.
-            if (sIsRecording && mSoundPlayList.Count > 0)
-            {
-                recordPlaySound();
-            }
-            sIsRecording = false;
+            endRecording();
         }
         return 0;
     }
@@ -3081,12 +3071,7 @@ public class systemfunction {
             baselogic.SetVolume(baselogic.musicList, baselogic.musicVolume);
         }
 
-        // Clips that came in during the recording were only queued; they play now.
-        if (sIsRecording && mSoundPlayList.Count > 0)
-        {
-            recordPlaySound();
-        }
-        sIsRecording = false;
+        endRecording();
         
         // The callback runs after the SDK finishes the recording. An empty file path means nothing
         // was recorded and no onRecordStop is fired.
@@ -3165,6 +3150,19 @@ public class systemfunction {
 
         
         return 0;
+    }
+
+    /// <summary>
+    /// Ends the recording state. Clips that came in during the recording were only queued; they
+    /// play now.
+    /// </summary>
+    private static void endRecording()
+    {
+        if (sIsRecording && mSoundPlayList.Count > 0)
+        {
+            recordPlaySound();
+        }
+        sIsRecording = false;
     }
 
     /// <summary>
