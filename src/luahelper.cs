@@ -33,13 +33,13 @@ public class luahelper
         while (LuaDLL.lua_next(lua, index) != 0)
         {
             // After lua_next the value is at -1 and the key at -2.
-            LuaTypes t1 = LuaDLL.lua_type(lua, -1);
-            LuaTypes t2 = LuaDLL.lua_type(lua, -2);
+            LuaTypes valueType = LuaDLL.lua_type(lua, -1);
+            LuaTypes keyType = LuaDLL.lua_type(lua, -2);
             // Keys that are neither numbers nor strings write no key bytes, and values of other
             // types (functions, userdata) are skipped without writing anything.
-            if (t1 == LuaTypes.LUA_TNUMBER)
+            if (valueType == LuaTypes.LUA_TNUMBER)
             {
-                if (t2 == LuaTypes.LUA_TNUMBER)
+                if (keyType == LuaTypes.LUA_TNUMBER)
                 {
                     // Numeric keys follow the same double/float split as values, e.g. key 3 is
                     // written as a float.
@@ -55,7 +55,7 @@ public class luahelper
                         stream.PushValue((float)fieldIndex);
                     }
                 }
-                else if (t2 == LuaTypes.LUA_TSTRING)
+                else if (keyType == LuaTypes.LUA_TSTRING)
                 {
                     stream.PushValue((byte)StreamValueType.SVT_String);
                     stream.PushValue(LuaDLL.lua_tostring(lua, -2));
@@ -73,9 +73,9 @@ public class luahelper
                     stream.PushValue((float)v);
                 }
             }
-            else if (t1 == LuaTypes.LUA_TBOOLEAN)
+            else if (valueType == LuaTypes.LUA_TBOOLEAN)
             {
-                if (t2 == LuaTypes.LUA_TNUMBER)
+                if (keyType == LuaTypes.LUA_TNUMBER)
                 {
                     double fieldIndex = LuaDLL.lua_tonumber(lua, -2);
                     if (Math.Abs(fieldIndex) >= DOUBLE_LIMIT)
@@ -89,7 +89,7 @@ public class luahelper
                         stream.PushValue((float)fieldIndex);
                     }
                 }
-                else if (t2 == LuaTypes.LUA_TSTRING)
+                else if (keyType == LuaTypes.LUA_TSTRING)
                 {
                     stream.PushValue((byte)StreamValueType.SVT_String);
                     stream.PushValue(LuaDLL.lua_tostring(lua, -2));
@@ -97,9 +97,9 @@ public class luahelper
                 stream.PushValue((byte)StreamValueType.SVT_Boolean);
                 stream.PushValue(LuaDLL.lua_toboolean(lua, -1));
             }
-            else if (t1 == LuaTypes.LUA_TSTRING)
+            else if (valueType == LuaTypes.LUA_TSTRING)
             {
-                if (t2 == LuaTypes.LUA_TNUMBER)
+                if (keyType == LuaTypes.LUA_TNUMBER)
                 {
                     double fieldIndex = LuaDLL.lua_tonumber(lua, -2);
                     if (Math.Abs(fieldIndex) >= DOUBLE_LIMIT)
@@ -113,7 +113,7 @@ public class luahelper
                         stream.PushValue((float)fieldIndex);
                     }
                 }
-                else if (t2 == LuaTypes.LUA_TSTRING)
+                else if (keyType == LuaTypes.LUA_TSTRING)
                 {
                     stream.PushValue((byte)StreamValueType.SVT_String);
                     stream.PushValue(LuaDLL.lua_tostring(lua, -2));
@@ -121,9 +121,9 @@ public class luahelper
                 stream.PushValue((byte)StreamValueType.SVT_String);
                 stream.PushValue(LuaDLL.lua_tostring(lua, -1));
             }
-            else if (t1 == LuaTypes.LUA_TTABLE)
+            else if (valueType == LuaTypes.LUA_TTABLE)
             {
-                if (t2 == LuaTypes.LUA_TNUMBER)
+                if (keyType == LuaTypes.LUA_TNUMBER)
                 {
                     double fieldIndex = LuaDLL.lua_tonumber(lua, -2);
                     if (Math.Abs(fieldIndex) >= DOUBLE_LIMIT)
@@ -137,7 +137,7 @@ public class luahelper
                         stream.PushValue((float)fieldIndex);
                     }
                 }
-                else if (t2 == LuaTypes.LUA_TSTRING)
+                else if (keyType == LuaTypes.LUA_TSTRING)
                 {
                     stream.PushValue((byte)StreamValueType.SVT_String);
                     stream.PushValue(LuaDLL.lua_tostring(lua, -2));
@@ -290,111 +290,111 @@ public class luahelper
             throw new LuaException("Lua stack overflow");
         }
         luaBeginTable(lua);
-        byte valueType = (byte)StreamValueType.SVT_None;
-        stream.PopValue(ref valueType);
-        while (valueType != (byte)StreamValueType.SVT_Table_End)
+        byte keyType = (byte)StreamValueType.SVT_None;
+        stream.PopValue(ref keyType);
+        while (keyType != (byte)StreamValueType.SVT_Table_End)
         {
             string stringKey = string.Empty;
             double doubleKey = 0;
             float floatKey = 0;
             // A key type other than these three leaves every key empty, and the value is then read
             // but not stored.
-            if (valueType == (byte)StreamValueType.SVT_Double)
+            if (keyType == (byte)StreamValueType.SVT_Double)
             {
                 stream.PopValue(ref doubleKey);
             }
-            else if (valueType == (byte)StreamValueType.SVT_Float)
+            else if (keyType == (byte)StreamValueType.SVT_Float)
             {
                 stream.PopValue(ref floatKey);
             }
-            else if (valueType == (byte)StreamValueType.SVT_String)
+            else if (keyType == (byte)StreamValueType.SVT_String)
             {
                 stream.PopValue(ref stringKey);
             }
 
-            byte valueDataType = (byte)StreamValueType.SVT_None;
-            stream.PopValue(ref valueDataType);
-            if (valueDataType == (byte)StreamValueType.SVT_Double)
+            byte valueType = (byte)StreamValueType.SVT_None;
+            stream.PopValue(ref valueType);
+            if (valueType == (byte)StreamValueType.SVT_Double)
             {
                 double value = 0;
                 stream.PopValue(ref value);
-                if (valueType == (byte)StreamValueType.SVT_String)
+                if (keyType == (byte)StreamValueType.SVT_String)
                 {
                     luaPushField(lua, stringKey, value);
                 }
-                else if (valueType == (byte)StreamValueType.SVT_Double)
+                else if (keyType == (byte)StreamValueType.SVT_Double)
                 {
                     luaPushField(lua, doubleKey, value);
                 }
-                else if (valueType == (byte)StreamValueType.SVT_Float)
+                else if (keyType == (byte)StreamValueType.SVT_Float)
                 {
                     luaPushField(lua, floatKey, value);
                 }
             }
-            else if (valueDataType == (byte)StreamValueType.SVT_Float)
+            else if (valueType == (byte)StreamValueType.SVT_Float)
             {
                 float value = 0;
                 stream.PopValue(ref value);
-                if (valueType == (byte)StreamValueType.SVT_String)
+                if (keyType == (byte)StreamValueType.SVT_String)
                 {
                     luaPushField(lua, stringKey, value);
                 }
-                else if (valueType == (byte)StreamValueType.SVT_Double)
+                else if (keyType == (byte)StreamValueType.SVT_Double)
                 {
                     luaPushField(lua, doubleKey, value);
                 }
-                else if (valueType == (byte)StreamValueType.SVT_Float)
+                else if (keyType == (byte)StreamValueType.SVT_Float)
                 {
                     luaPushField(lua, floatKey, value);
                 }
             }
-            else if (valueDataType == (byte)StreamValueType.SVT_Boolean)
+            else if (valueType == (byte)StreamValueType.SVT_Boolean)
             {
                 bool value = false;
                 stream.PopValue(ref value);
-                if (valueType == (byte)StreamValueType.SVT_String)
+                if (keyType == (byte)StreamValueType.SVT_String)
                 {
                     luaPushField(lua, stringKey, value);
                 }
-                else if (valueType == (byte)StreamValueType.SVT_Double)
+                else if (keyType == (byte)StreamValueType.SVT_Double)
                 {
                     luaPushField(lua, doubleKey, value);
                 }
-                else if (valueType == (byte)StreamValueType.SVT_Float)
+                else if (keyType == (byte)StreamValueType.SVT_Float)
                 {
                     luaPushField(lua, floatKey, value);
                 }
             }
-            else if (valueDataType == (byte)StreamValueType.SVT_String)
+            else if (valueType == (byte)StreamValueType.SVT_String)
             {
                 string value = string.Empty;
                 stream.PopValue(ref value);
-                if (valueType == (byte)StreamValueType.SVT_String)
+                if (keyType == (byte)StreamValueType.SVT_String)
                 {
                     luaPushField(lua, stringKey, value);
                 }
-                else if (valueType == (byte)StreamValueType.SVT_Double)
+                else if (keyType == (byte)StreamValueType.SVT_Double)
                 {
                     luaPushField(lua, doubleKey, value);
                 }
-                else if (valueType == (byte)StreamValueType.SVT_Float)
+                else if (keyType == (byte)StreamValueType.SVT_Float)
                 {
                     luaPushField(lua, floatKey, value);
                 }
             }
-            else if (valueDataType == (byte)StreamValueType.SVT_Table)
+            else if (valueType == (byte)StreamValueType.SVT_Table)
             {
                 // The key has to be pushed before the nested table is built on top of it, so
                 // settable finds key at -2 and value at -1.
-                if (valueType == (byte)StreamValueType.SVT_String)
+                if (keyType == (byte)StreamValueType.SVT_String)
                 {
                     LuaDLL.lua_pushstring(lua, stringKey);
                 }
-                else if (valueType == (byte)StreamValueType.SVT_Double)
+                else if (keyType == (byte)StreamValueType.SVT_Double)
                 {
                     LuaDLL.lua_pushnumber(lua, doubleKey);
                 }
-                else if (valueType == (byte)StreamValueType.SVT_Float)
+                else if (keyType == (byte)StreamValueType.SVT_Float)
                 {
                     LuaDLL.lua_pushnumber(lua, floatKey);
                 }
@@ -402,7 +402,7 @@ public class luahelper
                 LuaDLL.lua_settable(lua, -3);
             }
             // Each loop reads the next key's type byte, or the end marker.
-            stream.PopValue(ref valueType);
+            stream.PopValue(ref keyType);
         }
     }
 
