@@ -158,9 +158,8 @@ public class luahelper
     /// Writes one stack slot as a type byte plus payload. Nil throws; unsupported types write
     /// nothing.
     /// </summary>
-    static public void luaPushData(IntPtr lua, ByteArray stream, int index)
+    static public void luaPushData(IntPtr lua, ByteArray stream, int fieldIndex)
     {
-        int fieldIndex = index;
         if (true == LuaDLL.lua_isnil(lua, fieldIndex))
         {
             // The message says the argument at this index is nil.
@@ -217,47 +216,47 @@ public class luahelper
     static public void luaPushData(IntPtr lua, object value)
     {
         // A null value throws here before any type check.
-        string tn = value.GetType().Name;
-        if (tn == "Byte")
+        string typeName = value.GetType().Name;
+        if (typeName == "Byte")
         {
             LuaDLL.lua_pushnumber(lua, Convert.ToByte(value));
         }
-        else if (tn == "Boolean")
+        else if (typeName == "Boolean")
         {
             LuaDLL.lua_pushboolean(lua, Convert.ToBoolean(value));
         }
-        else if (tn == "Single")
+        else if (typeName == "Single")
         {
             LuaDLL.lua_pushnumber(lua, Convert.ToDouble(value));
         }
-        else if (tn == "Double")
+        else if (typeName == "Double")
         {
             LuaDLL.lua_pushnumber(lua, Convert.ToDouble(value));
         }
-        else if (tn == "Int32")
+        else if (typeName == "Int32")
         {
             LuaDLL.lua_pushnumber(lua, Convert.ToInt32(value));
         }
-        else if (tn == "UInt32")
+        else if (typeName == "UInt32")
         {
             LuaDLL.lua_pushnumber(lua, Convert.ToDouble(value));
         }
-        else if (tn == "Int64")
+        else if (typeName == "Int64")
         {
             LuaDLL.lua_pushnumber(lua, Convert.ToInt64(value));
         }
-        else if (tn == "UInt64")
+        else if (typeName == "UInt64")
         {
             LuaDLL.lua_pushnumber(lua, Convert.ToUInt64(value));
         }
-        else if (tn == "String")
+        else if (typeName == "String")
         {
             LuaDLL.lua_pushstring(lua, Convert.ToString(value));
         }
         else
         {
             // Raises a Lua error naming the unsupported type.
-            LuaDLL.luaL_error(lua, "不支持的数据类型 - " + tn);
+            LuaDLL.luaL_error(lua, "不支持的数据类型 - " + typeName);
         }
     }
 
@@ -455,19 +454,19 @@ public class luahelper
     /// </summary>
     static public void loadScript(string fileName)
     {
-        TextAsset l = null;
+        TextAsset script = null;
 
         if (sLuaCache.ContainsKey(fileName) == true)
         {
             return;
         }
 
-        AssetBundle b = baselogic.getFileAssetBundles("/assetbundles/script/" + fileName + ".assetbundle");
-        l = b.mainAsset as TextAsset;
+        AssetBundle bundle = baselogic.getFileAssetBundles("/assetbundles/script/" + fileName + ".assetbundle");
+        script = bundle.mainAsset as TextAsset;
         // Unload(false) frees the bundle but keeps the loaded TextAsset usable.
-        b.Unload(false);
+        bundle.Unload(false);
 
-        if (l == null)
+        if (script == null)
         {
             LuaDLL.luaL_error(luaModule.L, "lua文件 - " + fileName + "加载失败");
             return;
@@ -476,7 +475,7 @@ public class luahelper
         // The name is marked as loaded before running, so a script that fails while running is not
         // retried.
         sLuaCache.Add(fileName, true);
-        luaModule.DoString(l.text, fileName, null);
+        luaModule.DoString(script.text, fileName, null);
     }
 
     /// <summary>
@@ -507,7 +506,7 @@ public class luahelper
             // Restores the stack to its depth before the call.
             LuaDLL.lua_settop(luaModule.L, nTop);
             if (msg == null) msg = "Unknown Lua Error";
-            throw new LuaScriptException(msg.ToString(), string.Empty);
+            throw new LuaScriptException(msg, string.Empty);
         }
 
         object retObj = null;
@@ -570,7 +569,7 @@ public class luahelper
             string msg = LuaDLL.lua_tostring(luaModule.L, -1);
             LuaDLL.lua_settop(luaModule.L, nTop);
             if (msg == null) msg = "Unknown Lua Error";
-            throw new LuaScriptException(msg.ToString(), string.Empty);
+            throw new LuaScriptException(msg, string.Empty);
         }
 
         object retObj = null;
