@@ -307,26 +307,26 @@ public class ResUpdate : MonoBehaviour
                 return;
             }
         }
-        string[] rets = res.Trim().Split(new string[] { "\r\n" }, StringSplitOptions.None);
-        foreach (string ret in rets)
+        string[] lines = res.Trim().Split(new string[] { "\r\n" }, StringSplitOptions.None);
+        foreach (string line in lines)
         {
-            if (string.IsNullOrEmpty(ret))
+            if (string.IsNullOrEmpty(line))
                 continue;
-            string[] str = ret.Split('=');
-            if (str.Length > 1)
+            string[] keyValue = line.Split('=');
+            if (keyValue.Length > 1)
             {
-                str[0] = str[0].ToLower();
-                if (str[0].Contains("serverresurl"))
+                keyValue[0] = keyValue[0].ToLower();
+                if (keyValue[0].Contains("serverresurl"))
                 {
-                    ServerResURL = str[1].Trim();
+                    ServerResURL = keyValue[1].Trim();
                 }
-                else if (str[0].Contains("serververurl"))
+                else if (keyValue[0].Contains("serververurl"))
                 {
-                    ServerVerURL = str[1].Trim();
+                    ServerVerURL = keyValue[1].Trim();
                 }
-                else if (str[0].Contains("serveroperurl"))
+                else if (keyValue[0].Contains("serveroperurl"))
                 {
-                    ServerOperURL = str[1].Trim();
+                    ServerOperURL = keyValue[1].Trim();
                     baselogic.operUrl = ServerOperURL;
                 }
             }
@@ -354,11 +354,11 @@ public class ResUpdate : MonoBehaviour
     //读取本地版本
     private void GetLocalVersion()//get local version 
     {
-        string apkPath = Application.persistentDataPath + "/" + versionFileName;
+        string versionPath = Application.persistentDataPath + "/" + versionFileName;
 
-        if (File.Exists(apkPath))
+        if (File.Exists(versionPath))
         {
-            FileStream file = File.OpenRead(apkPath);
+            FileStream file = File.OpenRead(versionPath);
             byte[] bytes = new byte[file.Length];
             file.Read(bytes, 0, (int)file.Length);
             localResVersion = GetVersionString(Encoding.UTF8.GetString(bytes));
@@ -448,9 +448,9 @@ public class ResUpdate : MonoBehaviour
         {
             localResVersion = "0.0.0";
         }
-        string[] streammeVersion = streamResVersion.Split('.');
+        string[] streamVersion = streamResVersion.Split('.');
         string[] localVersion = localResVersion.Split('.');
-        if (int.Parse(streammeVersion[0]) > int.Parse(localVersion[0]) || int.Parse(streammeVersion[2]) > int.Parse(localVersion[2]))//更换版本了
+        if (int.Parse(streamVersion[0]) > int.Parse(localVersion[0]) || int.Parse(streamVersion[2]) > int.Parse(localVersion[2]))//更换版本了
         {
             if (File.Exists(Application.persistentDataPath + "/done.txt"))//重置成未解压过状态
             {
@@ -520,8 +520,8 @@ public class ResUpdate : MonoBehaviour
     //更新本地版本文件
     public void UpdateLocalVersionFile(string version)
     {
-        string apkPath = Application.persistentDataPath + "/" + versionFileName;
-        FileStream file = new FileStream(apkPath, FileMode.Create);
+        string versionPath = Application.persistentDataPath + "/" + versionFileName;
+        FileStream file = new FileStream(versionPath, FileMode.Create);
         try
         {
             byte[] updateVersion = Encoding.UTF8.GetBytes(version);
@@ -566,10 +566,10 @@ public class ResUpdate : MonoBehaviour
             int FLAG_ACTIVITY_NEW_TASK = intentCls.GetStatic<int>("FLAG_ACTIVITY_NEW_TASK");
             AndroidJavaObject intentObj = new AndroidJavaObject("android.content.Intent", ACTION_VIEW);
 
-            AndroidJavaObject uriObj = new AndroidJavaObject("java.io.File", path);
+            AndroidJavaObject fileObj = new AndroidJavaObject("java.io.File", path);
 
             AndroidJavaClass uriCls = new AndroidJavaClass("android.net.Uri");
-            AndroidJavaObject uri = uriCls.CallStatic<AndroidJavaObject>("fromFile", uriObj);
+            AndroidJavaObject uri = uriCls.CallStatic<AndroidJavaObject>("fromFile", fileObj);
 
             intentObj.Call<AndroidJavaObject>("setDataAndType", uri, "application/vnd.android.package-archive");
             intentObj.Call<AndroidJavaObject>("addFlags", FLAG_ACTIVITY_NEW_TASK);
@@ -881,9 +881,9 @@ public class ResUpdate : MonoBehaviour
     private static int entryIndex = 0;
     public void WriteFileThread(object arg)
     {
-        int[] safeValue = (int[])arg;
-        int read = safeValue[0];
-        int num = safeValue[1];
+        int[] threadArgs = (int[])arg;
+        int read = threadArgs[0];
+        int threadIndex = threadArgs[1];
         ZipEntry entry;
         int selectEntryIndex = 0;
         int selectRead = 0;
@@ -921,10 +921,10 @@ public class ResUpdate : MonoBehaviour
 
                 selectEntryIndex++;
                 selectRead--;
-                loadProgress[num]++;
+                loadProgress[threadIndex]++;
             }
         }
-        writeEvent[num].Set();
+        writeEvent[threadIndex].Set();
     }
     #endregion
 
