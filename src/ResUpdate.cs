@@ -178,7 +178,7 @@ public class ResUpdate : MonoBehaviour
             else
             {
                 sb.Length = 0;
-                sb.AppendFormat("{0}MB/{1}MB", (float.Parse(updateResSize) * downloadProgress).ToString("0.0"), updateResSize.ToString());
+                sb.AppendFormat("{0}MB/{1}MB", (float.Parse(updateResSize) * downloadProgress).ToString("0.0"), updateResSize);
                 GetLabel("version2/size").text = sb.ToString();
                 mProgressBar.value = downloadProgress;
 
@@ -347,7 +347,7 @@ public class ResUpdate : MonoBehaviour
         }
         else
         {
-            streamResVersion = GetVersionString(stream_versionFile.text.ToString());
+            streamResVersion = GetVersionString(stream_versionFile.text);
         }
     }
 
@@ -400,7 +400,7 @@ public class ResUpdate : MonoBehaviour
         {
             compareResult = 2;
             updateResSize = GetHttpLength(ServerResURL + platform + baselogic.getChannelLabel() + "/" + serverResVersion + ".apk").ToString("0.0");
-            GetLabel("tipframe/update_info/update_number").text = updateResSize.ToString() + "MB";
+            GetLabel("tipframe/update_info/update_number").text = updateResSize + "MB";
             if (mButton_Update != null)
             {
                 mButton_Update.onClick.Add(new EventDelegate(this, "DownloadAPK"));
@@ -679,7 +679,7 @@ public class ResUpdate : MonoBehaviour
             sb.AppendFormat("{0}{1}{2}{3}{4}{5}", ServerResURL, platform, originResVersion, "-", serverResVersion, ".zip");
             updateResSize = GetHttpLength(sb.ToString()).ToString("0.0");
         }
-        GetLabel("tipframe/update_info/update_number").text = updateResSize.ToString() + "MB";
+        GetLabel("tipframe/update_info/update_number").text = updateResSize + "MB";
     }
 
     private void CreateExitUI(string size)
@@ -1065,7 +1065,7 @@ public class ResUpdate : MonoBehaviour
             WebResponse tempWR = tempRQ.GetResponse();
             long totalLength = tempWR.ContentLength + tempLength;
             long currentLength = tempLength;
-            this.downloadProgress = (float)currentLength / (float)totalLength;
+            this.downloadProgress = (float)currentLength / totalLength;
             System.IO.Stream responseStream = tempWR.GetResponseStream();
             byte[] nbytes = new byte[bytebuff];
             int nReadSize = 0;
@@ -1074,7 +1074,7 @@ public class ResUpdate : MonoBehaviour
                 tempFS.Write(nbytes, 0, nReadSize);
                 nReadSize = responseStream.Read(nbytes, 0, bytebuff);
                 currentLength += nReadSize;
-                this.downloadProgress = (float)currentLength / (float)totalLength;
+                this.downloadProgress = (float)currentLength / totalLength;
             } while (nReadSize > 0);
             if (currentLength != totalLength)
             {
