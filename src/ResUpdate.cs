@@ -86,26 +86,26 @@ public class ResUpdate : MonoBehaviour
 
     void Update()
     {
-        if (state == StartState.Init && !executed[0])
+        if (state == StartState.Init && !executed[(int)StartState.Init])
         {
             GetAddrs();
             StartCoroutine(DestroyBackground(2f));
             GetLabel("progress/label").text = rsConf.strInit;
-            executed[0] = true;
+            executed[(int)StartState.Init] = true;
         }
         else if (!string.IsNullOrEmpty(ServerResURL) && !string.IsNullOrEmpty(ServerVerURL) && !string.IsNullOrEmpty(ServerOperURL) && state == StartState.CoverInstall)
         {
-            if (!executed[1])
+            if (!executed[(int)StartState.CoverInstall])
             {
                 GetLocalVersion();
                 StartCoroutine(GetStreamVersion());
-                executed[1] = true;
+                executed[(int)StartState.CoverInstall] = true;
             }
             else if (!string.IsNullOrEmpty(streamResVersion))
             {
                 bool isCover = CoverInstall();
                 state = StartState.CompareVer;
-                executed[2] = false;
+                executed[(int)StartState.CompareVer] = false;
                 if (!File.Exists(Application.persistentDataPath + "/done.txt") || isCover)
                 {
                     if(baselogic.writePath.StartsWith("no"))
@@ -120,13 +120,13 @@ public class ResUpdate : MonoBehaviour
                         unzipThread.Start(Application.dataPath + "|" + baselogic.writePath);
                     }
                     state = StartState.UnZipFile;
-                    executed[6] = false;
+                    executed[(int)StartState.UnZipFile] = false;
                 }
             }
         }
         else if (state == StartState.CompareVer)
         {
-            if (!executed[2])
+            if (!executed[(int)StartState.CompareVer])
             {
                 compareResult = -1;//start clear: a channel address fetch that failed before the default one loaded set these
                 serverResVersion = null;
@@ -138,7 +138,7 @@ public class ResUpdate : MonoBehaviour
                 GetLabel("version2/static2").gameObject.SetActive(false);
                 GetLabel("version2/size").gameObject.SetActive(false);
                 mProgressBar.value = 0;
-                executed[2] = true;
+                executed[(int)StartState.CompareVer] = true;
             }
 
             if (!string.IsNullOrEmpty(serverResVersion))
@@ -157,23 +157,23 @@ public class ResUpdate : MonoBehaviour
                 else if (compareResult > 1)
                 {
                     state = StartState.PreDownload;
-                    executed[3] = false;
+                    executed[(int)StartState.PreDownload] = false;
                 }
             }
         }
-        else if (state == StartState.PreDownload && !executed[3])
+        else if (state == StartState.PreDownload && !executed[(int)StartState.PreDownload])
         {
-            executed[3] = true;
+            executed[(int)StartState.PreDownload] = true;
             mProgressBar.value = 0f;
             GetLabel("progress/label").text = rsConf.strReadyUpdate;
         }
         else if (state == StartState.DownloadRes)
         {
-            if (!executed[4])
+            if (!executed[(int)StartState.DownloadRes])
             {
                 isApkRes = resName.EndsWith(".apk");
                 StartCoroutine(DownLoadRes(resName));
-                executed[4] = true;
+                executed[(int)StartState.DownloadRes] = true;
             }
             else
             {
@@ -190,9 +190,9 @@ public class ResUpdate : MonoBehaviour
             }
 
         }
-        else if (state == StartState.DownloadDone && !executed[5])
+        else if (state == StartState.DownloadDone && !executed[(int)StartState.DownloadDone])
         {
-            executed[5] = true;
+            executed[(int)StartState.DownloadDone] = true;
             if (isApkRes)
             {
                 InstallAPK(baselogic.writePath + "/" + resName);
@@ -205,17 +205,17 @@ public class ResUpdate : MonoBehaviour
                 entryQueue = null;//the last unzip's set events must not count: wait for the new thread's own
                 t.Start(baselogic.writePath + "/" + resName + "|" + baselogic.writePath);
                 state = StartState.UnZipFile;
-                executed[6] = false;
+                executed[(int)StartState.UnZipFile] = false;
             }
         }
         else if (state == StartState.UnZipFile)
         {
-            if (!executed[6])
+            if (!executed[(int)StartState.UnZipFile])
             {
                 GetLabel("version2/size").gameObject.SetActive(false);
                 GetLabel("version2/static2").gameObject.SetActive(false);
                 GetLabel("progress/label").text = isApkRes ? rsConf.strExplain : rsConf.strUnZip;
-                executed[6] = true;
+                executed[(int)StartState.UnZipFile] = true;
             }
             if (entryQueue == null)//the unzip thread has not made its lists and events yet
                 return;
@@ -254,7 +254,7 @@ public class ResUpdate : MonoBehaviour
                     fs.Close();
                     fs.Dispose();
                     state = StartState.CompareVer;
-                    executed[2] = false;
+                    executed[(int)StartState.CompareVer] = false;
                 }
                 else
                 {
@@ -264,15 +264,15 @@ public class ResUpdate : MonoBehaviour
                     {
                         File.Delete(baselogic.writePath + "/" + resName);
                     }
-                    executed[7] = false;
+                    executed[(int)StartState.StartGame] = false;
                     state = StartState.StartGame;
                 }
             }
         }
-        else if (state == StartState.StartGame && !executed[7])
+        else if (state == StartState.StartGame && !executed[(int)StartState.StartGame])
         {
             StartGame();
-            executed[7] = true;
+            executed[(int)StartState.StartGame] = true;
         }
     }
 
@@ -742,14 +742,14 @@ public class ResUpdate : MonoBehaviour
         GetLabel("progress/label").text = rsConf.strUpdate;//正在更新
         resName = localResVersion + "-" + serverResVersion + ".zip";
         state = StartState.DownloadRes;
-        executed[4] = false;
+        executed[(int)StartState.DownloadRes] = false;
     }
     public void GetVer()//重新获取服务器版本
     {
         linkFrame.gameObject.SetActive(false);
 
         state = StartState.CompareVer;
-        executed[2] = false;
+        executed[(int)StartState.CompareVer] = false;
     }
     public void GetAddress()//重新获取地址
     {
@@ -757,7 +757,7 @@ public class ResUpdate : MonoBehaviour
         GetAddrs();
 
         state = StartState.CoverInstall;
-        executed[2] = false;
+        executed[(int)StartState.CompareVer] = false;
     }
     public void DownloadAPK()//下载安装包
     {
@@ -769,7 +769,7 @@ public class ResUpdate : MonoBehaviour
         mProgressBar.gameObject.SetActive(true);
         resName = serverResVersion + ".apk";
         state = StartState.DownloadRes;
-        executed[4] = false;
+        executed[(int)StartState.DownloadRes] = false;
     }
     #endregion
 
