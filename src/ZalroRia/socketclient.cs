@@ -230,7 +230,7 @@ namespace ZalroRia {
 				if(socket != client)
 					return;
 				// Stored for the main thread, which reads it only after seeing the fail event.
-				mErrorCode = (int)e.ErrorCode;
+				mErrorCode = e.ErrorCode;
 				mConnectFail.Set();
 				return;
 			}
@@ -274,8 +274,8 @@ namespace ZalroRia {
                 if (realProtocol == null) return;
                 baselogic.onProtocol(realProtocol);
             }
-            // 40 is handled as the logout protocol, which carries a reason code.
-            if(proto.mProtocolID == 40)
+            // The logout protocol carries a reason code.
+            if(proto.mProtocolID == logoutProtocol.PID)
 			{
 				logoutProtocol p = proto as logoutProtocol;
 				baselogic.onLogout(p.mReason);
