@@ -22,8 +22,7 @@ namespace ProtocolBuffer
         /// </summary>
         public override ByteArray Marshal()
         {
-            ByteArray buffer = base.Marshal();
-            return buffer;
+            return base.Marshal();
         }
 
         public override void UnMarshal(ByteArray stream)
@@ -100,12 +99,12 @@ namespace ProtocolBuffer
                 return null;
             }
 
-            Protocol eachProto = null;
-            if (sProtoStubs.TryGetValue(pid, out eachProto))
+            Protocol stub = null;
+            if (sProtoStubs.TryGetValue(pid, out stub))
             {
                 // Most Clone() overrides return a shared static instance, so the returned object
                 // is overwritten by the next message with the same PID.
-                Protocol proto = eachProto.Clone();
+                Protocol proto = stub.Clone();
                 proto.UnMarshal(mBuffer);
                 return proto;
             }
@@ -441,7 +440,7 @@ namespace ProtocolBuffer
             {
                 // Takes whichever is larger, doubling or exact need, so one long string never
                 // overruns the array after a single resize.
-                mSize = (uint)Math.Max(mSize + (uint)bytes.Length + 2, mSize + mSize);
+                mSize = Math.Max(mSize + (uint)bytes.Length + 2, mSize + mSize);
                 if (mSize > 65535) Debug.Log("内存分配过大 - " + mSize);
                 Array.Resize(ref mBytes, (int)mSize);
             }
@@ -459,7 +458,7 @@ namespace ProtocolBuffer
         {
             if (mPos + octets.GetLength() + 4 > mSize)
             {
-                mSize = (uint)Math.Max(mSize + octets.GetLength() + 4, mSize + mSize);
+                mSize = Math.Max(mSize + octets.GetLength() + 4, mSize + mSize);
                 if (mSize > 65535) Debug.Log("内存分配过大 - " + mSize);
                 Array.Resize(ref mBytes, (int)mSize);
             }
@@ -624,7 +623,7 @@ namespace ProtocolBuffer
 
             if (octets.mPos + length > octets.mSize)
             {
-                octets.mSize = (uint)Math.Max(octets.mSize + length, octets.mSize + octets.mSize);
+                octets.mSize = Math.Max(octets.mSize + length, octets.mSize + octets.mSize);
                 // The check and message use this buffer's size, while the resize applies to
                 // octets.
                 if (mSize > 65535) Debug.Log("内存分配过大 - " + mSize);
@@ -658,7 +657,7 @@ namespace ProtocolBuffer
 
             if (octets.mPos + length > octets.mSize)
             {
-                octets.mSize = (uint)Math.Max(octets.mSize + length, octets.mSize + octets.mSize);
+                octets.mSize = Math.Max(octets.mSize + length, octets.mSize + octets.mSize);
                 if (mSize > 65535) Debug.Log("内存分配过大 - " + mSize);
                 Array.Resize(ref octets.mBytes, (int)octets.mSize);
             }
@@ -686,7 +685,7 @@ namespace ProtocolBuffer
             {
                 // Growth is based on the full source length instead of vCount, which is at least
                 // what is needed because vCount never exceeds it.
-                mSize = (uint)Math.Max(mSize + vBuffer.GetLength(), mSize + mSize);
+                mSize = Math.Max(mSize + vBuffer.GetLength(), mSize + mSize);
                 if (mSize > 65535) Debug.Log("内存分配过大 - " + mSize);
                 Array.Resize(ref mBytes, (int)mSize);
             }
@@ -702,7 +701,7 @@ namespace ProtocolBuffer
         {
             if (mPos + vBuffer.GetLength() > mSize)
             {
-                mSize = (uint)Math.Max(mSize + vBuffer.GetLength(), mSize + mSize);
+                mSize = Math.Max(mSize + vBuffer.GetLength(), mSize + mSize);
                 if (mSize > 65535) Debug.Log("内存分配过大 - " + mSize);
                 Array.Resize(ref mBytes, (int)mSize);
             }
