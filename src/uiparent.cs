@@ -238,13 +238,13 @@ public class uiparent : MonoBehaviour
 		OnLeavePowerSaving ();
 	}
 
-	void OnApplicationFocus(bool state)
+	void OnApplicationFocus(bool hasFocus)
 	{
 		// Runs the TD calls only when focus really changes, so repeated events with the same state
 		// do nothing.
-		if (baselogic.onFocus != state)
+		if (baselogic.onFocus != hasFocus)
 		{
-			if (state)
+			if (hasFocus)
 			{
 				baselogic.TDReStart();
                 baselogic.TDReSetAccount();
@@ -254,7 +254,7 @@ public class uiparent : MonoBehaviour
 				baselogic.TDEnd();
 			}
 		}
-		baselogic.onFocus = state;
+		baselogic.onFocus = hasFocus;
 	}
 
 	void Update()
