@@ -3915,7 +3915,7 @@ public class baselogic
 	}
 
 	public static void returnLoginFunc() {
-		socketclient.shareSocketClient().send(returnLoginProtocol.retrunLogin);
+		socketclient.shareSocketClient().send(returnLoginProtocol.returnLogin);
 	}
 
 

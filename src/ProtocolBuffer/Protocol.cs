@@ -1044,7 +1044,7 @@ namespace ProtocolBuffer
 
         public const byte PID = 39;
 
-        public static returnLoginProtocol retrunLogin = new returnLoginProtocol();
+        public static returnLoginProtocol returnLogin = new returnLoginProtocol();
 
         public override void Marshal(ByteArray stream)
         {
@@ -1056,7 +1056,7 @@ namespace ProtocolBuffer
 
         public override Protocol Clone()
         {
-            return retrunLogin;
+            return returnLogin;
         }
     }
 
