@@ -582,7 +582,7 @@ namespace ProtocolBuffer
             if (mTransPos + length > GetLength()) 
                 return false;
 
-            vValue = System.Text.Encoding.UTF8.GetString(mBytes, (int)mTransPos, (int)length);
+            vValue = System.Text.Encoding.UTF8.GetString(mBytes, (int)mTransPos, length);
             mTransPos = mTransPos + length;
 
             return true;
