@@ -116,7 +116,6 @@ public class AStarPathFinding
         if (baselogic.terrain == null) return false;
         if (x >= (int)baselogic.terrain.terrainData.size.x) return true;
         if (y >= (int)baselogic.terrain.terrainData.size.z) return true;
-        int mapw = (int)baselogic.terrain.terrainData.size.x;
         return baselogic.isRuntimeBlock(x, y);
     }
     
@@ -139,11 +138,9 @@ public class AStarPathFinding
         mdy[3] = mdy[4] = mdy[7] = -1;
         mdy[0] = mdy[2] = 0;
         mdy[1] = mdy[5] = mdy[6] = 1;
-        int mindis1 = 10000;
-        int mindis2 = 10000;
+        int minTargetDis = 10000;
         mRoadEndNode = null;
         mFindRoadNode = false;
-        int roadNodeMinDis = 10000;
         mTempRoadList.Clear();
         int distance = judge(x1, y1, x2, y2);
         // 检查目标点和当前点的距离值，超过一定范围之后才开启路网寻路，否则直接走网格寻路
@@ -159,9 +156,9 @@ public class AStarPathFinding
                 
                 // The end road node is the one closest to the target among nodes nearer to the
                 // start than the target is.
-                if (node.mh < mindis2 && node.mg < distance)
+                if (node.mh < minTargetDis && node.mg < distance)
                 {
-                    mindis2 = node.mh;
+                    minTargetDis = node.mh;
                     mRoadEndNode = node;
                 }
                 mTempRoadList.Add(node);
@@ -650,7 +647,6 @@ public class AStarPathFinding
     public static float getGridHeight(int x, int y)
     {
         // Heights are sampled at the cell corner, with grid y used as world z.
-        float height = baselogic.terrain.SampleHeight(new Vector3(x, 0, y));
-        return height;
+        return baselogic.terrain.SampleHeight(new Vector3(x, 0, y));
     }
 }

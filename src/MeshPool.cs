@@ -15,8 +15,7 @@ public class MeshPool
     {
         if (queue.Count > 0)
         {
-            Mesh mesh = queue.Dequeue();
-            return mesh;
+            return queue.Dequeue();
         }
         return new Mesh();
     }
