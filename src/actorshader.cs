@@ -51,7 +51,7 @@ public class actorshader
     }
 
     public static Dictionary<string, Shader> shaderCache = new Dictionary<string, Shader>();
-    public static Dictionary<string, Dictionary<string, shaderParam>> shaerParam = new Dictionary<string, Dictionary<string, shaderParam>>();
+    public static Dictionary<string, Dictionary<string, shaderParam>> shaderParams = new Dictionary<string, Dictionary<string, shaderParam>>();
 
     /// <summary>
     /// A null result from Shader.Find is cached too, so later calls with that name return null
@@ -70,7 +70,7 @@ public class actorshader
     }
 
     /// <summary>
-    /// Parses "key:value" lines into shaerParam; a "name" line opens a block and the keys after it
+    /// Parses "key:value" lines into shaderParams; a "name" line opens a block and the keys after it
     /// belong to that block.
     /// </summary>
     public static void loadShaderParam(string shader)
@@ -100,7 +100,7 @@ public class actorshader
             {
                 param = new Dictionary<string, shaderParam>();
                 // Add throws on a repeated block name, so loading the same file twice fails.
-                shaerParam.Add(value, param);
+                shaderParams.Add(value, param);
             }
             else if (key.CompareTo("shader") == 0)
                 param.Add(key, new shaderParam(EShaderParamType.PARAM_SHADERNAME, getShader(value)));
@@ -170,7 +170,7 @@ public class actorshader
     public static void setMatShader(Material mat, string shaderName)
     {
         Dictionary<string, shaderParam> param = null;
-        if (!shaerParam.TryGetValue(shaderName, out param))
+        if (!shaderParams.TryGetValue(shaderName, out param))
         {
             Debug.Log("shader - " + shaderName + "没有找到");
             return;
