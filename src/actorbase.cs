@@ -383,7 +383,7 @@ public class actorbase
             precActor.mSkeleton = actor.mSkeleton;
             for (int i = 0; i < actor.mContent.Count; i++)
             {
-                actorequip equip = actor.mContent[i] as actorequip;
+                actorequip equip = actor.mContent[i];
                 precActor.mEquips.Add(equip.mEquipName, equip);
             }
             textBuilder.Length = 0;
@@ -413,7 +413,7 @@ public class actorbase
             }
             for (int i = 0; i < actor.mDefault.Count; i++)
             {
-                string equipName = actor.mDefault[i] as string;
+                string equipName = actor.mDefault[i];
                 actorequip equip = precActor.mEquips[equipName];
                 actorpart part = null;
                 string equipFile = actorpart.getEquipFile(precActor.mActor, equip.mBundleName);
@@ -543,7 +543,7 @@ public class actorbase
             attachActor.mSkeleton = actor.mSkeleton;
             for (int i = 0; i < actor.mContent.Count; i++)
             {
-                actorequip equip = actor.mContent[i] as actorequip;
+                actorequip equip = actor.mContent[i];
                 attachActor.mEquips.Add(equip.mEquipName, equip);
             }
             textBuilder.Length = 0;
@@ -571,7 +571,7 @@ public class actorbase
             }
             for (int i = 0; i < actor.mDefault.Count; i++)
             {
-                string equipName = actor.mDefault[i] as string;
+                string equipName = actor.mDefault[i];
                 actorequip equip = attachActor.mEquips[equipName];
                 actorpart part = null;
                 string equipFile = actorpart.getEquipFile(attachActor.mActor, equip.mBundleName);
@@ -619,9 +619,9 @@ public class actorbase
                 Transform t = attachActor.mRoot.transform;
                 // After parenting, the local transform is reset so the attachment sits exactly on
                 // the slot bone.
-                t.transform.parent = slotObj.transform;
-                t.transform.localScale = Vector3.one;
-                t.transform.localPosition = Vector3.zero;
+                t.parent = slotObj.transform;
+                t.localScale = Vector3.one;
+                t.localPosition = Vector3.zero;
                 t.localRotation = Quaternion.identity;
                 if (parent.mType == actorbase.previewActor)
                 {
@@ -747,7 +747,7 @@ public class actorbase
             loadActor.mSkeleton = actor.mSkeleton;
             for (int i = 0; i < actor.mContent.Count; i++)
             {
-                actorequip equip = actor.mContent[i] as actorequip;
+                actorequip equip = actor.mContent[i];
                 loadActor.mEquips.Add(equip.mEquipName, equip);
             }
 
@@ -777,7 +777,7 @@ public class actorbase
             }
             for (int i = 0; i < actor.mDefault.Count; i++)
             {
-                string equipName = actor.mDefault[i] as string;
+                string equipName = actor.mDefault[i];
                 actorequip equip = loadActor.mEquips[equipName];
 
                 // Only the default names are taken here. The parts themselves load through
@@ -1289,11 +1289,11 @@ public class actorbase
             float uirootScale = 1.0f;
             if (uiroot != null)
             {
-                float activeHeight = uiroot.transform.localScale.x;
+                float rootScale = uiroot.transform.localScale.x;
                 // The UIRoot's scale is turned into a factor relative to 0.0033. For example, a
                 // localScale.x of 0.0066 gives 2, which doubles X, Y and scale. Z is passed
                 // unscaled.
-                uirootScale = activeHeight / 0.0033f;
+                uirootScale = rootScale / 0.0033f;
             }
             // Preview owners never get the second effect: guirenEffect is passed as empty.
             baselogic.mUIRoot.StartCoroutine(loadPreciousAsyncHelper(previewTrans.position, Quaternion.identity, loadPreActor, preciousID, parentType, posX * uirootScale, posY * uirootScale, posZ, scale * uirootScale, effectSlot, effect, string.Empty));
