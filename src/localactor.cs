@@ -140,8 +140,8 @@ public class localactor : MonoBehaviour
 			mNameSlot = aSlot.gameObject;
 			// The label and its parts are built once per actor; later calls only update the text,
 			// colour and badges.
-			int temp = 0;
-			mNameLabel = uiparent.labelPool.GetLabel(out temp);
+			int labelIndex = 0;
+			mNameLabel = uiparent.labelPool.GetLabel(out labelIndex);
 			mNameObject = mNameLabel.gameObject;
 			GameObject obj = windowfunction.getWindowObject("sceneframe/sceneframe/namelist");
 			if(obj != null) {
@@ -339,7 +339,7 @@ public class localactor : MonoBehaviour
 		}
 		
 		if(!string.IsNullOrEmpty(crossRankName)) {
-			hangCrossRank(crossRankName, (UILabel)effectLabel);
+			hangCrossRank(crossRankName, effectLabel);
 		}
 	}
 
@@ -496,7 +496,7 @@ public class localactor : MonoBehaviour
 						baselogic.fireGlobalEvent("onStop", transform.position.x, transform.position.z, state);
 						mMoveState = MoveState.MOVE_NONE;
 						if(mAnim != null){
-							mAnim.SetInteger("mState", 1);
+							mAnim.SetInteger("mState", (int)MathDefine.actorState.ACTOR_STATE_NORMAL);
 						}
 					}
 				} else {
@@ -512,7 +512,7 @@ public class localactor : MonoBehaviour
 					if (distance2 >= mUnitLocal) {
 						baselogic.moveLogicFunc(curPos.x, curPos.z);
 						if(mAnim != null){
-							mAnim.SetInteger("mState", 2);
+							mAnim.SetInteger("mState", (int)MathDefine.actorState.ACTOR_STATE_MOVE);
 						}
 						int state = baselogic.areaState((int)curPos.x, (int)curPos.z);
 						baselogic.fireGlobalEvent("onMoving", curPos.x, curPos.z, state);
@@ -543,7 +543,7 @@ public class localactor : MonoBehaviour
 	{
 		// The radians-to-degrees factor turns forward in the XZ plane into an angle measured from
 		// +X toward +Z.
-		return 57.29578f * Mathf.Atan2(transform.forward.z, transform.forward.x);
+		return Mathf.Rad2Deg * Mathf.Atan2(transform.forward.z, transform.forward.x);
 	}
 
 	public void enterCollect()
@@ -618,7 +618,7 @@ public class localactor : MonoBehaviour
 		if(isFreezing()){
 			return;
 		}
-		mAnim.SetInteger("mState", 2);
+		mAnim.SetInteger("mState", (int)MathDefine.actorState.ACTOR_STATE_MOVE);
 		mMoveDirection = movDir;
 		mMoveState = MoveState.MOVE_DIRECTION;
 		baselogic.fireGlobalEvent("onMoveByPad");
@@ -656,7 +656,7 @@ public class localactor : MonoBehaviour
 			stop();
 		} else {
 			target = (Vector3)mPathList[mPathList.Count - 1];
-            mAnim.SetInteger("mState", 2);
+            mAnim.SetInteger("mState", (int)MathDefine.actorState.ACTOR_STATE_MOVE);
 			mPathIndex = 0;
 		}
 	}
@@ -706,7 +706,7 @@ public class localactor : MonoBehaviour
 		if(mAnim == null){
 			return;
 		}
-        mAnim.SetInteger("mState", 1);
+        mAnim.SetInteger("mState", (int)MathDefine.actorState.ACTOR_STATE_NORMAL);
 		// The animation is reset even when the actor is already idle, but reports and events are
 		// sent only on a real stop.
 		if (mMoveState == MoveState.MOVE_NONE) {
@@ -744,7 +744,7 @@ public class localactor : MonoBehaviour
 		}
 		// The count is clamped at 0, so an extra release cannot wrap the unsigned counter.
 		mFreezing = (uint)Mathf.Max(0, (int)mFreezing - 1);
-		mAnim.SetInteger("mState", 1);
+		mAnim.SetInteger("mState", (int)MathDefine.actorState.ACTOR_STATE_NORMAL);
 	}
 
 	public void playSound(string param)
@@ -812,17 +812,17 @@ public class localactor : MonoBehaviour
 		// This is a shared stream, so it is cleared first and must be filled and sent without
 		// anything in between.
 		baselogic.stream.Clear();
-		baselogic.stream.PushValue((byte)4);
+		baselogic.stream.PushValue((byte)StreamValueType.SVT_Double);
 		baselogic.stream.PushValue(2000d);
-		baselogic.stream.PushValue((byte)4);
+		baselogic.stream.PushValue((byte)StreamValueType.SVT_Double);
 		baselogic.stream.PushValue((double)mSkillID);
-		baselogic.stream.PushValue((byte)4);
+		baselogic.stream.PushValue((byte)StreamValueType.SVT_Double);
 		baselogic.stream.PushValue((double)mSkillStage);
-		baselogic.stream.PushValue((byte)4);
+		baselogic.stream.PushValue((byte)StreamValueType.SVT_Double);
 		baselogic.stream.PushValue(0d);
-		baselogic.stream.PushValue((byte)4);
+		baselogic.stream.PushValue((byte)StreamValueType.SVT_Double);
 		baselogic.stream.PushValue((double)transform.rotation.eulerAngles.y);
-		baselogic.stream.PushValue((byte)4);
+		baselogic.stream.PushValue((byte)StreamValueType.SVT_Double);
 		baselogic.stream.PushValue((double)damagePoint);
 		ProtocolBuffer.scriptProtocol.sScriptProto.mBuffer = baselogic.stream;
 		ZalroRia.socketclient.shareSocketClient().send(ProtocolBuffer.scriptProtocol.sScriptProto);
