@@ -335,10 +335,10 @@ public class remoteactor : MonoBehaviour
 	{	
 		// The parameter is "name|seconds"; after a sound plays, further sounds from this actor are
 		// dropped until the seconds have passed.
-		string[] array = param.Split('|');
-		string name = array[0];
+		string[] split = param.Split('|');
+		string name = split[0];
 		
-		float duration = float.Parse(array[1]);
+		float duration = float.Parse(split[1]);
 		
 		if (canSound)
 		{
@@ -363,15 +363,15 @@ public class remoteactor : MonoBehaviour
 		if (mActor.mShowing == 0)
 			return;
 
-		string[] array = param.Split('|');
-		string slot = array[0];
-		string effect = array[1];
+		string[] split = param.Split('|');
+		string slot = split[0];
+		string effect = split[1];
 		
 		float duration = 5f;
 		// Effect parameters are "slot|effect|…|seconds"; the duration is read only when exactly
 		// four parts are given, otherwise 5 seconds.
-		if (array.Length == 4)
-			duration = float.Parse(array[3]);
+		if (split.Length == 4)
+			duration = float.Parse(split[3]);
 		
 		// Entity IDs from 101 to 199 get effects that are updated; all others use DontDeal.
 		baselogic.effShowType type = (mEntityID > 100 && mEntityID < 200) ? baselogic.effShowType.Update : baselogic.effShowType.DontDeal;
@@ -383,13 +383,13 @@ public class remoteactor : MonoBehaviour
 		if (mActor.mShowing == 0)
 			return;
 		
-		string[] array = param.Split('|');
-		string slot = array[0];
-		string effect = array[1];
+		string[] split = param.Split('|');
+		string slot = split[0];
+		string effect = split[1];
 		
 		float duration = 5f;
-		if (array.Length == 4)
-			duration = float.Parse(array[3]);
+		if (split.Length == 4)
+			duration = float.Parse(split[3]);
 		
 		baselogic.effShowType type = (mEntityID > 100 && mEntityID < 200) ? baselogic.effShowType.Update : baselogic.effShowType.DontDeal;
 		baselogic.createActorEffect(mEntityID.ToString(), slot, effect, Vector3.zero, duration, type, null);
@@ -496,18 +496,18 @@ public class remoteactor : MonoBehaviour
 		{
 			// Without text, the effect is read as "atlas:sprite" with an optional third part
 			// naming an effect to attach.
-			string[] array = effect.Split(':');
+			string[] split = effect.Split(':');
 			
 		    UISprite sprite = obj.AddComponent<UISprite>();
-		    sprite.atlas = baselogic.getAtlas(array[0]);
-		    sprite.spriteName = array[1];
+		    sprite.atlas = baselogic.getAtlas(split[0]);
+		    sprite.spriteName = split[1];
 		    sprite.height = 50;
 		    sprite.depth = 1;
 		    sprite.MakePixelPerfect();
 		    
 		    height = sprite.height;
-		    if (array.Length > 2)
-				baselogic.createActorEffect(obj, array[2], Vector3.zero, 0f, baselogic.effShowType.DontDeal, null);
+		    if (split.Length > 2)
+				baselogic.createActorEffect(obj, split[2], Vector3.zero, 0f, baselogic.effShowType.DontDeal, null);
 		}
 		else
 		{
@@ -614,10 +614,10 @@ public class remoteactor : MonoBehaviour
 		        UISprite sprite = mCrossRank.AddComponent<UISprite>();
 		        sprite.type = UIBasicSprite.Type.Sliced;
 				
-				UIWidget widget2 = mCrossRank.GetComponent<UIWidget>();
-                if (widget2 != null)
+				UIWidget widget = mCrossRank.GetComponent<UIWidget>();
+                if (widget != null)
                 {
-                    widget2.depth = 2;
+                    widget.depth = 2;
                 }
 				
 		        sprite.atlas = baselogic.getAtlas("icon");
@@ -768,11 +768,11 @@ public class remoteactor : MonoBehaviour
 		
 	public void hangWeapon(string text)
 	{
-		string[] array = text.Split('|');
+		string[] split = text.Split('|');
   
-		int slot = int.Parse(array[0]);
+		int slot = int.Parse(split[0]);
 		// Slot 2 means both weapon slots; visibility is given as 1 or 0.
-		bool visible = int.Parse(array[1]) == 1 ? true : false;
+		bool visible = int.Parse(split[1]) == 1 ? true : false;
 		
 		if (slot == 2)
 		{
@@ -980,10 +980,10 @@ public class remoteactor : MonoBehaviour
                 UISprite sprite = mBloodSign.AddComponent<UISprite>();
                 sprite.type = UIBasicSprite.Type.Sliced;
 				
-				UIWidget widget2 = mBloodSign.GetComponent<UIWidget>();
-                if (widget2 != null)
+				UIWidget widget = mBloodSign.GetComponent<UIWidget>();
+                if (widget != null)
                 {
-                    widget2.depth = 2;
+                    widget.depth = 2;
                 }
 				
 				sprite.atlas = baselogic.getAtlas("ui1");
