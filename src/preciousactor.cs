@@ -114,10 +114,10 @@ public class preciousactor : MonoBehaviour {
         }
 
         Vector3 curPosition = this.transform.position; // 当前位置
-        Vector3 targetPosition = this.transform.position;
+        Vector3 levelPosition = this.transform.position;
         // Only height is aligned with the parent, so the distance checks below compare horizontal
         // offsets at the parent's height.
-        targetPosition.y = mParent.transform.position.y;
+        levelPosition.y = mParent.transform.position.y;
         // 看当前状态
         if (mMoveState == MoveState.MOVE_NONE) {
             // Leaving the radius plus a 1.5 margin interrupts any current action and switches to
@@ -150,7 +150,7 @@ public class preciousactor : MonoBehaviour {
                     this.transform.rotation = Quaternion.Lerp(this.transform.rotation, Quaternion.LookRotation(this.transform.position - tempPos), Time.smoothDeltaTime * mRotateSpeed * 2);
                     this.transform.position = tempPos;
                 } else if (mActionState == "followstand") {
-                    if (Vector3.Magnitude(targetPosition - mParent.transform.position) > mRotateRadius + 0.1) {
+                    if (Vector3.Magnitude(levelPosition - mParent.transform.position) > mRotateRadius + 0.1) {
                         mActionTime = 0;
                         mMoveState = MoveState.MOVE_FOLLOW;
                     }
@@ -182,20 +182,20 @@ public class preciousactor : MonoBehaviour {
                     }
                    
                 } else {
-                    if (Vector3.Magnitude(targetPosition - mParent.transform.position) > mRotateRadius +0.1) {
+                    if (Vector3.Magnitude(levelPosition - mParent.transform.position) > mRotateRadius +0.1) {
                         mMoveState = MoveState.MOVE_FOLLOW;
                         return;
                     }
                     // Integer division: Range returns 0..9999 and dividing by 2500 truncates, so
                     // the action lasts 0, 1, 2 or 3 seconds (e.g. 7499/2500 = 2).
                     mActionTime = UnityEngine.Random.Range(0, 10000) / 2500;
-                    int temp = UnityEngine.Random.Range(0, 10000);
+                    int roll = UnityEngine.Random.Range(0, 10000);
                     // Roll 0..9999: below 1000 (10%) idle, below 7000 (60%) walk, the rest (30%)
                     // circle.
-                    if (temp < 1000) {
+                    if (roll < 1000) {
                         mActionState = "idle";
                         idle();
-                    } else if (temp < 7000) {
+                    } else if (roll < 7000) {
                         for (int i = 0; i < 5; i++) {
                             // 站立or 奔跑状态
                             mDesPos1 = this.transform.position;
@@ -204,14 +204,14 @@ public class preciousactor : MonoBehaviour {
                             mDesPos2.x = (UnityEngine.Random.Range(0, 10000) - 5000) / 5000f * (mRotateRadius - mWalkGap);
                             mDesPos2.z = (UnityEngine.Random.Range(0, 10000) - 5000) / 5000f * (mRotateRadius - mWalkGap);
                             mDesPos2.y = 0;
-                            Vector3 temp2 = mParent.transform.position - mDesPos1;
-                            Vector3 temp3 = (mParent.transform.position + mDesPos2) - mDesPos1;
-                            temp3.y = temp2.y;
+                            Vector3 toParent = mParent.transform.position - mDesPos1;
+                            Vector3 toWalkPoint = (mParent.transform.position + mDesPos2) - mDesPos1;
+                            toWalkPoint.y = toParent.y;
                             // Angle/180 maps 0..180 degrees to 0..1, compared against tan(0.2) ≈
                             // 0.203, so only offsets deviating more than about 36.5 degrees from
                             // the straight line to the parent are accepted; after five misses no
                             // walk is started.
-                            if (Vector3.Angle(temp2, temp3) / 180f > Mathf.Tan(0.2f)) {
+                            if (Vector3.Angle(toParent, toWalkPoint) / 180f > Mathf.Tan(0.2f)) {
                                 // Pushes the random offset outward by mWalkGap, so the walk point
                                 // lies between mWalkGap and about mRotateRadius from the parent on
                                 // each axis.
@@ -233,26 +233,26 @@ public class preciousactor : MonoBehaviour {
             Vector3 targetPos = mParent.transform.position;
             Vector3 targetDir = targetPos - curPosition;
             targetDir.Normalize();
-            if (Vector3.Magnitude(targetPos - targetPosition) > mRotateRadius+0.1) {
+            if (Vector3.Magnitude(targetPos - levelPosition) > mRotateRadius+0.1) {
                 if (mActionState == "following") {
                     // Steps cover the gap beyond mRotateRadius at mMoveSpeed per second; when one
                     // frame would overshoot, the whole gap is closed at once.
-                    float time2 = (Vector3.Magnitude((targetPosition - targetPos)) - mRotateRadius) / mMoveSpeed;
+                    float time2 = (Vector3.Magnitude((levelPosition - targetPos)) - mRotateRadius) / mMoveSpeed;
                     if (time2 > Time.smoothDeltaTime) {
-                        targetDir = curPosition + targetDir * ((Vector3.Magnitude(targetPosition - targetPos)) - mRotateRadius) / (time2 / Time.smoothDeltaTime);
+                        targetDir = curPosition + targetDir * ((Vector3.Magnitude(levelPosition - targetPos)) - mRotateRadius) / (time2 / Time.smoothDeltaTime);
                     }
                     else {
-                        targetDir = curPosition + targetDir * (Vector3.Magnitude(targetPosition - targetPos) - mRotateRadius);
+                        targetDir = curPosition + targetDir * (Vector3.Magnitude(levelPosition - targetPos) - mRotateRadius);
                     }
                     targetDir.y = targetPos.y + mPosYGap;
                     this.transform.rotation = Quaternion.Lerp(this.transform.rotation, Quaternion.LookRotation(this.transform.position - targetDir), Time.smoothDeltaTime * mRotateSpeed * 2);
                     this.transform.position = targetDir;
                 }
                 else {
-                    float time = (Vector3.Magnitude(targetPosition - targetPos) - mRotateRadius) / mMoveSpeed;
+                    float time = (Vector3.Magnitude(levelPosition - targetPos) - mRotateRadius) / mMoveSpeed;
                     // Here time is not checked, so a frame where time < smoothDeltaTime moves past
                     // the radius in one step.
-                    targetDir = curPosition + targetDir * (Vector3.Magnitude(targetPosition - targetPos) - mRotateRadius) / (time / Time.smoothDeltaTime);
+                    targetDir = curPosition + targetDir * (Vector3.Magnitude(levelPosition - targetPos) - mRotateRadius) / (time / Time.smoothDeltaTime);
                     targetDir.y = targetPos.y + mPosYGap;
                     this.transform.rotation = Quaternion.Lerp(this.transform.rotation, Quaternion.LookRotation(this.transform.position - targetDir), Time.smoothDeltaTime * mRotateSpeed * 2);
                     this.transform.position = targetDir;
@@ -260,12 +260,12 @@ public class preciousactor : MonoBehaviour {
                 // Speed ramps by 10 per second while catching up, capped at 10, and is reset to
                 // 0.5 once inside the radius.
                 mMoveSpeed = Mathf.Min(mMoveSpeed + Time.smoothDeltaTime * 10, 10);
-            } else if (Vector3.Magnitude(targetPos - targetPosition) > mRotateRadius + 0.01) {
-                float time = (Vector3.Magnitude(targetPosition - targetPos) - mRotateRadius) / mMoveSpeed;
+            } else if (Vector3.Magnitude(targetPos - levelPosition) > mRotateRadius + 0.01) {
+                float time = (Vector3.Magnitude(levelPosition - targetPos) - mRotateRadius) / mMoveSpeed;
                 if (time > Time.smoothDeltaTime) {
-                    targetDir = curPosition + targetDir * (Vector3.Magnitude(targetPosition - targetPos) - mRotateRadius) /( time / Time.smoothDeltaTime);
+                    targetDir = curPosition + targetDir * (Vector3.Magnitude(levelPosition - targetPos) - mRotateRadius) /( time / Time.smoothDeltaTime);
                 } else {
-                    targetDir = curPosition + targetDir * (Vector3.Magnitude(targetPosition - targetPos) - mRotateRadius);
+                    targetDir = curPosition + targetDir * (Vector3.Magnitude(levelPosition - targetPos) - mRotateRadius);
                 }
                 targetDir.y = targetPos.y + mPosYGap;
                 this.transform.rotation = Quaternion.Lerp(this.transform.rotation, Quaternion.LookRotation(this.transform.position - targetDir), Time.smoothDeltaTime * mRotateSpeed * 2);
