@@ -50,9 +50,9 @@ public class pad : MonoBehaviour
     /// <summary>
     /// On press the knob jumps to the touch point; on release it goes back to the rest position.
     /// </summary>
-    void onPress(GameObject pad, bool state)
+    void onPress(GameObject pad, bool pressed)
     {
-        if (state)
+        if (pressed)
         {
             // The rest position is only updated when the knob is not still sliding back, so a pose
             // caught mid-return is not saved as the origin.

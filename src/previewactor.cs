@@ -26,15 +26,15 @@ public class previewactor : MonoBehaviour {
     public void hangWeapon(string text) {
         // Expects "slot|flag"; fewer than two fields or non-numeric text throws.
         string[] s = text.Split(new char[] { '|' });
-        int num = int.Parse(s[0]);
+        int slot = int.Parse(s[0]);
         // Second field: 1 shows the weapon, any other number hides it.
         bool bhang = int.Parse(s[1]) == 1 ? true : false;
         // Slot value 2 applies to both slots 0 and 1.
-        if (num == 2) {
+        if (slot == 2) {
             mActor.hangWeapon(0, bhang);
             mActor.hangWeapon(1, bhang);
         } else {
-            mActor.hangWeapon(num, bhang);
+            mActor.hangWeapon(slot, bhang);
         }
     }
     #endregion
