@@ -3150,21 +3150,21 @@ public class baselogic
 		xmlDoc.Load(path);
 		XmlNode root = xmlDoc.SelectSingleNode("root");
         XmlNodeList ipNodes = root.SelectNodes("ip");
-		bool samllChange= false;
+		bool entryFound = false;
         foreach (XmlElement xe in ipNodes)
         {
         	string ip = xe.GetAttribute("address");
         	string username = xe.GetAttribute("username");
         	if(ip == mIP && username == mUserName)
         	{
-        		samllChange = true;
+        		entryFound = true;
         		xe.SetAttribute("selectRole",mSelectRoleIndex.ToString());
         		break;
         	}
         }
 		
 		// Adds a new entry for a server/user pair that has none yet.
-		if(!samllChange)
+		if(!entryFound)
 		{
 			XmlElement node = xmlDoc.CreateElement("ip");
 			root.AppendChild(node);
