@@ -750,8 +750,8 @@ public class baselogic
 			uidata[] datas = windowObj.GetComponentsInChildren<uidata>();
 			for(int i = 0; i < datas.Length; i++) {
 				for(int j = 0; j < datas[i].mAtlas.Count; j++) {
-					string altasName = datas[i].mAtlas[j];
-					releaseAtlas(altasName);
+					string atlasName = datas[i].mAtlas[j];
+					releaseAtlas(atlasName);
 				}
 			}
 			baselogic.removeUICache(windowObj);
@@ -4038,8 +4038,8 @@ public class baselogic
 		if(p!=null)
 		{
             p.transform.position = pos;
-			preciousactor precio=p.GetComponent<preciousactor>();
-			precio.mParentPos = pos;
+			preciousactor precious=p.GetComponent<preciousactor>();
+			precious.mParentPos = pos;
 		}
 		// The area state is passed to scripts with the move.
 		int blockType = areaState((int)posX, (int)posY);
@@ -4150,8 +4150,8 @@ public class baselogic
 			onSeeEntity(seeEntity.mEntityID, seeEntity.mViewType, posX, posY, dir);
 			break;
 		case 17:
-			destroyEntityProtocol unSeeNtity = proto as destroyEntityProtocol;
-			onUnSeeEntity(unSeeNtity.mEntityID);
+			destroyEntityProtocol unSeeEntity = proto as destroyEntityProtocol;
+			onUnSeeEntity(unSeeEntity.mEntityID);
 			break;
 		case 16:
 			enterSceneCompleteProtocol enterComplete = proto as enterSceneCompleteProtocol;
@@ -4164,8 +4164,8 @@ public class baselogic
 			onRemoteMoving(remoteMove.mEntityID, remoteMove.mMoveState, remoteMove.mPosX, remoteMove.mPosY);
 			break;
 		case 53:
-			accountFirstLogin isfirstLogin = proto as accountFirstLogin;
-			onAccFirstLogin(isfirstLogin.mUserID, isfirstLogin.mGroupID, isfirstLogin.mIsAccFirstLogin);
+			accountFirstLogin firstLogin = proto as accountFirstLogin;
+			onAccFirstLogin(firstLogin.mUserID, firstLogin.mGroupID, firstLogin.mIsAccFirstLogin);
 			break;
 		case 42:
 			teleportProtocol teleport = proto as teleportProtocol;
