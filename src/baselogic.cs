@@ -4100,48 +4100,48 @@ public class baselogic
 
 	public static string eventProtocol = "onProtocol";
 	public static void onProtocol(Protocol proto) {
-		// Numeric protocol IDs from the server. IDs not listed here are ignored.
+		// Protocols from the server not listed here are ignored.
 		switch(proto.mProtocolID) {
-		case 41:
+		case createRoleErrorNoticeProtocol.PID:
 			createRoleErrorNoticeProtocol createErrorProto = proto as createRoleErrorNoticeProtocol;
 			onCreateRoleError(createErrorProto.mErrorCode);
 			break;
-		case 4:
+		case createRoleNoticeProtocol.PID:
 			createRoleNoticeProtocol createRoleProto = proto as createRoleNoticeProtocol;
 			onCreateRole(createRoleProto.mUserID, createRoleProto.mGroupID);
 			break;
-		case 9:
+		case roleInfoEndNoticeProtocol.PID:
 			roleInfoEndNoticeProtocol roleInfoEnd = proto as roleInfoEndNoticeProtocol;
 			onRoleInfoComplete(roleInfoEnd.mUserID, roleInfoEnd.mGroupID);
 			break;
-		case 8:
+		case roleInfoNoticeProtocol.PID:
 			roleInfoNoticeProtocol roleInfo = proto as roleInfoNoticeProtocol;
 			onRoleInfo(roleInfo.mRoleName, roleInfo.mRoleID, roleInfo.mSceneID, roleInfo.mSex,
 				roleInfo.mFraction, roleInfo.mEquip1, roleInfo.mEquip2, roleInfo.mEquip3, roleInfo.mEquip4,
 				roleInfo.mEquip5, roleInfo.mEquip6, roleInfo.mEquip7, roleInfo.mEquip8, roleInfo.mEquip9,
 					roleInfo.mLevel, roleInfo.mWing, roleInfo.mPrecious);
 			break;
-		case 38:
+		case rePositionNoticeProtocol.PID:
 			// A reposition notice only stores the point; enterConfirmFunc sends it.
 			rePositionNoticeProtocol reposition = proto as rePositionNoticeProtocol;
 			mUseRePos = true;
 			mPosX = reposition.mPosX;
 			mPosY = reposition.mPosY;
 			break;
-		case 11:
+		case prepareSceneProtocol.PID:
 			prepareSceneProtocol prepare = proto as prepareSceneProtocol;
 			onPrepareScene(prepare.mSceneName, prepare.mResName, prepare.mSceneID);
 			break;
-		case 32:
+		case redirectSceneProtocol.PID:
 			redirectSceneProtocol redirect = proto as redirectSceneProtocol;
 			onRedirectScene(redirect.mSceneName, redirect.mResName, redirect.mSceneID);
 			break;
-		case 20:
+		case scriptProtocol.PID:
 			scriptProtocol script = proto as scriptProtocol;
 			// Script protocols pass their raw buffer to the Lua handler.
 			fireGlobalEvent(eventProtocol, script.mBuffer);
 			break;
-		case 18:
+		case createEntityProtocol.PID:
 			createEntityProtocol seeEntity = proto as createEntityProtocol;
 			// Entity position and direction arrive in hundredths as well.
 			float posX = (float)seeEntity.mPosX / 100;
@@ -4149,25 +4149,25 @@ public class baselogic
 			float dir = (float)seeEntity.mDir / 100;
 			onSeeEntity(seeEntity.mEntityID, seeEntity.mViewType, posX, posY, dir);
 			break;
-		case 17:
+		case destroyEntityProtocol.PID:
 			destroyEntityProtocol unSeeEntity = proto as destroyEntityProtocol;
 			onUnSeeEntity(unSeeEntity.mEntityID);
 			break;
-		case 16:
+		case enterSceneCompleteProtocol.PID:
 			enterSceneCompleteProtocol enterComplete = proto as enterSceneCompleteProtocol;
 			onEnterComplete(enterComplete.mUserID, enterComplete.mRoleID, enterComplete.mRoleName,
 				enterComplete.mLineID, enterComplete.mSeedID, enterComplete.mSceneID,
 				enterComplete.mPosX, enterComplete.mPosY);
 			break;
-		case 19:
+		case moveNoticeProtocol.PID:
 			moveNoticeProtocol remoteMove = proto as moveNoticeProtocol;
 			onRemoteMoving(remoteMove.mEntityID, remoteMove.mMoveState, remoteMove.mPosX, remoteMove.mPosY);
 			break;
-		case 53:
+		case accountFirstLogin.PID:
 			accountFirstLogin firstLogin = proto as accountFirstLogin;
 			onAccFirstLogin(firstLogin.mUserID, firstLogin.mGroupID, firstLogin.mIsAccFirstLogin);
 			break;
-		case 42:
+		case teleportProtocol.PID:
 			teleportProtocol teleport = proto as teleportProtocol;
 			onTeleport(teleport.mPosX, teleport.mPosY);
 			break;
