@@ -1624,8 +1624,7 @@ public class baselogic
 			}
 			// The first line of meminfo is in kB, so dividing twice by 1024 gives GB. For example,
 			// 2097152 kB gives 2.0. No digits gives 0, and an exception gives 1.
-			float memory = float.Parse(resFromString)/1024.0f/1024.0f;
-			return memory;
+			return float.Parse(resFromString)/1024.0f/1024.0f;
 		}
 		catch(AndroidJavaException)
 		{
@@ -3502,15 +3501,15 @@ public class baselogic
 
 		actorshader.loadShaderParam("shaderactor.txt");
 		curLoad+=10;
-		bar.value = (float)curLoad/(float)totalLoad;
+		bar.value = (float)curLoad/totalLoad;
 
 		actorshader.loadShaderParam("shaderweapon.txt");
 		curLoad+=10;
-		bar.value = (float)curLoad/(float)totalLoad;
+		bar.value = (float)curLoad/totalLoad;
 
 		actorshader.loadShaderParam("shadermonster.txt");
 		curLoad+=10;
-		bar.value = (float)curLoad/(float)totalLoad;
+		bar.value = (float)curLoad/totalLoad;
 
 		yield return null;
 		for(int i = 0; i < atlasFiles.Length; i++)
@@ -3518,7 +3517,7 @@ public class baselogic
 			preloadAtlasAsync(atlasFiles[i]);
 		}
 		curLoad+=atlasFiles.Length;
-		bar.value = (float)curLoad/(float)totalLoad;
+		bar.value = (float)curLoad/totalLoad;
 		
 		yield return null;
 		for(int i=0; i < actorFiles.Length; i++)
@@ -3526,7 +3525,7 @@ public class baselogic
 			preloadSkeletonAsync(actorFiles[i]);			
 		}
 		curLoad+=actorFiles.Length;
-		bar.value = (float)curLoad/(float)totalLoad;
+		bar.value = (float)curLoad/totalLoad;
 
 		yield return null;
 		for(int i=0; i < weaponFiles.Length; i++)
@@ -3534,14 +3533,14 @@ public class baselogic
 			preloadSkeletonAsync(weaponFiles[i]);
 		}
 		curLoad+=weaponFiles.Length;
-		bar.value = (float)curLoad/(float)totalLoad;
+		bar.value = (float)curLoad/totalLoad;
 
 		yield return null;
 		for(int i = 0; i < dropFiles.Length; i++) {
 			preloadDropAsync(dropFiles[i]);
 		}
 		curLoad += dropFiles.Length;
-		bar.value = (float)curLoad/(float)totalLoad;
+		bar.value = (float)curLoad/totalLoad;
 		
 		yield return null;
 		actorslot.loadActorSlot();
