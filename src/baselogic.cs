@@ -2687,7 +2687,7 @@ public class baselogic
 	}
 
 	private static float[] degree = {70, 65, 60, 55};
-	private static int index = 0;
+	private static int degreeIndex = 0;
 	public static IEnumerator ReleaseLabel(int index, float duration)
 	{
 		yield return new WaitForSeconds(duration);
@@ -2836,11 +2836,11 @@ public class baselogic
 			// Damage numbers for other entities fly out along angles that cycle through 70, 65, 60
 			// and 55 degrees at radius 80. At 70° the offset is about (27.4, 75.2), and it is
 			// mirrored left when pos.x is not positive.
-			float deltaX = Mathf.Cos (Mathf.Deg2Rad * degree[index]) * 80;
-			float deltaY = Mathf.Sin (Mathf.Deg2Rad * degree[index]) * 80;
-			index++;
-			if(index == 4) {
-				index = 0;
+			float deltaX = Mathf.Cos (Mathf.Deg2Rad * degree[degreeIndex]) * 80;
+			float deltaY = Mathf.Sin (Mathf.Deg2Rad * degree[degreeIndex]) * 80;
+			degreeIndex++;
+			if(degreeIndex == 4) {
+				degreeIndex = 0;
 			}
 			if(pos.x > 0) {
 				textShakeEffect(root, deltaX, deltaY);
@@ -2891,14 +2891,14 @@ public class baselogic
 		fly.SetRelative ();
 		fly.SetEase(Ease.OutQuad);
 		tween.Append(fly);
-		Sequence fadein = DOTween.Sequence();
-		fadein.AppendInterval(1.0f);
+		Sequence fadeOut = DOTween.Sequence();
+		fadeOut.AppendInterval(1.0f);
 		UIWidget uiWidget = o.GetComponent<UIWidget> ();
 		Tweener fade = DOTween.To ((x) => {
 			uiWidget.alpha = x;
 		}, 1f, 0f, 1.5f);
 		fade.SetEase(Ease.OutQuad);
-		fadein.Append (fade);
+		fadeOut.Append (fade);
 	}
 
 	private static Dictionary<long, actorbase> mActors = new Dictionary<long, actorbase>();
