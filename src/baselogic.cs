@@ -158,7 +158,7 @@ public class baselogic
 
 	public static Dictionary<string, Material> skyboxCache = new Dictionary<string, Material>();
 
-	public static int intMirrorDestroyed = 0;
+	public static int nightCount = 0;
 
 	public static void SetSkybox(string resName) {
 		if(string.IsNullOrEmpty(resName)) {
@@ -194,19 +194,19 @@ public class baselogic
 			RenderSettings.fog = false;
 			// Counts night requests against returns to day. The mirror callback destroys a mirror
 			// that finishes loading after the scene has already gone back to day.
-			intMirrorDestroyed++;
+			nightCount++;
 			Vector3 pos = new Vector3(posX, 0.0f, posY);
 			pos.y = terrain.SampleHeight(pos) + terrain.GetPosition().y;
 			createSceneEffect("mirror", pos, Quaternion.identity, Vector3.zero, "mirror", 0.0f, effShowType.DontDeal,
 				delegate(GameObject p) {
-		            if(intMirrorDestroyed <= 0) {
+		            if(nightCount <= 0) {
 		                UnityEngine.Object.Destroy(p);
 		            }
 			    }
 	        );
 		} else {
 			RenderSettings.fog = true;
-			intMirrorDestroyed--;
+			nightCount--;
 			Transform mirror = curscene.transform.FindChild("mirror");
 			if(mirror != null) {
 				UnityEngine.Object.Destroy(mirror.gameObject);
