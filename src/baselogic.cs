@@ -3823,22 +3823,22 @@ public class baselogic
 
 	public static void loadData() {
         tplData = new Hashtable();
-        FileStream dataSubs = File.Open (getDataPath("data.client"), FileMode.Open, FileAccess.Read, FileShare.Read);
+        FileStream dataFile = File.Open (getDataPath("data.client"), FileMode.Open, FileAccess.Read, FileShare.Read);
 		// The data.client file has a 7-byte header, which is skipped.
 		byte[] dataHead = new byte[7];
-		dataSubs.Read(dataHead, 0, 7);
-        byte[] buffer = new byte[dataSubs.Length - 7];
-		dataSubs.Read(buffer, 0, (int)dataSubs.Length - 7);
+		dataFile.Read(dataHead, 0, 7);
+        byte[] buffer = new byte[dataFile.Length - 7];
+		dataFile.Read(buffer, 0, (int)dataFile.Length - 7);
         ByteArray data = new ByteArray(buffer);
-		uint tempSize = 0;
-		data.PopValue(ref tempSize);
+		uint tplCount = 0;
+		data.PopValue(ref tplCount);
 		// Layout: template count, then for each template its name, record count, field count,
 		// field name/type pairs, and finally records of ID plus values in field order.
-		for(int i = 0; i < tempSize; ++i) {
-			String tempName = string.Empty;
-			data.PopValueEx(ref tempName);
-			uint tempeSize = 0;
-			data.PopValue(ref tempeSize);
+		for(int i = 0; i < tplCount; ++i) {
+			String tplName = string.Empty;
+			data.PopValueEx(ref tplName);
+			uint recordCount = 0;
+			data.PopValue(ref recordCount);
 			uint fieldSize = 0;
 			data.PopValue(ref fieldSize);
 			// 读取字段信息
@@ -3855,9 +3855,9 @@ public class baselogic
 			}
 			// 读取实际数据
 			Hashtable actualData = new Hashtable();
-			for(int j = 0; j < tempeSize; ++j) {
-				uint tempeID = 0;
-				data.PopValue(ref tempeID);
+			for(int j = 0; j < recordCount; ++j) {
+				uint recordID = 0;
+				data.PopValue(ref recordID);
 				Hashtable fieldsData = new Hashtable();
 				for(int k = 0; k < fieldSize; ++k) {
 					Hashtable fieldInfo = (Hashtable)fieldTypeData[k];
@@ -3876,12 +3876,12 @@ public class baselogic
 						fieldsData.Add(fieldName, value);
 					}
 				}
-				actualData.Add(tempeID, fieldsData);
+				actualData.Add(recordID, fieldsData);
 			}
-			tplData.Add(tempName, actualData);
+			tplData.Add(tplName, actualData);
 		}
-        dataSubs.Close();
-        dataSubs.Dispose();
+        dataFile.Close();
+        dataFile.Dispose();
 	}
 
 	/// <summary>
