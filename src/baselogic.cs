@@ -2102,10 +2102,10 @@ public class baselogic
         if(!File.Exists(filePath)) {
 			yield break;
 		}
-		FileStream fileActor = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read);
-		byte[] assetBytes = new byte[fileActor.Length];
-		fileActor.Read(assetBytes, 0, (int)fileActor.Length);
-		fileActor.Close();
+		FileStream fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read);
+		byte[] assetBytes = new byte[fileStream.Length];
+		fileStream.Read(assetBytes, 0, (int)fileStream.Length);
+		fileStream.Close();
 
 		AssetBundleCreateRequest abCR = AssetBundle.CreateFromMemory(assetBytes);
 		yield return abCR;
@@ -2115,8 +2115,8 @@ public class baselogic
 		sAtlas.Add(atlasName, new atlasLoad(uiAtlas, abCR.assetBundle));
 		abCR.assetBundle.Unload(false);
 		sPreloadWait[atlasName] = true;
-		fileActor.Close();
-		fileActor.Dispose();
+		fileStream.Close();
+		fileStream.Dispose();
 	}
 
 	public static IEnumerator getActorFileAssetBundlesAsync(string actorFile) {
@@ -2124,10 +2124,10 @@ public class baselogic
         if(!File.Exists(filePath)) {
 			yield break;
 		}
-		FileStream fileActor = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read);
-		byte[] assetBytes = new byte[fileActor.Length];
-		fileActor.Read(assetBytes, 0, (int)fileActor.Length);
-		fileActor.Close();
+		FileStream fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read);
+		byte[] assetBytes = new byte[fileStream.Length];
+		fileStream.Read(assetBytes, 0, (int)fileStream.Length);
+		fileStream.Close();
 
 		AssetBundleCreateRequest abCR = AssetBundle.CreateFromMemory(assetBytes);
 		yield return abCR;
@@ -2136,8 +2136,8 @@ public class baselogic
 		actorbase.sAsyncActorCache.Add(actorFile, loadCache);
 		abCR.assetBundle.Unload(false);
 		sPreloadWait[actorFile] = true;
-		fileActor.Close();
-		fileActor.Dispose();
+		fileStream.Close();
+		fileStream.Dispose();
 	}
 
 	public static IEnumerator getSkeletonFileAssetBundlesAsync(string skeletonFile) {
@@ -2145,10 +2145,10 @@ public class baselogic
         if(!File.Exists(filePath)) {
 			yield break;
 		}
-		FileStream fileActor = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read);
-		byte[] assetBytes = new byte[fileActor.Length];
-		fileActor.Read(assetBytes, 0, (int)fileActor.Length);
-		fileActor.Close();
+		FileStream fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read);
+		byte[] assetBytes = new byte[fileStream.Length];
+		fileStream.Read(assetBytes, 0, (int)fileStream.Length);
+		fileStream.Close();
 
 		AssetBundleCreateRequest abCR = AssetBundle.CreateFromMemory(assetBytes);
 		yield return abCR;
@@ -2157,8 +2157,8 @@ public class baselogic
 		actorbase.sAsyncSkeletonCache.Add(skeletonFile, loadCache);
 		abCR.assetBundle.Unload(false);
 		sPreloadWait[skeletonFile] = true;
-		fileActor.Close();
-		fileActor.Dispose();
+		fileStream.Close();
+		fileStream.Dispose();
 	}
 
 	public static IEnumerator getDropFileAssetBundlesAsync(string dropFile, string dropRes) {
@@ -2166,10 +2166,10 @@ public class baselogic
         if(!File.Exists(filePath)) {
 			yield break;
 		}
-		FileStream fileActor = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read);
-		byte[] assetBytes = new byte[fileActor.Length];
-		fileActor.Read(assetBytes, 0, (int)fileActor.Length);
-		fileActor.Close();
+		FileStream fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read);
+		byte[] assetBytes = new byte[fileStream.Length];
+		fileStream.Read(assetBytes, 0, (int)fileStream.Length);
+		fileStream.Close();
 
 		AssetBundleCreateRequest abCR = AssetBundle.CreateFromMemory(assetBytes);
 		yield return abCR;
@@ -2177,8 +2177,8 @@ public class baselogic
 		abCR.assetBundle.Unload(false);
 		dropCache.Add(dropRes, dropProto);
 		sPreloadWait[dropRes] = true;
-		fileActor.Close();
-		fileActor.Dispose();
+		fileStream.Close();
+		fileStream.Dispose();
 	}
 
 	public static Dictionary<string, RuntimeAnimatorController> sAnimControllor = new Dictionary<string, RuntimeAnimatorController>();
