@@ -3659,9 +3659,9 @@ public class baselogic
 		int initResult = MonoSingleton<YunVaImSDK>.instance.YunVa_Init(0, yyconfig.yyAppID,Application.persistentDataPath, false);
 		if (initResult == 0)
 		{
-			string mystring="{{\"nickname\":\"{0}\",\"uid\":\"{1}\"}}";
+			string loginFormat="{{\"nickname\":\"{0}\",\"uid\":\"{1}\"}}";
 			// The uid is the current time as file time.
-			string loginData=string.Format(mystring,userName,System.DateTime.Now.ToFileTime());
+			string loginData=string.Format(loginFormat,userName,System.DateTime.Now.ToFileTime());
 			MonoSingleton<YunVaImSDK>.instance.YunVaOnLogin(loginData,"1",new string[]{"0x001","0x002"},0,
 			      (ImThirdLoginResp data) => {
 					if (data.result == 0)
@@ -3676,8 +3676,8 @@ public class baselogic
 						Debug.Log(dataString);
 	                }
 				},
-				(ImChannelLoginResp data1)=>{
-					if (data1.result == 0)
+				(ImChannelLoginResp channelData)=>{
+					if (channelData.result == 0)
 					{
 						MonoSingleton<YunVaImSDK>.instance.RecordSetInfoReq(true);
 					}
