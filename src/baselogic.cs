@@ -158,7 +158,7 @@ public class baselogic
 
 	public static Dictionary<string, Material> skyboxCache = new Dictionary<string, Material>();
 
-	public static int intMirrorDestroyed = 0;
+	public static int nightCount = 0;
 
 	public static void SetSkybox(string resName) {
 		if(string.IsNullOrEmpty(resName)) {
@@ -194,19 +194,19 @@ public class baselogic
 			RenderSettings.fog = false;
 			// Counts night requests against returns to day. The mirror callback destroys a mirror
 			// that finishes loading after the scene has already gone back to day.
-			intMirrorDestroyed++;
+			nightCount++;
 			Vector3 pos = new Vector3(posX, 0.0f, posY);
 			pos.y = terrain.SampleHeight(pos) + terrain.GetPosition().y;
 			createSceneEffect("mirror", pos, Quaternion.identity, Vector3.zero, "mirror", 0.0f, effShowType.DontDeal,
 				delegate(GameObject p) {
-		            if(intMirrorDestroyed <= 0) {
+		            if(nightCount <= 0) {
 		                UnityEngine.Object.Destroy(p);
 		            }
 			    }
 	        );
 		} else {
 			RenderSettings.fog = true;
-			intMirrorDestroyed--;
+			nightCount--;
 			Transform mirror = curscene.transform.FindChild("mirror");
 			if(mirror != null) {
 				UnityEngine.Object.Destroy(mirror.gameObject);
@@ -750,8 +750,8 @@ public class baselogic
 			uidata[] datas = windowObj.GetComponentsInChildren<uidata>();
 			for(int i = 0; i < datas.Length; i++) {
 				for(int j = 0; j < datas[i].mAtlas.Count; j++) {
-					string altasName = datas[i].mAtlas[j];
-					releaseAtlas(altasName);
+					string atlasName = datas[i].mAtlas[j];
+					releaseAtlas(atlasName);
 				}
 			}
 			baselogic.removeUICache(windowObj);
@@ -1624,8 +1624,7 @@ public class baselogic
 			}
 			// The first line of meminfo is in kB, so dividing twice by 1024 gives GB. For example,
 			// 2097152 kB gives 2.0. No digits gives 0, and an exception gives 1.
-			float memory = float.Parse(resFromString)/1024.0f/1024.0f;
-			return memory;
+			return float.Parse(resFromString)/1024.0f/1024.0f;
 		}
 		catch(AndroidJavaException)
 		{
@@ -2103,10 +2102,10 @@ public class baselogic
         if(!File.Exists(filePath)) {
 			yield break;
 		}
-		FileStream fileActor = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read);
-		byte[] assetBytes = new byte[fileActor.Length];
-		fileActor.Read(assetBytes, 0, (int)fileActor.Length);
-		fileActor.Close();
+		FileStream fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read);
+		byte[] assetBytes = new byte[fileStream.Length];
+		fileStream.Read(assetBytes, 0, (int)fileStream.Length);
+		fileStream.Close();
 
 		AssetBundleCreateRequest abCR = AssetBundle.CreateFromMemory(assetBytes);
 		yield return abCR;
@@ -2116,8 +2115,8 @@ public class baselogic
 		sAtlas.Add(atlasName, new atlasLoad(uiAtlas, abCR.assetBundle));
 		abCR.assetBundle.Unload(false);
 		sPreloadWait[atlasName] = true;
-		fileActor.Close();
-		fileActor.Dispose();
+		fileStream.Close();
+		fileStream.Dispose();
 	}
 
 	public static IEnumerator getActorFileAssetBundlesAsync(string actorFile) {
@@ -2125,10 +2124,10 @@ public class baselogic
         if(!File.Exists(filePath)) {
 			yield break;
 		}
-		FileStream fileActor = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read);
-		byte[] assetBytes = new byte[fileActor.Length];
-		fileActor.Read(assetBytes, 0, (int)fileActor.Length);
-		fileActor.Close();
+		FileStream fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read);
+		byte[] assetBytes = new byte[fileStream.Length];
+		fileStream.Read(assetBytes, 0, (int)fileStream.Length);
+		fileStream.Close();
 
 		AssetBundleCreateRequest abCR = AssetBundle.CreateFromMemory(assetBytes);
 		yield return abCR;
@@ -2137,8 +2136,8 @@ public class baselogic
 		actorbase.sAsyncActorCache.Add(actorFile, loadCache);
 		abCR.assetBundle.Unload(false);
 		sPreloadWait[actorFile] = true;
-		fileActor.Close();
-		fileActor.Dispose();
+		fileStream.Close();
+		fileStream.Dispose();
 	}
 
 	public static IEnumerator getSkeletonFileAssetBundlesAsync(string skeletonFile) {
@@ -2146,10 +2145,10 @@ public class baselogic
         if(!File.Exists(filePath)) {
 			yield break;
 		}
-		FileStream fileActor = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read);
-		byte[] assetBytes = new byte[fileActor.Length];
-		fileActor.Read(assetBytes, 0, (int)fileActor.Length);
-		fileActor.Close();
+		FileStream fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read);
+		byte[] assetBytes = new byte[fileStream.Length];
+		fileStream.Read(assetBytes, 0, (int)fileStream.Length);
+		fileStream.Close();
 
 		AssetBundleCreateRequest abCR = AssetBundle.CreateFromMemory(assetBytes);
 		yield return abCR;
@@ -2158,8 +2157,8 @@ public class baselogic
 		actorbase.sAsyncSkeletonCache.Add(skeletonFile, loadCache);
 		abCR.assetBundle.Unload(false);
 		sPreloadWait[skeletonFile] = true;
-		fileActor.Close();
-		fileActor.Dispose();
+		fileStream.Close();
+		fileStream.Dispose();
 	}
 
 	public static IEnumerator getDropFileAssetBundlesAsync(string dropFile, string dropRes) {
@@ -2167,10 +2166,10 @@ public class baselogic
         if(!File.Exists(filePath)) {
 			yield break;
 		}
-		FileStream fileActor = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read);
-		byte[] assetBytes = new byte[fileActor.Length];
-		fileActor.Read(assetBytes, 0, (int)fileActor.Length);
-		fileActor.Close();
+		FileStream fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read);
+		byte[] assetBytes = new byte[fileStream.Length];
+		fileStream.Read(assetBytes, 0, (int)fileStream.Length);
+		fileStream.Close();
 
 		AssetBundleCreateRequest abCR = AssetBundle.CreateFromMemory(assetBytes);
 		yield return abCR;
@@ -2178,8 +2177,8 @@ public class baselogic
 		abCR.assetBundle.Unload(false);
 		dropCache.Add(dropRes, dropProto);
 		sPreloadWait[dropRes] = true;
-		fileActor.Close();
-		fileActor.Dispose();
+		fileStream.Close();
+		fileStream.Dispose();
 	}
 
 	public static Dictionary<string, RuntimeAnimatorController> sAnimControllor = new Dictionary<string, RuntimeAnimatorController>();
@@ -2688,7 +2687,7 @@ public class baselogic
 	}
 
 	private static float[] degree = {70, 65, 60, 55};
-	private static int index = 0;
+	private static int degreeIndex = 0;
 	public static IEnumerator ReleaseLabel(int index, float duration)
 	{
 		yield return new WaitForSeconds(duration);
@@ -2837,11 +2836,11 @@ public class baselogic
 			// Damage numbers for other entities fly out along angles that cycle through 70, 65, 60
 			// and 55 degrees at radius 80. At 70° the offset is about (27.4, 75.2), and it is
 			// mirrored left when pos.x is not positive.
-			float deltaX = Mathf.Cos (Mathf.Deg2Rad * degree[index]) * 80;
-			float deltaY = Mathf.Sin (Mathf.Deg2Rad * degree[index]) * 80;
-			index++;
-			if(index == 4) {
-				index = 0;
+			float deltaX = Mathf.Cos (Mathf.Deg2Rad * degree[degreeIndex]) * 80;
+			float deltaY = Mathf.Sin (Mathf.Deg2Rad * degree[degreeIndex]) * 80;
+			degreeIndex++;
+			if(degreeIndex == 4) {
+				degreeIndex = 0;
 			}
 			if(pos.x > 0) {
 				textShakeEffect(root, deltaX, deltaY);
@@ -2892,14 +2891,14 @@ public class baselogic
 		fly.SetRelative ();
 		fly.SetEase(Ease.OutQuad);
 		tween.Append(fly);
-		Sequence fadein = DOTween.Sequence();
-		fadein.AppendInterval(1.0f);
+		Sequence fadeOut = DOTween.Sequence();
+		fadeOut.AppendInterval(1.0f);
 		UIWidget uiWidget = o.GetComponent<UIWidget> ();
 		Tweener fade = DOTween.To ((x) => {
 			uiWidget.alpha = x;
 		}, 1f, 0f, 1.5f);
 		fade.SetEase(Ease.OutQuad);
-		fadein.Append (fade);
+		fadeOut.Append (fade);
 	}
 
 	private static Dictionary<long, actorbase> mActors = new Dictionary<long, actorbase>();
@@ -3150,21 +3149,21 @@ public class baselogic
 		xmlDoc.Load(path);
 		XmlNode root = xmlDoc.SelectSingleNode("root");
         XmlNodeList ipNodes = root.SelectNodes("ip");
-		bool samllChange= false;
+		bool entryFound = false;
         foreach (XmlElement xe in ipNodes)
         {
         	string ip = xe.GetAttribute("address");
         	string username = xe.GetAttribute("username");
         	if(ip == mIP && username == mUserName)
         	{
-        		samllChange = true;
+        		entryFound = true;
         		xe.SetAttribute("selectRole",mSelectRoleIndex.ToString());
         		break;
         	}
         }
 		
 		// Adds a new entry for a server/user pair that has none yet.
-		if(!samllChange)
+		if(!entryFound)
 		{
 			XmlElement node = xmlDoc.CreateElement("ip");
 			root.AppendChild(node);
@@ -3502,15 +3501,15 @@ public class baselogic
 
 		actorshader.loadShaderParam("shaderactor.txt");
 		curLoad+=10;
-		bar.value = (float)curLoad/(float)totalLoad;
+		bar.value = (float)curLoad/totalLoad;
 
 		actorshader.loadShaderParam("shaderweapon.txt");
 		curLoad+=10;
-		bar.value = (float)curLoad/(float)totalLoad;
+		bar.value = (float)curLoad/totalLoad;
 
 		actorshader.loadShaderParam("shadermonster.txt");
 		curLoad+=10;
-		bar.value = (float)curLoad/(float)totalLoad;
+		bar.value = (float)curLoad/totalLoad;
 
 		yield return null;
 		for(int i = 0; i < atlasFiles.Length; i++)
@@ -3518,7 +3517,7 @@ public class baselogic
 			preloadAtlasAsync(atlasFiles[i]);
 		}
 		curLoad+=atlasFiles.Length;
-		bar.value = (float)curLoad/(float)totalLoad;
+		bar.value = (float)curLoad/totalLoad;
 		
 		yield return null;
 		for(int i=0; i < actorFiles.Length; i++)
@@ -3526,7 +3525,7 @@ public class baselogic
 			preloadSkeletonAsync(actorFiles[i]);			
 		}
 		curLoad+=actorFiles.Length;
-		bar.value = (float)curLoad/(float)totalLoad;
+		bar.value = (float)curLoad/totalLoad;
 
 		yield return null;
 		for(int i=0; i < weaponFiles.Length; i++)
@@ -3534,14 +3533,14 @@ public class baselogic
 			preloadSkeletonAsync(weaponFiles[i]);
 		}
 		curLoad+=weaponFiles.Length;
-		bar.value = (float)curLoad/(float)totalLoad;
+		bar.value = (float)curLoad/totalLoad;
 
 		yield return null;
 		for(int i = 0; i < dropFiles.Length; i++) {
 			preloadDropAsync(dropFiles[i]);
 		}
 		curLoad += dropFiles.Length;
-		bar.value = (float)curLoad/(float)totalLoad;
+		bar.value = (float)curLoad/totalLoad;
 		
 		yield return null;
 		actorslot.loadActorSlot();
@@ -3660,9 +3659,9 @@ public class baselogic
 		int initResult = MonoSingleton<YunVaImSDK>.instance.YunVa_Init(0, yyconfig.yyAppID,Application.persistentDataPath, false);
 		if (initResult == 0)
 		{
-			string mystring="{{\"nickname\":\"{0}\",\"uid\":\"{1}\"}}";
+			string loginFormat="{{\"nickname\":\"{0}\",\"uid\":\"{1}\"}}";
 			// The uid is the current time as file time.
-			string loginData=string.Format(mystring,userName,System.DateTime.Now.ToFileTime());
+			string loginData=string.Format(loginFormat,userName,System.DateTime.Now.ToFileTime());
 			MonoSingleton<YunVaImSDK>.instance.YunVaOnLogin(loginData,"1",new string[]{"0x001","0x002"},0,
 			      (ImThirdLoginResp data) => {
 					if (data.result == 0)
@@ -3677,8 +3676,8 @@ public class baselogic
 						Debug.Log(dataString);
 	                }
 				},
-				(ImChannelLoginResp data1)=>{
-					if (data1.result == 0)
+				(ImChannelLoginResp channelData)=>{
+					if (channelData.result == 0)
 					{
 						MonoSingleton<YunVaImSDK>.instance.RecordSetInfoReq(true);
 					}
@@ -3824,22 +3823,22 @@ public class baselogic
 
 	public static void loadData() {
         tplData = new Hashtable();
-        FileStream dataSubs = File.Open (getDataPath("data.client"), FileMode.Open, FileAccess.Read, FileShare.Read);
+        FileStream dataFile = File.Open (getDataPath("data.client"), FileMode.Open, FileAccess.Read, FileShare.Read);
 		// The data.client file has a 7-byte header, which is skipped.
 		byte[] dataHead = new byte[7];
-		dataSubs.Read(dataHead, 0, 7);
-        byte[] buffer = new byte[dataSubs.Length - 7];
-		dataSubs.Read(buffer, 0, (int)dataSubs.Length - 7);
+		dataFile.Read(dataHead, 0, 7);
+        byte[] buffer = new byte[dataFile.Length - 7];
+		dataFile.Read(buffer, 0, (int)dataFile.Length - 7);
         ByteArray data = new ByteArray(buffer);
-		uint tempSize = 0;
-		data.PopValue(ref tempSize);
+		uint tplCount = 0;
+		data.PopValue(ref tplCount);
 		// Layout: template count, then for each template its name, record count, field count,
 		// field name/type pairs, and finally records of ID plus values in field order.
-		for(int i = 0; i < tempSize; ++i) {
-			String tempName = string.Empty;
-			data.PopValueEx(ref tempName);
-			uint tempeSize = 0;
-			data.PopValue(ref tempeSize);
+		for(int i = 0; i < tplCount; ++i) {
+			String tplName = string.Empty;
+			data.PopValueEx(ref tplName);
+			uint recordCount = 0;
+			data.PopValue(ref recordCount);
 			uint fieldSize = 0;
 			data.PopValue(ref fieldSize);
 			// 读取字段信息
@@ -3856,9 +3855,9 @@ public class baselogic
 			}
 			// 读取实际数据
 			Hashtable actualData = new Hashtable();
-			for(int j = 0; j < tempeSize; ++j) {
-				uint tempeID = 0;
-				data.PopValue(ref tempeID);
+			for(int j = 0; j < recordCount; ++j) {
+				uint recordID = 0;
+				data.PopValue(ref recordID);
 				Hashtable fieldsData = new Hashtable();
 				for(int k = 0; k < fieldSize; ++k) {
 					Hashtable fieldInfo = (Hashtable)fieldTypeData[k];
@@ -3877,12 +3876,12 @@ public class baselogic
 						fieldsData.Add(fieldName, value);
 					}
 				}
-				actualData.Add(tempeID, fieldsData);
+				actualData.Add(recordID, fieldsData);
 			}
-			tplData.Add(tempName, actualData);
+			tplData.Add(tplName, actualData);
 		}
-        dataSubs.Close();
-        dataSubs.Dispose();
+        dataFile.Close();
+        dataFile.Dispose();
 	}
 
 	/// <summary>
@@ -4038,8 +4037,8 @@ public class baselogic
 		if(p!=null)
 		{
             p.transform.position = pos;
-			preciousactor precio=p.GetComponent<preciousactor>();
-			precio.mParentPos = pos;
+			preciousactor precious=p.GetComponent<preciousactor>();
+			precious.mParentPos = pos;
 		}
 		// The area state is passed to scripts with the move.
 		int blockType = areaState((int)posX, (int)posY);
@@ -4100,48 +4099,48 @@ public class baselogic
 
 	public static string eventProtocol = "onProtocol";
 	public static void onProtocol(Protocol proto) {
-		// Numeric protocol IDs from the server. IDs not listed here are ignored.
+		// Protocols from the server not listed here are ignored.
 		switch(proto.mProtocolID) {
-		case 41:
+		case createRoleErrorNoticeProtocol.PID:
 			createRoleErrorNoticeProtocol createErrorProto = proto as createRoleErrorNoticeProtocol;
 			onCreateRoleError(createErrorProto.mErrorCode);
 			break;
-		case 4:
+		case createRoleNoticeProtocol.PID:
 			createRoleNoticeProtocol createRoleProto = proto as createRoleNoticeProtocol;
 			onCreateRole(createRoleProto.mUserID, createRoleProto.mGroupID);
 			break;
-		case 9:
+		case roleInfoEndNoticeProtocol.PID:
 			roleInfoEndNoticeProtocol roleInfoEnd = proto as roleInfoEndNoticeProtocol;
 			onRoleInfoComplete(roleInfoEnd.mUserID, roleInfoEnd.mGroupID);
 			break;
-		case 8:
+		case roleInfoNoticeProtocol.PID:
 			roleInfoNoticeProtocol roleInfo = proto as roleInfoNoticeProtocol;
 			onRoleInfo(roleInfo.mRoleName, roleInfo.mRoleID, roleInfo.mSceneID, roleInfo.mSex,
 				roleInfo.mFraction, roleInfo.mEquip1, roleInfo.mEquip2, roleInfo.mEquip3, roleInfo.mEquip4,
 				roleInfo.mEquip5, roleInfo.mEquip6, roleInfo.mEquip7, roleInfo.mEquip8, roleInfo.mEquip9,
 					roleInfo.mLevel, roleInfo.mWing, roleInfo.mPrecious);
 			break;
-		case 38:
+		case rePositionNoticeProtocol.PID:
 			// A reposition notice only stores the point; enterConfirmFunc sends it.
 			rePositionNoticeProtocol reposition = proto as rePositionNoticeProtocol;
 			mUseRePos = true;
 			mPosX = reposition.mPosX;
 			mPosY = reposition.mPosY;
 			break;
-		case 11:
+		case prepareSceneProtocol.PID:
 			prepareSceneProtocol prepare = proto as prepareSceneProtocol;
 			onPrepareScene(prepare.mSceneName, prepare.mResName, prepare.mSceneID);
 			break;
-		case 32:
+		case redirectSceneProtocol.PID:
 			redirectSceneProtocol redirect = proto as redirectSceneProtocol;
 			onRedirectScene(redirect.mSceneName, redirect.mResName, redirect.mSceneID);
 			break;
-		case 20:
+		case scriptProtocol.PID:
 			scriptProtocol script = proto as scriptProtocol;
 			// Script protocols pass their raw buffer to the Lua handler.
 			fireGlobalEvent(eventProtocol, script.mBuffer);
 			break;
-		case 18:
+		case createEntityProtocol.PID:
 			createEntityProtocol seeEntity = proto as createEntityProtocol;
 			// Entity position and direction arrive in hundredths as well.
 			float posX = (float)seeEntity.mPosX / 100;
@@ -4149,25 +4148,25 @@ public class baselogic
 			float dir = (float)seeEntity.mDir / 100;
 			onSeeEntity(seeEntity.mEntityID, seeEntity.mViewType, posX, posY, dir);
 			break;
-		case 17:
-			destroyEntityProtocol unSeeNtity = proto as destroyEntityProtocol;
-			onUnSeeEntity(unSeeNtity.mEntityID);
+		case destroyEntityProtocol.PID:
+			destroyEntityProtocol unSeeEntity = proto as destroyEntityProtocol;
+			onUnSeeEntity(unSeeEntity.mEntityID);
 			break;
-		case 16:
+		case enterSceneCompleteProtocol.PID:
 			enterSceneCompleteProtocol enterComplete = proto as enterSceneCompleteProtocol;
 			onEnterComplete(enterComplete.mUserID, enterComplete.mRoleID, enterComplete.mRoleName,
 				enterComplete.mLineID, enterComplete.mSeedID, enterComplete.mSceneID,
 				enterComplete.mPosX, enterComplete.mPosY);
 			break;
-		case 19:
+		case moveNoticeProtocol.PID:
 			moveNoticeProtocol remoteMove = proto as moveNoticeProtocol;
 			onRemoteMoving(remoteMove.mEntityID, remoteMove.mMoveState, remoteMove.mPosX, remoteMove.mPosY);
 			break;
-		case 53:
-			accountFirstLogin isfirstLogin = proto as accountFirstLogin;
-			onAccFirstLogin(isfirstLogin.mUserID, isfirstLogin.mGroupID, isfirstLogin.mIsAccFirstLogin);
+		case accountFirstLogin.PID:
+			accountFirstLogin firstLogin = proto as accountFirstLogin;
+			onAccFirstLogin(firstLogin.mUserID, firstLogin.mGroupID, firstLogin.mIsAccFirstLogin);
 			break;
-		case 42:
+		case teleportProtocol.PID:
 			teleportProtocol teleport = proto as teleportProtocol;
 			onTeleport(teleport.mPosX, teleport.mPosY);
 			break;
