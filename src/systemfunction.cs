@@ -888,26 +888,26 @@ public class systemfunction {
     [MonoPInvokeCallback(typeof(LuaCSFunction))]
     static int createActorAsync(IntPtr luaState)
     {
-        string path = LuaDLL.lua_tostring(luaState, 1);
-        long id = (long)LuaDLL.lua_tonumber(luaState, 2);
-        string slotInfoPath = LuaDLL.lua_tostring(luaState, 3);
-        string path2 = LuaDLL.lua_tostring(luaState, 4);
-        string path3 = LuaDLL.lua_tostring(luaState, 5);
-        string death = LuaDLL.lua_tostring(luaState, 6);
-        string path4 = LuaDLL.lua_tostring(luaState, 7);
-        float x = (float)LuaDLL.lua_tonumber(luaState, 8);
-        float y = (float)LuaDLL.lua_tonumber(luaState, 9);
-        float z = (float)LuaDLL.lua_tonumber(luaState, 10);
-        float ry = (float)LuaDLL.lua_tonumber(luaState, 11);
-        bool b = LuaDLL.lua_toboolean(luaState, 12);
+        string type = LuaDLL.lua_tostring(luaState, 1);
+        long entityID = (long)LuaDLL.lua_tonumber(luaState, 2);
+        string viewType = LuaDLL.lua_tostring(luaState, 3);
+        string actorRes = LuaDLL.lua_tostring(luaState, 4);
+        string equipRes = LuaDLL.lua_tostring(luaState, 5);
+        string weaponRes = LuaDLL.lua_tostring(luaState, 6);
+        string wingRes = LuaDLL.lua_tostring(luaState, 7);
+        float posX = (float)LuaDLL.lua_tonumber(luaState, 8);
+        float posY = (float)LuaDLL.lua_tonumber(luaState, 9);
+        float dir = (float)LuaDLL.lua_tonumber(luaState, 10);
+        float scale = (float)LuaDLL.lua_tonumber(luaState, 11);
+        bool inBattle = LuaDLL.lua_toboolean(luaState, 12);
         float speed = (float)LuaDLL.lua_tonumber(luaState, 13);
-        string ai = LuaDLL.lua_tostring(luaState, 14);
+        string name = LuaDLL.lua_tostring(luaState, 14);
         float r = (float)LuaDLL.lua_tonumber(luaState, 15);
         float g = (float)LuaDLL.lua_tonumber(luaState, 16);
-        float b2 = (float)LuaDLL.lua_tonumber(luaState, 17);
-        string title = LuaDLL.lua_tostring(luaState, 18);
-        string blood = LuaDLL.lua_tostring(luaState, 19);
-        string unionTitle = LuaDLL.lua_tostring(luaState, 20);
+        float b = (float)LuaDLL.lua_tonumber(luaState, 17);
+        string nameBlood = LuaDLL.lua_tostring(luaState, 18);
+        string nameRel = LuaDLL.lua_tostring(luaState, 19);
+        string shader = LuaDLL.lua_tostring(luaState, 20);
         string cbMethodName = LuaDLL.lua_tostring(luaState, 21);
         int count = LuaDLL.lua_gettop(luaState);
         // Arguments after slot 21 are packed as the callback's parameters.
@@ -919,28 +919,28 @@ public class systemfunction {
         // The name colour goes through the shared baselogic.nameColor before the call.
         baselogic.nameColor.r = r;
         baselogic.nameColor.g = g;
-        baselogic.nameColor.b = b2;
+        baselogic.nameColor.b = b;
 
-        baselogic.createActorAsync(path, id, slotInfoPath, path2, path3, death, path4, x, y, z, ry, b, speed, ai, baselogic.nameColor, title, blood, unionTitle, cbMethodName, cbParam);
+        baselogic.createActorAsync(type, entityID, viewType, actorRes, equipRes, weaponRes, wingRes, posX, posY, dir, scale, inBattle, speed, name, baselogic.nameColor, nameBlood, nameRel, shader, cbMethodName, cbParam);
         return 0;
     }
 
     [MonoPInvokeCallback(typeof(LuaCSFunction))]
     static int createDropAsync(IntPtr luaState)
     {
-        string path = LuaDLL.lua_tostring(luaState, 1);
-        long id = (long)LuaDLL.lua_tonumber(luaState, 2);
-        string path2 = LuaDLL.lua_tostring(luaState, 3);
-        string text = LuaDLL.lua_tostring(luaState, 4);
-        float startX = (float)LuaDLL.lua_tonumber(luaState, 5);
-        float startY = (float)LuaDLL.lua_tonumber(luaState, 6);
-        float endX = (float)LuaDLL.lua_tonumber(luaState, 7);
-        float endY = (float)LuaDLL.lua_tonumber(luaState, 8);
-        string parent = LuaDLL.lua_tostring(luaState, 9);
+        string type = LuaDLL.lua_tostring(luaState, 1);
+        long entityID = (long)LuaDLL.lua_tonumber(luaState, 2);
+        string viewType = LuaDLL.lua_tostring(luaState, 3);
+        string actorRes = LuaDLL.lua_tostring(luaState, 4);
+        float posX = (float)LuaDLL.lua_tonumber(luaState, 5);
+        float posY = (float)LuaDLL.lua_tonumber(luaState, 6);
+        float dir = (float)LuaDLL.lua_tonumber(luaState, 7);
+        float scale = (float)LuaDLL.lua_tonumber(luaState, 8);
+        string name = LuaDLL.lua_tostring(luaState, 9);
         float r = (float)LuaDLL.lua_tonumber(luaState, 10);
         float g = (float)LuaDLL.lua_tonumber(luaState, 11);
         float b = (float)LuaDLL.lua_tonumber(luaState, 12);
-        string title = LuaDLL.lua_tostring(luaState, 13);
+        string cbMethodName = LuaDLL.lua_tostring(luaState, 13);
 
         int count = LuaDLL.lua_gettop(luaState);
         ByteArray cbParam = new ByteArray(128);
@@ -952,7 +952,7 @@ public class systemfunction {
         baselogic.nameColor.r = r;
         baselogic.nameColor.g = g;
         baselogic.nameColor.b = b;
-        baselogic.createDropActor(path, id, path2, text, startX, startY, endX, endY, parent, baselogic.nameColor, title, cbParam);
+        baselogic.createDropActor(type, entityID, viewType, actorRes, posX, posY, dir, scale, name, baselogic.nameColor, cbMethodName, cbParam);
         return 0;
     }
 
@@ -2142,16 +2142,16 @@ public class systemfunction {
     {
         string parent = LuaDLL.lua_tostring(luaState, 1);
         uint id = (uint)LuaDLL.lua_tonumber(luaState, 2);
-        string path = LuaDLL.lua_tostring(luaState, 3);
-        string path2 = LuaDLL.lua_tostring(luaState, 4);
-        string path3 = LuaDLL.lua_tostring(luaState, 5);
-        string path4 = LuaDLL.lua_tostring(luaState, 6);
+        string resName = LuaDLL.lua_tostring(luaState, 3);
+        string equipRes = LuaDLL.lua_tostring(luaState, 4);
+        string weaponRes = LuaDLL.lua_tostring(luaState, 5);
+        string wingRes = LuaDLL.lua_tostring(luaState, 6);
         float offsetX = (float)LuaDLL.lua_tonumber(luaState, 7);
         float offsetY = (float)LuaDLL.lua_tonumber(luaState, 8);
         float z = (float)LuaDLL.lua_tonumber(luaState, 9);
         float ry = (float)LuaDLL.lua_tonumber(luaState, 10);
         float scale = (float)LuaDLL.lua_tonumber(luaState, 11);
-        string extra = LuaDLL.lua_tostring(luaState, 12);
+        string shaderEffect = LuaDLL.lua_tostring(luaState, 12);
         string cbMethodName = LuaDLL.lua_tostring(luaState, 13);
         int count = LuaDLL.lua_gettop(luaState);
         ByteArray cbParam = new ByteArray(128);
@@ -2187,7 +2187,7 @@ public class systemfunction {
             yOff = -widget.height * 0.5f * rootScale;
         }
         // z is moved back 1 unit.
-        baselogic.previewActor(widget, id, path, path2, path3, path4, pos.x + offsetX, pos.y + offsetY + yOff, z + 1f, ry, scale * scaleFactor, extra, cbMethodName, cbParam);
+        baselogic.previewActor(widget, id, resName, equipRes, weaponRes, wingRes, pos.x + offsetX, pos.y + offsetY + yOff, z + 1f, ry, scale * scaleFactor, shaderEffect, cbMethodName, cbParam);
         return 0;
     }
 
