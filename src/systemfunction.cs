@@ -569,25 +569,25 @@ public class systemfunction {
     static int createPrecious(IntPtr luaState)
     {
         uint id = (uint)LuaDLL.lua_tonumber(luaState, 1);
-        string type = LuaDLL.lua_tostring(luaState, 2);
-        string path = LuaDLL.lua_tostring(luaState, 3);
+        string preciousID = LuaDLL.lua_tostring(luaState, 2);
+        string resName = LuaDLL.lua_tostring(luaState, 3);
         float x = (float)LuaDLL.lua_tonumber(luaState, 4);
         float y = (float)LuaDLL.lua_tonumber(luaState, 5);
         float z = (float)LuaDLL.lua_tonumber(luaState, 6);
-        float s = (float)LuaDLL.lua_tonumber(luaState, 7);
-        string cbn = LuaDLL.lua_tostring(luaState, 8);
-        string cfn = LuaDLL.lua_tostring(luaState, 9);
-        string slot=string.Empty;
+        float scale = (float)LuaDLL.lua_tonumber(luaState, 7);
+        string effectSlot = LuaDLL.lua_tostring(luaState, 8);
+        string effect = LuaDLL.lua_tostring(luaState, 9);
+        string guirenEffect=string.Empty;
         if (LuaDLL.lua_gettop(luaState) > 9)
         {
-            slot = LuaDLL.lua_tostring(luaState, 10);
+            guirenEffect = LuaDLL.lua_tostring(luaState, 10);
         }
-        string skey = "actor";
+        string type = "actor";
         if (LuaDLL.lua_gettop(luaState) == 11)
         {
-            skey = LuaDLL.lua_tostring(luaState, 11);
+            type = LuaDLL.lua_tostring(luaState, 11);
         }
-        baselogic.createPrecious(id, type, path, x, y, z, s, cbn, cfn, slot, skey);
+        baselogic.createPrecious(id, preciousID, resName, x, y, z, scale, effectSlot, effect, guirenEffect, type);
         return 0;
     }
 
@@ -1146,8 +1146,8 @@ public class systemfunction {
     static int createActorEffect(IntPtr luaState)
     {
         long actor = (long)LuaDLL.lua_tonumber(luaState, 1);
-        string path = LuaDLL.lua_tostring(luaState, 2);
-        string cbMethodName = LuaDLL.lua_tostring(luaState, 3);
+        string slot = LuaDLL.lua_tostring(luaState, 2);
+        string effect = LuaDLL.lua_tostring(luaState, 3);
         float time = 0f;
         if (!LuaDLL.lua_isnil(luaState, 4))
         {
@@ -1167,11 +1167,11 @@ public class systemfunction {
         Vector3 vec = scale == 0 ? Vector3.zero : new Vector3(scale, scale, scale);
         if (!cg)
         {
-            baselogic.createActorEffect(actor.ToString(), path, cbMethodName, vec, time, baselogic.effShowType.DontDeal, null);
+            baselogic.createActorEffect(actor.ToString(), slot, effect, vec, time, baselogic.effShowType.DontDeal, null);
         }
         else
         {
-            baselogic.createActorEffect(actor.ToString(), path, cbMethodName, vec, time, baselogic.effShowType.CG, null);
+            baselogic.createActorEffect(actor.ToString(), slot, effect, vec, time, baselogic.effShowType.CG, null);
         }
         return 0;
     }
@@ -1180,14 +1180,14 @@ public class systemfunction {
     static int createSceneEffect(IntPtr luaState)
     {
         long oKey = (long)LuaDLL.lua_tonumber(luaState, 1);
-        string path = LuaDLL.lua_tostring(luaState, 2);
-        string cbMethodName = LuaDLL.lua_tostring(luaState, 3);
+        string slot = LuaDLL.lua_tostring(luaState, 2);
+        string effect = LuaDLL.lua_tostring(luaState, 3);
         float time = 0f;
         if (!LuaDLL.lua_isnil(luaState, 4))
         {
             time = (float)LuaDLL.lua_tonumber(luaState, 4);
         }
-        baselogic.createSceneEffect(oKey.ToString(), path, cbMethodName, time, baselogic.effShowType.DontDeal, null);
+        baselogic.createSceneEffect(oKey.ToString(), slot, effect, time, baselogic.effShowType.DontDeal, null);
         return 0;
     }
 
@@ -1196,13 +1196,13 @@ public class systemfunction {
     {
         string key = LuaDLL.lua_tostring(luaState, 1);
         string path = LuaDLL.lua_tostring(luaState, 2);
-        string cbMethodName = LuaDLL.lua_tostring(luaState, 3);
+        string effect = LuaDLL.lua_tostring(luaState, 3);
         float time = 0f;
         if (!LuaDLL.lua_isnil(luaState, 4))
         {
             time = (float)LuaDLL.lua_tonumber(luaState, 4);
         }
-        string callbak = string.Empty;
+        string callback = string.Empty;
         ByteArray stream = new ByteArray(128);
         int nCount = LuaDLL.lua_gettop(luaState);
         Vector3 scale = Vector3.zero;
@@ -1229,7 +1229,7 @@ public class systemfunction {
             }
             if (nValueIndex <= nCount)
             {
-                callbak = LuaDLL.lua_tostring(luaState, nValueIndex);
+                callback = LuaDLL.lua_tostring(luaState, nValueIndex);
                 for (int i = nValueIndex + 1; i <= nCount; ++i)
                 {
                     luahelper.luaPushData(luaState, stream, i);
@@ -1238,10 +1238,10 @@ public class systemfunction {
         }
         // The callback and stream are captured, so their values are read when the effect
         // completes, not now.
-        baselogic.createUIEffect(key, path, cbMethodName, scale, time, baselogic.effShowType.DontDeal,(GameObject obj)=>{
-            if (callbak != null && callbak.Length > 0)
+        baselogic.createUIEffect(key, path, effect, scale, time, baselogic.effShowType.DontDeal,(GameObject obj)=>{
+            if (callback != null && callback.Length > 0)
             {
-                luahelper.callScript(callbak, stream);
+                luahelper.callScript(callback, stream);
             }
         });
         return 0;
@@ -1263,10 +1263,10 @@ public class systemfunction {
     [MonoPInvokeCallback(typeof(LuaCSFunction))]
     static int createSceneEffectEx(IntPtr luaState)
     {
-        string path = LuaDLL.lua_tostring(luaState, 1);
+        string name = LuaDLL.lua_tostring(luaState, 1);
         float x = (float)LuaDLL.lua_tonumber(luaState, 2);
         float z = (float)LuaDLL.lua_tonumber(luaState, 3);
-        string cbName = LuaDLL.lua_tostring(luaState, 4);
+        string effect = LuaDLL.lua_tostring(luaState, 4);
         float time = 0f;
         if (!LuaDLL.lua_isnil(luaState, 5))
         {
@@ -1282,12 +1282,12 @@ public class systemfunction {
         // terrain, so the terrain's world y is added.
         yOff = yOff + baselogic.terrain.SampleHeight(baselogic.tempVec) + baselogic.terrain.GetPosition().y;
         baselogic.tempVec.Set(x, yOff, z);
-        bool b = false;
+        bool cg = false;
         if (!LuaDLL.lua_isnil(luaState, 7))
         {
-            b = LuaDLL.lua_toboolean(luaState, 7);
+            cg = LuaDLL.lua_toboolean(luaState, 7);
         }
-        baselogic.createSceneEffect(path, baselogic.tempVec, Quaternion.identity, Vector3.one, cbName, time, b ? baselogic.effShowType.CG : baselogic.effShowType.DontDeal, null);
+        baselogic.createSceneEffect(name, baselogic.tempVec, Quaternion.identity, Vector3.one, effect, time, cg ? baselogic.effShowType.CG : baselogic.effShowType.DontDeal, null);
         return 0;
     }
 
@@ -1295,12 +1295,12 @@ public class systemfunction {
     static int battleTextEffect(IntPtr luaState)
     {
         long actor = (long)LuaDLL.lua_tonumber(luaState, 1);
-        uint type = (uint)LuaDLL.lua_tonumber(luaState, 2);
-        uint crid = (uint)LuaDLL.lua_tonumber(luaState, 3);
-        uint value = (uint)LuaDLL.lua_tonumber(luaState, 4);
-        uint vital = (uint)LuaDLL.lua_tonumber(luaState, 5);
-        uint multi= (uint)LuaDLL.lua_tonumber(luaState, 6);
-        baselogic.battleTextEffect(actor, slotHitText, type, crid, value, vital, multi);
+        uint value = (uint)LuaDLL.lua_tonumber(luaState, 2);
+        uint hitType = (uint)LuaDLL.lua_tonumber(luaState, 3);
+        uint defResult = (uint)LuaDLL.lua_tonumber(luaState, 4);
+        uint aniType = (uint)LuaDLL.lua_tonumber(luaState, 5);
+        uint adornType= (uint)LuaDLL.lua_tonumber(luaState, 6);
+        baselogic.battleTextEffect(actor, slotHitText, value, hitType, defResult, aniType, adornType);
         return 0;
     }
 
