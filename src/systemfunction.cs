@@ -130,13 +130,13 @@ public class systemfunction {
     static int login(IntPtr luaState)
     {
         string server = LuaDLL.lua_tostring(luaState, 1);
-        int channel = (int)LuaDLL.lua_tonumber(luaState, 2);
+        int port = (int)LuaDLL.lua_tonumber(luaState, 2);
         string account = LuaDLL.lua_tostring(luaState, 3);
         string time = LuaDLL.lua_tostring(luaState, 4);
         string cert = LuaDLL.lua_tostring(luaState, 5);
 
         baselogic.yvLogin(time);
-        baselogic.loginFunc(server, channel, account, time, cert);
+        baselogic.loginFunc(server, port, account, time, cert);
         return 0;
     }
 
@@ -152,10 +152,10 @@ public class systemfunction {
     {
         string name = LuaDLL.lua_tostring(luaState, 1);
         uint sex = (uint)LuaDLL.lua_tonumber(luaState, 2);
-        uint via = (uint)LuaDLL.lua_tonumber(luaState, 3);
-        uint living = (uint)LuaDLL.lua_tonumber(luaState, 4);
+        uint fraction = (uint)LuaDLL.lua_tonumber(luaState, 3);
+        uint index = (uint)LuaDLL.lua_tonumber(luaState, 4);
 
-        baselogic.createRoleFunc(name, sex, via, living);
+        baselogic.createRoleFunc(name, sex, fraction, index);
         return 0;
     }
 
@@ -232,11 +232,11 @@ public class systemfunction {
     [MonoPInvokeCallback(typeof(LuaCSFunction))]
     public static int moveSync(IntPtr luaState)
     {
-        uint id = (uint)LuaDLL.lua_tonumber(luaState, 1);
+        uint moveState = (uint)LuaDLL.lua_tonumber(luaState, 1);
         float x = (float)LuaDLL.lua_tonumber(luaState, 2);
         float z = (float)LuaDLL.lua_tonumber(luaState, 3);
 
-        baselogic.moveSyncFunc(id, x, z);
+        baselogic.moveSyncFunc(moveState, x, z);
         return 0;
     }
 
@@ -292,11 +292,11 @@ public class systemfunction {
     static int localSkillAction(IntPtr luaState)
     {
         string action = LuaDLL.lua_tostring(luaState, 1);
-        uint weapon = (uint)LuaDLL.lua_tonumber(luaState, 2);
-        uint scale = (uint)LuaDLL.lua_tonumber(luaState, 3);
+        uint skillID = (uint)LuaDLL.lua_tonumber(luaState, 2);
+        uint skillStage = (uint)LuaDLL.lua_tonumber(luaState, 3);
 
         if (pad.sHeroComp != null)
-            pad.sHeroComp.skillAction(action, weapon, scale);
+            pad.sHeroComp.skillAction(action, skillID, skillStage);
         return 0;
     }
 
@@ -306,10 +306,10 @@ public class systemfunction {
         string actorname = LuaDLL.lua_tostring(luaState, 1);
         string action = LuaDLL.lua_tostring(luaState, 2);
         int count = LuaDLL.lua_gettop(luaState);
-        float speed = 0.2f;
+        float fadeTime = 0.2f;
         if (count == 3)
         {
-            speed = (float)LuaDLL.lua_tonumber(luaState, 3);
+            fadeTime = (float)LuaDLL.lua_tonumber(luaState, 3);
         }
         actorbase ab = null;
         // A missing name leaves ab null and the call does nothing.
@@ -324,7 +324,7 @@ public class systemfunction {
             return 0;
         }
         demoactor comp = obj.GetComponent<demoactor>();
-        comp.fadeAction(action, speed);
+        comp.fadeAction(action, fadeTime);
         return 0;
     }
 
@@ -536,15 +536,15 @@ public class systemfunction {
         }
         remoteactor comp = obj.GetComponent<remoteactor>();
         int cnt = LuaDLL.lua_gettop(luaState);
-        // Each waypoint uses 4 slots (x, z, flag, dis) starting at slot 2. i < cnt skips a last
+        // Each waypoint uses 4 slots (x, z, inBattle, speed) starting at slot 2. i < cnt skips a last
         // group that lacks its final values.
         for (int i = 2; i < cnt; i += 4)
         {
             float x = (float)LuaDLL.lua_tonumber(luaState, i);
             float z = (float)LuaDLL.lua_tonumber(luaState, i + 1);
-            bool b = LuaDLL.lua_toboolean(luaState, i + 2);
-            float dis = (float)LuaDLL.lua_tonumber(luaState, i + 3);
-            comp.pushPath(x, z, b, dis);
+            bool inBattle = LuaDLL.lua_toboolean(luaState, i + 2);
+            float speed = (float)LuaDLL.lua_tonumber(luaState, i + 3);
+            comp.pushPath(x, z, inBattle, speed);
         }
         return 0;
     }
@@ -702,22 +702,22 @@ public class systemfunction {
     [MonoPInvokeCallback(typeof(LuaCSFunction))]
     static int demoCameraShake(IntPtr luaState)
     {
-        float sx = (float)LuaDLL.lua_tonumber(luaState, 1);
-        float sy = (float)LuaDLL.lua_tonumber(luaState, 2);
-        float t = (float)LuaDLL.lua_tonumber(luaState, 3);
+        float range = (float)LuaDLL.lua_tonumber(luaState, 1);
+        float frequency = (float)LuaDLL.lua_tonumber(luaState, 2);
+        float duration = (float)LuaDLL.lua_tonumber(luaState, 3);
 
         Animator am = baselogic.mCGCamera.GetComponent<Animator>();
-        baselogic.GetShakePoint(am, baselogic.mCGCamera.transform, true, sx, sy, t);
+        baselogic.GetShakePoint(am, baselogic.mCGCamera.transform, true, range, frequency, duration);
         return 0;
     }
 
     [MonoPInvokeCallback(typeof(LuaCSFunction))]
     static int mainCameraShake(IntPtr luaState)
     {
-        float sx = (float)LuaDLL.lua_tonumber(luaState, 1);
-        float sy = (float)LuaDLL.lua_tonumber(luaState, 2);
-        float t = (float)LuaDLL.lua_tonumber(luaState, 3);
-        baselogic.GetShakePoint(null, baselogic.mCamera.transform, true, sx, sy, t);
+        float range = (float)LuaDLL.lua_tonumber(luaState, 1);
+        float frequency = (float)LuaDLL.lua_tonumber(luaState, 2);
+        float duration = (float)LuaDLL.lua_tonumber(luaState, 3);
+        baselogic.GetShakePoint(null, baselogic.mCamera.transform, true, range, frequency, duration);
         return 0;
     }
 
@@ -1587,13 +1587,13 @@ public class systemfunction {
     static int setAnimator(IntPtr luaState)
     {
         string name = LuaDLL.lua_tostring(luaState, 1);
-        string atorname = LuaDLL.lua_tostring(luaState, 2);
+        string controllerName = LuaDLL.lua_tostring(luaState, 2);
         GameObject obj = GameObject.Find(name);
         if (obj == null)
         {
             return 0;
         }
-        RuntimeAnimatorController rc = baselogic.getControllor(atorname);
+        RuntimeAnimatorController rc = baselogic.getControllor(controllerName);
         if (rc == null)
         {
             return 0;
@@ -1823,8 +1823,8 @@ public class systemfunction {
     {
         
         long actor = (long)LuaDLL.lua_tonumber(luaState, 1);
-        string slot = LuaDLL.lua_tostring(luaState, 2);
-        float hgiht = (float)LuaDLL.lua_tonumber(luaState, 3);
+        string effect = LuaDLL.lua_tostring(luaState, 2);
+        float scale = (float)LuaDLL.lua_tonumber(luaState, 3);
         actorbase ab = baselogic.getActor(actor);
         if (ab == null)
         {
@@ -1834,7 +1834,7 @@ public class systemfunction {
         {
             return 0;
         }
-        ab.mRemoteActor.select(slot, hgiht);
+        ab.mRemoteActor.select(effect, scale);
         return 0;
     }
 
@@ -1860,10 +1860,10 @@ public class systemfunction {
     {
         long actor = (long)LuaDLL.lua_tonumber(luaState, 1);
         string msg = LuaDLL.lua_tostring(luaState, 2);
-        string icon = string.Empty;
+        string layer = string.Empty;
         if (!LuaDLL.lua_isnil(luaState, 3))
         {
-            icon = LuaDLL.lua_tostring(luaState, 3);
+            layer = LuaDLL.lua_tostring(luaState, 3);
         }
         actorbase ab = baselogic.getActor(actor);
         if (ab == null)
@@ -1874,7 +1874,7 @@ public class systemfunction {
         {
             return 0;
         }
-        ab.mRemoteActor.talk(msg, icon);
+        ab.mRemoteActor.talk(msg, layer);
         return 0;
     }
 
@@ -1999,7 +1999,7 @@ public class systemfunction {
     {
         long actor = (long)LuaDLL.lua_tonumber(luaState, 1);
         string label = LuaDLL.lua_tostring(luaState, 2);
-        int type = (int)LuaDLL.lua_tonumber(luaState, 3);
+        int pri = (int)LuaDLL.lua_tonumber(luaState, 3);
         string icon = LuaDLL.lua_tostring(luaState, 4);
         string text = LuaDLL.lua_tostring(luaState, 5);
         // nil text is replaced by an empty string.
@@ -2041,7 +2041,7 @@ public class systemfunction {
             color.g = (float)LuaDLL.lua_tonumber(luaState, 7);
             color.b = (float)LuaDLL.lua_tonumber(luaState, 8);
         }
-        baselogic.hangTitle(actor, label, type, icon, text, font, color, null);
+        baselogic.hangTitle(actor, label, pri, icon, text, font, color, null);
         return 0;
     }
 
@@ -2059,13 +2059,13 @@ public class systemfunction {
     {
         long actor = (long)LuaDLL.lua_tonumber(luaState, 1);
         float hp = (float)LuaDLL.lua_tonumber(luaState, 2);
-        int type = 0;
+        int stage = 0;
         int count = LuaDLL.lua_gettop(luaState);
         if (count == 3)
         {
-            type = (int)LuaDLL.lua_tonumber(luaState, 3);
+            stage = (int)LuaDLL.lua_tonumber(luaState, 3);
         }
-        baselogic.hangHPBar(actor, hp, type);
+        baselogic.hangHPBar(actor, hp, stage);
         return 0;
     }
 
@@ -2074,13 +2074,13 @@ public class systemfunction {
     {
         long actor = (long)LuaDLL.lua_tonumber(luaState, 1);
         float hp = (float)LuaDLL.lua_tonumber(luaState, 2);
-        int type = 0;
+        int stage = 0;
         int count = LuaDLL.lua_gettop(luaState);
         if (count == 3)
         {
-            type = (int)LuaDLL.lua_tonumber(luaState, 3);
+            stage = (int)LuaDLL.lua_tonumber(luaState, 3);
         }
-        baselogic.IncHPHangHPBar(actor, hp, type);
+        baselogic.IncHPHangHPBar(actor, hp, stage);
         return 0;
     }
 
@@ -2090,8 +2090,8 @@ public class systemfunction {
         long actor = (long)LuaDLL.lua_tonumber(luaState, 1);
         string unionName = LuaDLL.lua_tostring(luaState, 2);
         string title = LuaDLL.lua_tostring(luaState, 3);
-        string extra = LuaDLL.lua_tostring(luaState, 4);
-        baselogic.hangTitle(actor, "Label", 1, null, unionName + " " + title, null, new Color(0f, 0.75f, 1f), extra);
+        string crossRankName = LuaDLL.lua_tostring(luaState, 4);
+        baselogic.hangTitle(actor, "Label", 1, null, unionName + " " + title, null, new Color(0f, 0.75f, 1f), crossRankName);
         return 0;
     }
 
@@ -2618,16 +2618,16 @@ public class systemfunction {
 			string state = LuaDLL.lua_tostring(luaState, i + 2);
 			// "run" or "1" maps to 0, any other state to 2.
 			int stateNo=(state=="run"||state=="1")?0:2;
-			float dis = (float)LuaDLL.lua_tonumber(luaState, i + 3);
+			float speed = (float)LuaDLL.lua_tonumber(luaState, i + 3);
 			if (state.CompareTo("fly") != 0)
 			{
-				comp.pushPath(x,0, z, stateNo, dis);
+				comp.pushPath(x,0, z, stateNo, speed);
 				i += 4;
 			}
 			else
 			{
 				float y = (float)LuaDLL.lua_tonumber(luaState, i + 4);
-				comp.pushPath(x,y,z,stateNo,dis);
+				comp.pushPath(x,y,z,stateNo,speed);
 				i+=5;
 			}
 		}
@@ -2638,10 +2638,10 @@ public class systemfunction {
     [MonoPInvokeCallback(typeof(LuaCSFunction))]
     static int switchNight(IntPtr luaState)
     {
-        bool b = LuaDLL.lua_toboolean(luaState, 1);
-        float time = (float)LuaDLL.lua_tonumber(luaState, 2);
-        float times = (float)LuaDLL.lua_tonumber(luaState, 3);
-        baselogic.ChangeToNigth(b, time, times);
+        bool night = LuaDLL.lua_toboolean(luaState, 1);
+        float posX = (float)LuaDLL.lua_tonumber(luaState, 2);
+        float posY = (float)LuaDLL.lua_tonumber(luaState, 3);
+        baselogic.ChangeToNigth(night, posX, posY);
         return 0;
     }
     [MonoPInvokeCallback(typeof(LuaCSFunction))]
