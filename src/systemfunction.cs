@@ -431,14 +431,14 @@ public class systemfunction {
     static int setActorActive(IntPtr luaState)
     {
         string actorname = LuaDLL.lua_tostring(luaState, 1);
-        bool b = LuaDLL.lua_toboolean(luaState, 2);
+        bool active = LuaDLL.lua_toboolean(luaState, 2);
         actorbase ab = null;
         if (!baselogic.preloadCache.TryGetValue(actorname, out ab))
         {
             return 0;
         }
-        // Whatever b is, the wing's renderer ends up hidden; demoEquipWing shows it again.
-        ab.mRoot.SetActive(b);
+        // Whatever active is, the wing's renderer ends up hidden; demoEquipWing shows it again.
+        ab.mRoot.SetActive(active);
 		if (ab.mWing != null && ab.mWing.mRoot != null)
 		{
 			ab.mWing.mRoot.renderer.enabled = false;
@@ -2099,12 +2099,12 @@ public class systemfunction {
     static int unhangUnionTitle(IntPtr luaState)
     {
         long actor = (long)LuaDLL.lua_tonumber(luaState, 1);
-        bool b = false;
+        bool unhangCrossRank = false;
         if (!LuaDLL.lua_isnil(luaState, 2))
         {
-            b = LuaDLL.lua_toboolean(luaState, 2);
+            unhangCrossRank = LuaDLL.lua_toboolean(luaState, 2);
         }
-        baselogic.unHangTitle(actor, "Label", b);
+        baselogic.unHangTitle(actor, "Label", unhangCrossRank);
         return 0;
     }
 
@@ -2395,13 +2395,13 @@ public class systemfunction {
         string atlasFullName = LuaDLL.lua_tostring(luaState, 1);
         string[] arr = atlasFullName.Split(':');
         // The name is "atlas:sprite"; the part after ':' must be present.
-        UIAtlas item = baselogic.getAtlas(arr[0]);
-        bool b = true;
-        if (item.GetSprite(arr[1]) == null)
+        UIAtlas atlas = baselogic.getAtlas(arr[0]);
+        bool found = true;
+        if (atlas.GetSprite(arr[1]) == null)
         {
-            b = false;
+            found = false;
         }
-        LuaDLL.lua_pushboolean(luaState, b);
+        LuaDLL.lua_pushboolean(luaState, found);
         return 1;
     }
 
@@ -2475,8 +2475,8 @@ public class systemfunction {
     [MonoPInvokeCallback(typeof(LuaCSFunction))]
     static int actorShowing(IntPtr luaState)
     {
-        bool bPos = LuaDLL.lua_toboolean(luaState, 1);
-        baselogic.actorShowing(bPos);
+        bool showOther = LuaDLL.lua_toboolean(luaState, 1);
+        baselogic.actorShowing(showOther);
         return 0;
     }
 
@@ -2493,8 +2493,8 @@ public class systemfunction {
         {
             return 0;
         }
-        bool b = ab.mShowing > 0;
-        LuaDLL.lua_pushboolean(luaState, b);
+        bool showing = ab.mShowing > 0;
+        LuaDLL.lua_pushboolean(luaState, showing);
         return 1;
     }
 
@@ -2527,22 +2527,22 @@ public class systemfunction {
         {
             return 0;
         }
-        bool b = true;
+        bool bothLoaded = true;
         // Either side may be unloaded; each stores the pairing and the attachment is skipped until
         // both have objects.
         if (manActor.mRoot == null)
         {
             manActor.mHoldWomanID = woman;
             manActor.mHoldSlot = nSlot;
-            b = false;
+            bothLoaded = false;
         }
         if (womanActor.mRoot == null)
         {
             womanActor.mHoldManID = man;
             womanActor.mHoldSlot = nSlot;
-            b = false;
+            bothLoaded = false;
         }
-        if (!b)
+        if (!bothLoaded)
         {
             return 0;
         }
@@ -3333,8 +3333,8 @@ public class systemfunction {
     [MonoPInvokeCallback(typeof(LuaCSFunction))]
     static int enterPowerSaving(IntPtr luaState)
     {
-        bool b = LuaDLL.lua_toboolean(luaState, 1);
-        if (b)
+        bool enter = LuaDLL.lua_toboolean(luaState, 1);
+        if (enter)
         {
             baselogic.mUIRoot.OnEnterPowerSaving();
         }
@@ -3348,8 +3348,8 @@ public class systemfunction {
     [MonoPInvokeCallback(typeof(LuaCSFunction))]
     static int enterLowBrightness(IntPtr luaState)
     {
-        bool b = LuaDLL.lua_toboolean(luaState, 1);
-        if (b)
+        bool enter = LuaDLL.lua_toboolean(luaState, 1);
+        if (enter)
         {
             baselogic.mUIRoot.OnEnterLowBrightness();
         }
@@ -3384,8 +3384,8 @@ public class systemfunction {
     [MonoPInvokeCallback(typeof(LuaCSFunction))]
     static int setPadState(IntPtr luaState)
     {
-        bool b = LuaDLL.lua_toboolean(luaState, 1);
-        pad.state = b;
+        bool enabled = LuaDLL.lua_toboolean(luaState, 1);
+        pad.state = enabled;
         GameObject obj = windowfunction.getWindowObject("sceneframe/sceneframe/pad");
         if (obj == null)
         {
@@ -3396,7 +3396,7 @@ public class systemfunction {
         {
             return 0;
         }
-        co.enabled = b;
+        co.enabled = enabled;
         return 0;
     }
 
@@ -3453,12 +3453,11 @@ public class systemfunction {
     static int isEntityExist(IntPtr luaState)
     {
         long actor = (long)LuaDLL.lua_tonumber(luaState, 1);
-        bool b = false;
         actorbase ab = baselogic.getActor(actor);
 
-        b = (ab == null) ? false : true;
+        bool exists = ab != null;
 
-        LuaDLL.lua_pushboolean(luaState, b);
+        LuaDLL.lua_pushboolean(luaState, exists);
         return 1;
     }
     [MonoPInvokeCallback(typeof(LuaCSFunction))]
