@@ -694,8 +694,7 @@ public class systemfunction {
             return 0;
         }
         string[] arr = path.Split(baselogic.sepChar);
-        string path2 = arr[0];
-		ab.equipWing(path2, arr, true, false);
+		ab.equipWing(arr[0], arr, true, false);
         return 0;
     }
 
@@ -862,7 +861,7 @@ public class systemfunction {
         // and the saved volumes are restored.
         if (sEffectVolume != -1f && sIsRecording)
         {
-            YunVaImSDK.instance.RecordStopRequest((System.Action<ImRecordStopResp>)(data => { }));
+            YunVaImSDK.instance.RecordStopRequest(data => { });
             baselogic.soundEffectVolume = sEffectVolume;
             baselogic.musicVolume = sMusicVolume;
 
@@ -2828,10 +2827,10 @@ public class systemfunction {
     }
 
     [MonoPInvokeCallback(typeof(LuaCSFunction))]
-    static int saveSoundVolumeFile(IntPtr LuaState)
+    static int saveSoundVolumeFile(IntPtr luaState)
     {
-        string type = LuaDLL.lua_tostring(LuaState, 1);
-        float value = (float)LuaDLL.lua_tonumber(LuaState, 2);
+        string type = LuaDLL.lua_tostring(luaState, 1);
+        float value = (float)LuaDLL.lua_tonumber(luaState, 2);
 
         baselogic.soundSetting(type, value);
 
@@ -2982,7 +2981,7 @@ public class systemfunction {
         // does nothing when no volumes were saved.
         if (sEffectVolume != -1)
         {
-            YunVaImSDK.instance.RecordStopRequest((System.Action<ImRecordStopResp>)(data => { }));
+            YunVaImSDK.instance.RecordStopRequest(data => { });
             baselogic.soundEffectVolume = sEffectVolume;
             baselogic.musicVolume = sMusicVolume;
             sEffectVolume = -1;
@@ -3075,7 +3074,7 @@ public class systemfunction {
         
         // The callback runs after the SDK finishes the recording. An empty file path means nothing
         // was recorded and no onRecordStop is fired.
-        YunVaImSDK.instance.RecordStopRequest((System.Action<ImRecordStopResp>)(data => 
+        YunVaImSDK.instance.RecordStopRequest(data => 
         {
             if (!string.IsNullOrEmpty(data.strfilepath))
             {
@@ -3084,19 +3083,19 @@ public class systemfunction {
                 string recordText = string.Empty;
                 // onRecordStop fires whether or not speech-to-text succeeds; on failure the text
                 // is an empty string.
-                YunVaImSDK.instance.SpeechStartRequest(recordPath, DateTime.Now.ToFileTime().ToString(), (ImSpeechStopResp datat) =>
+                YunVaImSDK.instance.SpeechStartRequest(recordPath, DateTime.Now.ToFileTime().ToString(), (ImSpeechStopResp speech) =>
                 {
-                    if (datat.result == 0)
+                    if (speech.result == 0)
                     {
-                        recordText = datat.text;
-                        baselogic.fireGlobalEvent("onRecordStop", datat.url, recordTime, recordText);
+                        recordText = speech.text;
+                        baselogic.fireGlobalEvent("onRecordStop", speech.url, recordTime, recordText);
                     }
                     else {
-                        baselogic.fireGlobalEvent("onRecordStop", datat.url, recordTime, string.Empty);
+                        baselogic.fireGlobalEvent("onRecordStop", speech.url, recordTime, string.Empty);
                     }
                 }, 0, string.Empty);
             }
-        }));
+        });
         return 0;
     }
 
@@ -3238,7 +3237,7 @@ public class systemfunction {
     [MonoPInvokeCallback(typeof(LuaCSFunction))]
     static int TDSetAccount(IntPtr luaState)
     {
-        string account = LuaDLL.lua_tostring(luaState, 1); ;
+        string account = LuaDLL.lua_tostring(luaState, 1);
         baselogic.TDSetAccount(account);
         return 0;
     }
@@ -3246,7 +3245,7 @@ public class systemfunction {
     [MonoPInvokeCallback(typeof(LuaCSFunction))]
     static int TDAccountName(IntPtr luaState)
     {
-        string account = LuaDLL.lua_tostring(luaState, 1); ;
+        string account = LuaDLL.lua_tostring(luaState, 1);
         baselogic.TDAccountName(account);
         return 0;
     }
