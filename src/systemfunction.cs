@@ -594,21 +594,21 @@ public class systemfunction {
     [MonoPInvokeCallback(typeof(LuaCSFunction))]
     static int destroyPrecious(IntPtr luaState)
     {
-        string oKey = LuaDLL.lua_tostring(luaState, 1);
-        baselogic.destroyPrecious(oKey);
+        string preciousID = LuaDLL.lua_tostring(luaState, 1);
+        baselogic.destroyPrecious(preciousID);
         return 0;
     }
 
     [MonoPInvokeCallback(typeof(LuaCSFunction))]
     static int createPreciousEffect(IntPtr luaState)
     {
-        string oKey = LuaDLL.lua_tostring(luaState, 1);
-        string pKey = LuaDLL.lua_tostring(luaState, 2);
-        string path = LuaDLL.lua_tostring(luaState, 3);
-        // The part of oKey before the first '_' must be a numeric actor id; preview actors are
-        // checked when no regular actor matches. An id matching neither, or an actor still
+        string preciousID = LuaDLL.lua_tostring(luaState, 1);
+        string slot = LuaDLL.lua_tostring(luaState, 2);
+        string effect = LuaDLL.lua_tostring(luaState, 3);
+        // The part of preciousID before the first '_' must be a numeric actor id; preview actors
+        // are checked when no regular actor matches. An id matching neither, or an actor still
         // loading, does nothing.
-        string[] arr = oKey.Split('_');
+        string[] arr = preciousID.Split('_');
         actorbase actor = baselogic.getActor(uint.Parse(arr[0]));
         if (actor == null)
         {
@@ -619,7 +619,7 @@ public class systemfunction {
             return 0;
         }
         // The scale is the actor's local x scale; preview actors get UI display.
-        baselogic.createPreciousEffect(actor.mUIWidget, oKey, pKey, path, actor.mRoot.transform.localScale.x, actor.mType == actorbase.previewActor ? baselogic.effShowType.UI : baselogic.effShowType.DontDeal);
+        baselogic.createPreciousEffect(actor.mUIWidget, preciousID, slot, effect, actor.mRoot.transform.localScale.x, actor.mType == actorbase.previewActor ? baselogic.effShowType.UI : baselogic.effShowType.DontDeal);
         return 0;
     }
 
@@ -1178,7 +1178,7 @@ public class systemfunction {
     [MonoPInvokeCallback(typeof(LuaCSFunction))]
     static int createSceneEffect(IntPtr luaState)
     {
-        long oKey = (long)LuaDLL.lua_tonumber(luaState, 1);
+        long actor = (long)LuaDLL.lua_tonumber(luaState, 1);
         string slot = LuaDLL.lua_tostring(luaState, 2);
         string effect = LuaDLL.lua_tostring(luaState, 3);
         float time = 0f;
@@ -1186,7 +1186,7 @@ public class systemfunction {
         {
             time = (float)LuaDLL.lua_tonumber(luaState, 4);
         }
-        baselogic.createSceneEffect(oKey.ToString(), slot, effect, time, baselogic.effShowType.DontDeal, null);
+        baselogic.createSceneEffect(actor.ToString(), slot, effect, time, baselogic.effShowType.DontDeal, null);
         return 0;
     }
 
@@ -3414,12 +3414,12 @@ public class systemfunction {
 
         // The fields are joined with ':' into one string, so a ':' inside title, message or icon
         // shifts the fields that follow.
-        string lua = id.ToString() + ":" + width.ToString() + ":" + title + ":" + message + ":" + icon + ":" + year.ToString() + ":" + month.ToString() + ":" + day.ToString() + ":" + hour.ToString();
+        string notification = id.ToString() + ":" + width.ToString() + ":" + title + ":" + message + ":" + icon + ":" + year.ToString() + ":" + month.ToString() + ":" + day.ToString() + ":" + hour.ToString();
 
         AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
 
-        jo.Call("setNotification", lua);
+        jo.Call("setNotification", notification);
 
         return 0;
     }
