@@ -130,13 +130,13 @@ public class systemfunction {
     static int login(IntPtr luaState)
     {
         string server = LuaDLL.lua_tostring(luaState, 1);
-        int channel = (int)LuaDLL.lua_tonumber(luaState, 2);
+        int port = (int)LuaDLL.lua_tonumber(luaState, 2);
         string account = LuaDLL.lua_tostring(luaState, 3);
         string time = LuaDLL.lua_tostring(luaState, 4);
         string cert = LuaDLL.lua_tostring(luaState, 5);
 
         baselogic.yvLogin(time);
-        baselogic.loginFunc(server, channel, account, time, cert);
+        baselogic.loginFunc(server, port, account, time, cert);
         return 0;
     }
 
@@ -152,10 +152,10 @@ public class systemfunction {
     {
         string name = LuaDLL.lua_tostring(luaState, 1);
         uint sex = (uint)LuaDLL.lua_tonumber(luaState, 2);
-        uint via = (uint)LuaDLL.lua_tonumber(luaState, 3);
-        uint living = (uint)LuaDLL.lua_tonumber(luaState, 4);
+        uint fraction = (uint)LuaDLL.lua_tonumber(luaState, 3);
+        uint index = (uint)LuaDLL.lua_tonumber(luaState, 4);
 
-        baselogic.createRoleFunc(name, sex, via, living);
+        baselogic.createRoleFunc(name, sex, fraction, index);
         return 0;
     }
 
@@ -232,11 +232,11 @@ public class systemfunction {
     [MonoPInvokeCallback(typeof(LuaCSFunction))]
     public static int moveSync(IntPtr luaState)
     {
-        uint id = (uint)LuaDLL.lua_tonumber(luaState, 1);
+        uint moveState = (uint)LuaDLL.lua_tonumber(luaState, 1);
         float x = (float)LuaDLL.lua_tonumber(luaState, 2);
         float z = (float)LuaDLL.lua_tonumber(luaState, 3);
 
-        baselogic.moveSyncFunc(id, x, z);
+        baselogic.moveSyncFunc(moveState, x, z);
         return 0;
     }
 
@@ -292,11 +292,11 @@ public class systemfunction {
     static int localSkillAction(IntPtr luaState)
     {
         string action = LuaDLL.lua_tostring(luaState, 1);
-        uint weapon = (uint)LuaDLL.lua_tonumber(luaState, 2);
-        uint scale = (uint)LuaDLL.lua_tonumber(luaState, 3);
+        uint skillID = (uint)LuaDLL.lua_tonumber(luaState, 2);
+        uint skillStage = (uint)LuaDLL.lua_tonumber(luaState, 3);
 
         if (pad.sHeroComp != null)
-            pad.sHeroComp.skillAction(action, weapon, scale);
+            pad.sHeroComp.skillAction(action, skillID, skillStage);
         return 0;
     }
 
@@ -306,10 +306,10 @@ public class systemfunction {
         string actorname = LuaDLL.lua_tostring(luaState, 1);
         string action = LuaDLL.lua_tostring(luaState, 2);
         int count = LuaDLL.lua_gettop(luaState);
-        float speed = 0.2f;
+        float fadeTime = 0.2f;
         if (count == 3)
         {
-            speed = (float)LuaDLL.lua_tonumber(luaState, 3);
+            fadeTime = (float)LuaDLL.lua_tonumber(luaState, 3);
         }
         actorbase ab = null;
         // A missing name leaves ab null and the call does nothing.
@@ -324,7 +324,7 @@ public class systemfunction {
             return 0;
         }
         demoactor comp = obj.GetComponent<demoactor>();
-        comp.fadeAction(action, speed);
+        comp.fadeAction(action, fadeTime);
         return 0;
     }
 
@@ -431,14 +431,14 @@ public class systemfunction {
     static int setActorActive(IntPtr luaState)
     {
         string actorname = LuaDLL.lua_tostring(luaState, 1);
-        bool b = LuaDLL.lua_toboolean(luaState, 2);
+        bool active = LuaDLL.lua_toboolean(luaState, 2);
         actorbase ab = null;
         if (!baselogic.preloadCache.TryGetValue(actorname, out ab))
         {
             return 0;
         }
-        // Whatever b is, the wing's renderer ends up hidden; demoEquipWing shows it again.
-        ab.mRoot.SetActive(b);
+        // Whatever active is, the wing's renderer ends up hidden; demoEquipWing shows it again.
+        ab.mRoot.SetActive(active);
 		if (ab.mWing != null && ab.mWing.mRoot != null)
 		{
 			ab.mWing.mRoot.renderer.enabled = false;
@@ -536,15 +536,15 @@ public class systemfunction {
         }
         remoteactor comp = obj.GetComponent<remoteactor>();
         int cnt = LuaDLL.lua_gettop(luaState);
-        // Each waypoint uses 4 slots (x, z, flag, dis) starting at slot 2. i < cnt skips a last
+        // Each waypoint uses 4 slots (x, z, inBattle, speed) starting at slot 2. i < cnt skips a last
         // group that lacks its final values.
         for (int i = 2; i < cnt; i += 4)
         {
             float x = (float)LuaDLL.lua_tonumber(luaState, i);
             float z = (float)LuaDLL.lua_tonumber(luaState, i + 1);
-            bool b = LuaDLL.lua_toboolean(luaState, i + 2);
-            float dis = (float)LuaDLL.lua_tonumber(luaState, i + 3);
-            comp.pushPath(x, z, b, dis);
+            bool inBattle = LuaDLL.lua_toboolean(luaState, i + 2);
+            float speed = (float)LuaDLL.lua_tonumber(luaState, i + 3);
+            comp.pushPath(x, z, inBattle, speed);
         }
         return 0;
     }
@@ -569,46 +569,46 @@ public class systemfunction {
     static int createPrecious(IntPtr luaState)
     {
         uint id = (uint)LuaDLL.lua_tonumber(luaState, 1);
-        string type = LuaDLL.lua_tostring(luaState, 2);
-        string path = LuaDLL.lua_tostring(luaState, 3);
+        string preciousID = LuaDLL.lua_tostring(luaState, 2);
+        string resName = LuaDLL.lua_tostring(luaState, 3);
         float x = (float)LuaDLL.lua_tonumber(luaState, 4);
         float y = (float)LuaDLL.lua_tonumber(luaState, 5);
         float z = (float)LuaDLL.lua_tonumber(luaState, 6);
-        float s = (float)LuaDLL.lua_tonumber(luaState, 7);
-        string cbn = LuaDLL.lua_tostring(luaState, 8);
-        string cfn = LuaDLL.lua_tostring(luaState, 9);
-        string slot=string.Empty;
+        float scale = (float)LuaDLL.lua_tonumber(luaState, 7);
+        string effectSlot = LuaDLL.lua_tostring(luaState, 8);
+        string effect = LuaDLL.lua_tostring(luaState, 9);
+        string guirenEffect=string.Empty;
         if (LuaDLL.lua_gettop(luaState) > 9)
         {
-            slot = LuaDLL.lua_tostring(luaState, 10);
+            guirenEffect = LuaDLL.lua_tostring(luaState, 10);
         }
-        string skey = "actor";
+        string type = "actor";
         if (LuaDLL.lua_gettop(luaState) == 11)
         {
-            skey = LuaDLL.lua_tostring(luaState, 11);
+            type = LuaDLL.lua_tostring(luaState, 11);
         }
-        baselogic.createPrecious(id, type, path, x, y, z, s, cbn, cfn, slot, skey);
+        baselogic.createPrecious(id, preciousID, resName, x, y, z, scale, effectSlot, effect, guirenEffect, type);
         return 0;
     }
 
     [MonoPInvokeCallback(typeof(LuaCSFunction))]
     static int destroyPrecious(IntPtr luaState)
     {
-        string oKey = LuaDLL.lua_tostring(luaState, 1);
-        baselogic.destroyPrecious(oKey);
+        string preciousID = LuaDLL.lua_tostring(luaState, 1);
+        baselogic.destroyPrecious(preciousID);
         return 0;
     }
 
     [MonoPInvokeCallback(typeof(LuaCSFunction))]
     static int createPreciousEffect(IntPtr luaState)
     {
-        string oKey = LuaDLL.lua_tostring(luaState, 1);
-        string pKey = LuaDLL.lua_tostring(luaState, 2);
-        string path = LuaDLL.lua_tostring(luaState, 3);
-        // The part of oKey before the first '_' must be a numeric actor id; preview actors are
-        // checked when no regular actor matches. An id matching neither, or an actor still
+        string preciousID = LuaDLL.lua_tostring(luaState, 1);
+        string slot = LuaDLL.lua_tostring(luaState, 2);
+        string effect = LuaDLL.lua_tostring(luaState, 3);
+        // The part of preciousID before the first '_' must be a numeric actor id; preview actors
+        // are checked when no regular actor matches. An id matching neither, or an actor still
         // loading, does nothing.
-        string[] arr = oKey.Split('_');
+        string[] arr = preciousID.Split('_');
         actorbase actor = baselogic.getActor(uint.Parse(arr[0]));
         if (actor == null)
         {
@@ -619,7 +619,7 @@ public class systemfunction {
             return 0;
         }
         // The scale is the actor's local x scale; preview actors get UI display.
-        baselogic.createPreciousEffect(actor.mUIWidget, oKey, pKey, path, actor.mRoot.transform.localScale.x, actor.mType == actorbase.previewActor ? baselogic.effShowType.UI : baselogic.effShowType.DontDeal);
+        baselogic.createPreciousEffect(actor.mUIWidget, preciousID, slot, effect, actor.mRoot.transform.localScale.x, actor.mType == actorbase.previewActor ? baselogic.effShowType.UI : baselogic.effShowType.DontDeal);
         return 0;
     }
 
@@ -694,30 +694,29 @@ public class systemfunction {
             return 0;
         }
         string[] arr = path.Split(baselogic.sepChar);
-        string path2 = arr[0];
-		ab.equipWing(path2, arr, true, false);
+		ab.equipWing(arr[0], arr, true, false);
         return 0;
     }
 
     [MonoPInvokeCallback(typeof(LuaCSFunction))]
     static int demoCameraShake(IntPtr luaState)
     {
-        float sx = (float)LuaDLL.lua_tonumber(luaState, 1);
-        float sy = (float)LuaDLL.lua_tonumber(luaState, 2);
-        float t = (float)LuaDLL.lua_tonumber(luaState, 3);
+        float range = (float)LuaDLL.lua_tonumber(luaState, 1);
+        float frequency = (float)LuaDLL.lua_tonumber(luaState, 2);
+        float duration = (float)LuaDLL.lua_tonumber(luaState, 3);
 
         Animator am = baselogic.mCGCamera.GetComponent<Animator>();
-        baselogic.GetShakePoint(am, baselogic.mCGCamera.transform, true, sx, sy, t);
+        baselogic.GetShakePoint(am, baselogic.mCGCamera.transform, true, range, frequency, duration);
         return 0;
     }
 
     [MonoPInvokeCallback(typeof(LuaCSFunction))]
     static int mainCameraShake(IntPtr luaState)
     {
-        float sx = (float)LuaDLL.lua_tonumber(luaState, 1);
-        float sy = (float)LuaDLL.lua_tonumber(luaState, 2);
-        float t = (float)LuaDLL.lua_tonumber(luaState, 3);
-        baselogic.GetShakePoint(null, baselogic.mCamera.transform, true, sx, sy, t);
+        float range = (float)LuaDLL.lua_tonumber(luaState, 1);
+        float frequency = (float)LuaDLL.lua_tonumber(luaState, 2);
+        float duration = (float)LuaDLL.lua_tonumber(luaState, 3);
+        baselogic.GetShakePoint(null, baselogic.mCamera.transform, true, range, frequency, duration);
         return 0;
     }
 
@@ -862,7 +861,7 @@ public class systemfunction {
         // and the saved volumes are restored.
         if (sEffectVolume != -1f && sIsRecording)
         {
-            YunVaImSDK.instance.RecordStopRequest((System.Action<ImRecordStopResp>)(data => { }));
+            YunVaImSDK.instance.RecordStopRequest(data => { });
             baselogic.soundEffectVolume = sEffectVolume;
             baselogic.musicVolume = sMusicVolume;
 
@@ -888,26 +887,26 @@ public class systemfunction {
     [MonoPInvokeCallback(typeof(LuaCSFunction))]
     static int createActorAsync(IntPtr luaState)
     {
-        string path = LuaDLL.lua_tostring(luaState, 1);
-        long id = (long)LuaDLL.lua_tonumber(luaState, 2);
-        string slotInfoPath = LuaDLL.lua_tostring(luaState, 3);
-        string path2 = LuaDLL.lua_tostring(luaState, 4);
-        string path3 = LuaDLL.lua_tostring(luaState, 5);
-        string death = LuaDLL.lua_tostring(luaState, 6);
-        string path4 = LuaDLL.lua_tostring(luaState, 7);
-        float x = (float)LuaDLL.lua_tonumber(luaState, 8);
-        float y = (float)LuaDLL.lua_tonumber(luaState, 9);
-        float z = (float)LuaDLL.lua_tonumber(luaState, 10);
-        float ry = (float)LuaDLL.lua_tonumber(luaState, 11);
-        bool b = LuaDLL.lua_toboolean(luaState, 12);
+        string type = LuaDLL.lua_tostring(luaState, 1);
+        long entityID = (long)LuaDLL.lua_tonumber(luaState, 2);
+        string viewType = LuaDLL.lua_tostring(luaState, 3);
+        string actorRes = LuaDLL.lua_tostring(luaState, 4);
+        string equipRes = LuaDLL.lua_tostring(luaState, 5);
+        string weaponRes = LuaDLL.lua_tostring(luaState, 6);
+        string wingRes = LuaDLL.lua_tostring(luaState, 7);
+        float posX = (float)LuaDLL.lua_tonumber(luaState, 8);
+        float posY = (float)LuaDLL.lua_tonumber(luaState, 9);
+        float dir = (float)LuaDLL.lua_tonumber(luaState, 10);
+        float scale = (float)LuaDLL.lua_tonumber(luaState, 11);
+        bool inBattle = LuaDLL.lua_toboolean(luaState, 12);
         float speed = (float)LuaDLL.lua_tonumber(luaState, 13);
-        string ai = LuaDLL.lua_tostring(luaState, 14);
+        string name = LuaDLL.lua_tostring(luaState, 14);
         float r = (float)LuaDLL.lua_tonumber(luaState, 15);
         float g = (float)LuaDLL.lua_tonumber(luaState, 16);
-        float b2 = (float)LuaDLL.lua_tonumber(luaState, 17);
-        string title = LuaDLL.lua_tostring(luaState, 18);
-        string blood = LuaDLL.lua_tostring(luaState, 19);
-        string unionTitle = LuaDLL.lua_tostring(luaState, 20);
+        float b = (float)LuaDLL.lua_tonumber(luaState, 17);
+        string nameBlood = LuaDLL.lua_tostring(luaState, 18);
+        string nameRel = LuaDLL.lua_tostring(luaState, 19);
+        string shader = LuaDLL.lua_tostring(luaState, 20);
         string cbMethodName = LuaDLL.lua_tostring(luaState, 21);
         int count = LuaDLL.lua_gettop(luaState);
         // Arguments after slot 21 are packed as the callback's parameters.
@@ -919,28 +918,28 @@ public class systemfunction {
         // The name colour goes through the shared baselogic.nameColor before the call.
         baselogic.nameColor.r = r;
         baselogic.nameColor.g = g;
-        baselogic.nameColor.b = b2;
+        baselogic.nameColor.b = b;
 
-        baselogic.createActorAsync(path, id, slotInfoPath, path2, path3, death, path4, x, y, z, ry, b, speed, ai, baselogic.nameColor, title, blood, unionTitle, cbMethodName, cbParam);
+        baselogic.createActorAsync(type, entityID, viewType, actorRes, equipRes, weaponRes, wingRes, posX, posY, dir, scale, inBattle, speed, name, baselogic.nameColor, nameBlood, nameRel, shader, cbMethodName, cbParam);
         return 0;
     }
 
     [MonoPInvokeCallback(typeof(LuaCSFunction))]
     static int createDropAsync(IntPtr luaState)
     {
-        string path = LuaDLL.lua_tostring(luaState, 1);
-        long id = (long)LuaDLL.lua_tonumber(luaState, 2);
-        string path2 = LuaDLL.lua_tostring(luaState, 3);
-        string text = LuaDLL.lua_tostring(luaState, 4);
-        float startX = (float)LuaDLL.lua_tonumber(luaState, 5);
-        float startY = (float)LuaDLL.lua_tonumber(luaState, 6);
-        float endX = (float)LuaDLL.lua_tonumber(luaState, 7);
-        float endY = (float)LuaDLL.lua_tonumber(luaState, 8);
-        string parent = LuaDLL.lua_tostring(luaState, 9);
+        string type = LuaDLL.lua_tostring(luaState, 1);
+        long entityID = (long)LuaDLL.lua_tonumber(luaState, 2);
+        string viewType = LuaDLL.lua_tostring(luaState, 3);
+        string actorRes = LuaDLL.lua_tostring(luaState, 4);
+        float posX = (float)LuaDLL.lua_tonumber(luaState, 5);
+        float posY = (float)LuaDLL.lua_tonumber(luaState, 6);
+        float dir = (float)LuaDLL.lua_tonumber(luaState, 7);
+        float scale = (float)LuaDLL.lua_tonumber(luaState, 8);
+        string name = LuaDLL.lua_tostring(luaState, 9);
         float r = (float)LuaDLL.lua_tonumber(luaState, 10);
         float g = (float)LuaDLL.lua_tonumber(luaState, 11);
         float b = (float)LuaDLL.lua_tonumber(luaState, 12);
-        string title = LuaDLL.lua_tostring(luaState, 13);
+        string cbMethodName = LuaDLL.lua_tostring(luaState, 13);
 
         int count = LuaDLL.lua_gettop(luaState);
         ByteArray cbParam = new ByteArray(128);
@@ -952,7 +951,7 @@ public class systemfunction {
         baselogic.nameColor.r = r;
         baselogic.nameColor.g = g;
         baselogic.nameColor.b = b;
-        baselogic.createDropActor(path, id, path2, text, startX, startY, endX, endY, parent, baselogic.nameColor, title, cbParam);
+        baselogic.createDropActor(type, entityID, viewType, actorRes, posX, posY, dir, scale, name, baselogic.nameColor, cbMethodName, cbParam);
         return 0;
     }
 
@@ -1146,8 +1145,8 @@ public class systemfunction {
     static int createActorEffect(IntPtr luaState)
     {
         long actor = (long)LuaDLL.lua_tonumber(luaState, 1);
-        string path = LuaDLL.lua_tostring(luaState, 2);
-        string cbMethodName = LuaDLL.lua_tostring(luaState, 3);
+        string slot = LuaDLL.lua_tostring(luaState, 2);
+        string effect = LuaDLL.lua_tostring(luaState, 3);
         float time = 0f;
         if (!LuaDLL.lua_isnil(luaState, 4))
         {
@@ -1167,11 +1166,11 @@ public class systemfunction {
         Vector3 vec = scale == 0 ? Vector3.zero : new Vector3(scale, scale, scale);
         if (!cg)
         {
-            baselogic.createActorEffect(actor.ToString(), path, cbMethodName, vec, time, baselogic.effShowType.DontDeal, null);
+            baselogic.createActorEffect(actor.ToString(), slot, effect, vec, time, baselogic.effShowType.DontDeal, null);
         }
         else
         {
-            baselogic.createActorEffect(actor.ToString(), path, cbMethodName, vec, time, baselogic.effShowType.CG, null);
+            baselogic.createActorEffect(actor.ToString(), slot, effect, vec, time, baselogic.effShowType.CG, null);
         }
         return 0;
     }
@@ -1179,15 +1178,15 @@ public class systemfunction {
     [MonoPInvokeCallback(typeof(LuaCSFunction))]
     static int createSceneEffect(IntPtr luaState)
     {
-        long oKey = (long)LuaDLL.lua_tonumber(luaState, 1);
-        string path = LuaDLL.lua_tostring(luaState, 2);
-        string cbMethodName = LuaDLL.lua_tostring(luaState, 3);
+        long actor = (long)LuaDLL.lua_tonumber(luaState, 1);
+        string slot = LuaDLL.lua_tostring(luaState, 2);
+        string effect = LuaDLL.lua_tostring(luaState, 3);
         float time = 0f;
         if (!LuaDLL.lua_isnil(luaState, 4))
         {
             time = (float)LuaDLL.lua_tonumber(luaState, 4);
         }
-        baselogic.createSceneEffect(oKey.ToString(), path, cbMethodName, time, baselogic.effShowType.DontDeal, null);
+        baselogic.createSceneEffect(actor.ToString(), slot, effect, time, baselogic.effShowType.DontDeal, null);
         return 0;
     }
 
@@ -1196,13 +1195,13 @@ public class systemfunction {
     {
         string key = LuaDLL.lua_tostring(luaState, 1);
         string path = LuaDLL.lua_tostring(luaState, 2);
-        string cbMethodName = LuaDLL.lua_tostring(luaState, 3);
+        string effect = LuaDLL.lua_tostring(luaState, 3);
         float time = 0f;
         if (!LuaDLL.lua_isnil(luaState, 4))
         {
             time = (float)LuaDLL.lua_tonumber(luaState, 4);
         }
-        string callbak = string.Empty;
+        string callback = string.Empty;
         ByteArray stream = new ByteArray(128);
         int nCount = LuaDLL.lua_gettop(luaState);
         Vector3 scale = Vector3.zero;
@@ -1229,7 +1228,7 @@ public class systemfunction {
             }
             if (nValueIndex <= nCount)
             {
-                callbak = LuaDLL.lua_tostring(luaState, nValueIndex);
+                callback = LuaDLL.lua_tostring(luaState, nValueIndex);
                 for (int i = nValueIndex + 1; i <= nCount; ++i)
                 {
                     luahelper.luaPushData(luaState, stream, i);
@@ -1238,10 +1237,10 @@ public class systemfunction {
         }
         // The callback and stream are captured, so their values are read when the effect
         // completes, not now.
-        baselogic.createUIEffect(key, path, cbMethodName, scale, time, baselogic.effShowType.DontDeal,(GameObject obj)=>{
-            if (callbak != null && callbak.Length > 0)
+        baselogic.createUIEffect(key, path, effect, scale, time, baselogic.effShowType.DontDeal,(GameObject obj)=>{
+            if (callback != null && callback.Length > 0)
             {
-                luahelper.callScript(callbak, stream);
+                luahelper.callScript(callback, stream);
             }
         });
         return 0;
@@ -1263,10 +1262,10 @@ public class systemfunction {
     [MonoPInvokeCallback(typeof(LuaCSFunction))]
     static int createSceneEffectEx(IntPtr luaState)
     {
-        string path = LuaDLL.lua_tostring(luaState, 1);
+        string name = LuaDLL.lua_tostring(luaState, 1);
         float x = (float)LuaDLL.lua_tonumber(luaState, 2);
         float z = (float)LuaDLL.lua_tonumber(luaState, 3);
-        string cbName = LuaDLL.lua_tostring(luaState, 4);
+        string effect = LuaDLL.lua_tostring(luaState, 4);
         float time = 0f;
         if (!LuaDLL.lua_isnil(luaState, 5))
         {
@@ -1282,12 +1281,12 @@ public class systemfunction {
         // terrain, so the terrain's world y is added.
         yOff = yOff + baselogic.terrain.SampleHeight(baselogic.tempVec) + baselogic.terrain.GetPosition().y;
         baselogic.tempVec.Set(x, yOff, z);
-        bool b = false;
+        bool cg = false;
         if (!LuaDLL.lua_isnil(luaState, 7))
         {
-            b = LuaDLL.lua_toboolean(luaState, 7);
+            cg = LuaDLL.lua_toboolean(luaState, 7);
         }
-        baselogic.createSceneEffect(path, baselogic.tempVec, Quaternion.identity, Vector3.one, cbName, time, b ? baselogic.effShowType.CG : baselogic.effShowType.DontDeal, null);
+        baselogic.createSceneEffect(name, baselogic.tempVec, Quaternion.identity, Vector3.one, effect, time, cg ? baselogic.effShowType.CG : baselogic.effShowType.DontDeal, null);
         return 0;
     }
 
@@ -1295,12 +1294,12 @@ public class systemfunction {
     static int battleTextEffect(IntPtr luaState)
     {
         long actor = (long)LuaDLL.lua_tonumber(luaState, 1);
-        uint type = (uint)LuaDLL.lua_tonumber(luaState, 2);
-        uint crid = (uint)LuaDLL.lua_tonumber(luaState, 3);
-        uint value = (uint)LuaDLL.lua_tonumber(luaState, 4);
-        uint vital = (uint)LuaDLL.lua_tonumber(luaState, 5);
-        uint multi= (uint)LuaDLL.lua_tonumber(luaState, 6);
-        baselogic.battleTextEffect(actor, slotHitText, type, crid, value, vital, multi);
+        uint value = (uint)LuaDLL.lua_tonumber(luaState, 2);
+        uint hitType = (uint)LuaDLL.lua_tonumber(luaState, 3);
+        uint defResult = (uint)LuaDLL.lua_tonumber(luaState, 4);
+        uint aniType = (uint)LuaDLL.lua_tonumber(luaState, 5);
+        uint adornType= (uint)LuaDLL.lua_tonumber(luaState, 6);
+        baselogic.battleTextEffect(actor, slotHitText, value, hitType, defResult, aniType, adornType);
         return 0;
     }
 
@@ -1587,13 +1586,13 @@ public class systemfunction {
     static int setAnimator(IntPtr luaState)
     {
         string name = LuaDLL.lua_tostring(luaState, 1);
-        string atorname = LuaDLL.lua_tostring(luaState, 2);
+        string controllerName = LuaDLL.lua_tostring(luaState, 2);
         GameObject obj = GameObject.Find(name);
         if (obj == null)
         {
             return 0;
         }
-        RuntimeAnimatorController rc = baselogic.getControllor(atorname);
+        RuntimeAnimatorController rc = baselogic.getControllor(controllerName);
         if (rc == null)
         {
             return 0;
@@ -1823,8 +1822,8 @@ public class systemfunction {
     {
         
         long actor = (long)LuaDLL.lua_tonumber(luaState, 1);
-        string slot = LuaDLL.lua_tostring(luaState, 2);
-        float hgiht = (float)LuaDLL.lua_tonumber(luaState, 3);
+        string effect = LuaDLL.lua_tostring(luaState, 2);
+        float scale = (float)LuaDLL.lua_tonumber(luaState, 3);
         actorbase ab = baselogic.getActor(actor);
         if (ab == null)
         {
@@ -1834,7 +1833,7 @@ public class systemfunction {
         {
             return 0;
         }
-        ab.mRemoteActor.select(slot, hgiht);
+        ab.mRemoteActor.select(effect, scale);
         return 0;
     }
 
@@ -1860,10 +1859,10 @@ public class systemfunction {
     {
         long actor = (long)LuaDLL.lua_tonumber(luaState, 1);
         string msg = LuaDLL.lua_tostring(luaState, 2);
-        string icon = string.Empty;
+        string layer = string.Empty;
         if (!LuaDLL.lua_isnil(luaState, 3))
         {
-            icon = LuaDLL.lua_tostring(luaState, 3);
+            layer = LuaDLL.lua_tostring(luaState, 3);
         }
         actorbase ab = baselogic.getActor(actor);
         if (ab == null)
@@ -1874,7 +1873,7 @@ public class systemfunction {
         {
             return 0;
         }
-        ab.mRemoteActor.talk(msg, icon);
+        ab.mRemoteActor.talk(msg, layer);
         return 0;
     }
 
@@ -1999,7 +1998,7 @@ public class systemfunction {
     {
         long actor = (long)LuaDLL.lua_tonumber(luaState, 1);
         string label = LuaDLL.lua_tostring(luaState, 2);
-        int type = (int)LuaDLL.lua_tonumber(luaState, 3);
+        int pri = (int)LuaDLL.lua_tonumber(luaState, 3);
         string icon = LuaDLL.lua_tostring(luaState, 4);
         string text = LuaDLL.lua_tostring(luaState, 5);
         // nil text is replaced by an empty string.
@@ -2041,7 +2040,7 @@ public class systemfunction {
             color.g = (float)LuaDLL.lua_tonumber(luaState, 7);
             color.b = (float)LuaDLL.lua_tonumber(luaState, 8);
         }
-        baselogic.hangTitle(actor, label, type, icon, text, font, color, null);
+        baselogic.hangTitle(actor, label, pri, icon, text, font, color, null);
         return 0;
     }
 
@@ -2059,13 +2058,13 @@ public class systemfunction {
     {
         long actor = (long)LuaDLL.lua_tonumber(luaState, 1);
         float hp = (float)LuaDLL.lua_tonumber(luaState, 2);
-        int type = 0;
+        int stage = 0;
         int count = LuaDLL.lua_gettop(luaState);
         if (count == 3)
         {
-            type = (int)LuaDLL.lua_tonumber(luaState, 3);
+            stage = (int)LuaDLL.lua_tonumber(luaState, 3);
         }
-        baselogic.hangHPBar(actor, hp, type);
+        baselogic.hangHPBar(actor, hp, stage);
         return 0;
     }
 
@@ -2074,13 +2073,13 @@ public class systemfunction {
     {
         long actor = (long)LuaDLL.lua_tonumber(luaState, 1);
         float hp = (float)LuaDLL.lua_tonumber(luaState, 2);
-        int type = 0;
+        int stage = 0;
         int count = LuaDLL.lua_gettop(luaState);
         if (count == 3)
         {
-            type = (int)LuaDLL.lua_tonumber(luaState, 3);
+            stage = (int)LuaDLL.lua_tonumber(luaState, 3);
         }
-        baselogic.IncHPHangHPBar(actor, hp, type);
+        baselogic.IncHPHangHPBar(actor, hp, stage);
         return 0;
     }
 
@@ -2090,8 +2089,8 @@ public class systemfunction {
         long actor = (long)LuaDLL.lua_tonumber(luaState, 1);
         string unionName = LuaDLL.lua_tostring(luaState, 2);
         string title = LuaDLL.lua_tostring(luaState, 3);
-        string extra = LuaDLL.lua_tostring(luaState, 4);
-        baselogic.hangTitle(actor, "Label", 1, null, unionName + " " + title, null, new Color(0f, 0.75f, 1f), extra);
+        string crossRankName = LuaDLL.lua_tostring(luaState, 4);
+        baselogic.hangTitle(actor, "Label", 1, null, unionName + " " + title, null, new Color(0f, 0.75f, 1f), crossRankName);
         return 0;
     }
 
@@ -2099,12 +2098,12 @@ public class systemfunction {
     static int unhangUnionTitle(IntPtr luaState)
     {
         long actor = (long)LuaDLL.lua_tonumber(luaState, 1);
-        bool b = false;
+        bool unhangCrossRank = false;
         if (!LuaDLL.lua_isnil(luaState, 2))
         {
-            b = LuaDLL.lua_toboolean(luaState, 2);
+            unhangCrossRank = LuaDLL.lua_toboolean(luaState, 2);
         }
-        baselogic.unHangTitle(actor, "Label", b);
+        baselogic.unHangTitle(actor, "Label", unhangCrossRank);
         return 0;
     }
 
@@ -2142,16 +2141,16 @@ public class systemfunction {
     {
         string parent = LuaDLL.lua_tostring(luaState, 1);
         uint id = (uint)LuaDLL.lua_tonumber(luaState, 2);
-        string path = LuaDLL.lua_tostring(luaState, 3);
-        string path2 = LuaDLL.lua_tostring(luaState, 4);
-        string path3 = LuaDLL.lua_tostring(luaState, 5);
-        string path4 = LuaDLL.lua_tostring(luaState, 6);
+        string resName = LuaDLL.lua_tostring(luaState, 3);
+        string equipRes = LuaDLL.lua_tostring(luaState, 4);
+        string weaponRes = LuaDLL.lua_tostring(luaState, 5);
+        string wingRes = LuaDLL.lua_tostring(luaState, 6);
         float offsetX = (float)LuaDLL.lua_tonumber(luaState, 7);
         float offsetY = (float)LuaDLL.lua_tonumber(luaState, 8);
         float z = (float)LuaDLL.lua_tonumber(luaState, 9);
         float ry = (float)LuaDLL.lua_tonumber(luaState, 10);
         float scale = (float)LuaDLL.lua_tonumber(luaState, 11);
-        string extra = LuaDLL.lua_tostring(luaState, 12);
+        string shaderEffect = LuaDLL.lua_tostring(luaState, 12);
         string cbMethodName = LuaDLL.lua_tostring(luaState, 13);
         int count = LuaDLL.lua_gettop(luaState);
         ByteArray cbParam = new ByteArray(128);
@@ -2187,7 +2186,7 @@ public class systemfunction {
             yOff = -widget.height * 0.5f * rootScale;
         }
         // z is moved back 1 unit.
-        baselogic.previewActor(widget, id, path, path2, path3, path4, pos.x + offsetX, pos.y + offsetY + yOff, z + 1f, ry, scale * scaleFactor, extra, cbMethodName, cbParam);
+        baselogic.previewActor(widget, id, resName, equipRes, weaponRes, wingRes, pos.x + offsetX, pos.y + offsetY + yOff, z + 1f, ry, scale * scaleFactor, shaderEffect, cbMethodName, cbParam);
         return 0;
     }
 
@@ -2395,13 +2394,13 @@ public class systemfunction {
         string atlasFullName = LuaDLL.lua_tostring(luaState, 1);
         string[] arr = atlasFullName.Split(':');
         // The name is "atlas:sprite"; the part after ':' must be present.
-        UIAtlas item = baselogic.getAtlas(arr[0]);
-        bool b = true;
-        if (item.GetSprite(arr[1]) == null)
+        UIAtlas atlas = baselogic.getAtlas(arr[0]);
+        bool found = true;
+        if (atlas.GetSprite(arr[1]) == null)
         {
-            b = false;
+            found = false;
         }
-        LuaDLL.lua_pushboolean(luaState, b);
+        LuaDLL.lua_pushboolean(luaState, found);
         return 1;
     }
 
@@ -2475,8 +2474,8 @@ public class systemfunction {
     [MonoPInvokeCallback(typeof(LuaCSFunction))]
     static int actorShowing(IntPtr luaState)
     {
-        bool bPos = LuaDLL.lua_toboolean(luaState, 1);
-        baselogic.actorShowing(bPos);
+        bool showOther = LuaDLL.lua_toboolean(luaState, 1);
+        baselogic.actorShowing(showOther);
         return 0;
     }
 
@@ -2493,8 +2492,8 @@ public class systemfunction {
         {
             return 0;
         }
-        bool b = ab.mShowing > 0;
-        LuaDLL.lua_pushboolean(luaState, b);
+        bool showing = ab.mShowing > 0;
+        LuaDLL.lua_pushboolean(luaState, showing);
         return 1;
     }
 
@@ -2527,22 +2526,22 @@ public class systemfunction {
         {
             return 0;
         }
-        bool b = true;
+        bool bothLoaded = true;
         // Either side may be unloaded; each stores the pairing and the attachment is skipped until
         // both have objects.
         if (manActor.mRoot == null)
         {
             manActor.mHoldWomanID = woman;
             manActor.mHoldSlot = nSlot;
-            b = false;
+            bothLoaded = false;
         }
         if (womanActor.mRoot == null)
         {
             womanActor.mHoldManID = man;
             womanActor.mHoldSlot = nSlot;
-            b = false;
+            bothLoaded = false;
         }
-        if (!b)
+        if (!bothLoaded)
         {
             return 0;
         }
@@ -2618,16 +2617,16 @@ public class systemfunction {
 			string state = LuaDLL.lua_tostring(luaState, i + 2);
 			// "run" or "1" maps to 0, any other state to 2.
 			int stateNo=(state=="run"||state=="1")?0:2;
-			float dis = (float)LuaDLL.lua_tonumber(luaState, i + 3);
+			float speed = (float)LuaDLL.lua_tonumber(luaState, i + 3);
 			if (state.CompareTo("fly") != 0)
 			{
-				comp.pushPath(x,0, z, stateNo, dis);
+				comp.pushPath(x,0, z, stateNo, speed);
 				i += 4;
 			}
 			else
 			{
 				float y = (float)LuaDLL.lua_tonumber(luaState, i + 4);
-				comp.pushPath(x,y,z,stateNo,dis);
+				comp.pushPath(x,y,z,stateNo,speed);
 				i+=5;
 			}
 		}
@@ -2638,10 +2637,10 @@ public class systemfunction {
     [MonoPInvokeCallback(typeof(LuaCSFunction))]
     static int switchNight(IntPtr luaState)
     {
-        bool b = LuaDLL.lua_toboolean(luaState, 1);
-        float time = (float)LuaDLL.lua_tonumber(luaState, 2);
-        float times = (float)LuaDLL.lua_tonumber(luaState, 3);
-        baselogic.ChangeToNigth(b, time, times);
+        bool night = LuaDLL.lua_toboolean(luaState, 1);
+        float posX = (float)LuaDLL.lua_tonumber(luaState, 2);
+        float posY = (float)LuaDLL.lua_tonumber(luaState, 3);
+        baselogic.ChangeToNigth(night, posX, posY);
         return 0;
     }
     [MonoPInvokeCallback(typeof(LuaCSFunction))]
@@ -2828,10 +2827,10 @@ public class systemfunction {
     }
 
     [MonoPInvokeCallback(typeof(LuaCSFunction))]
-    static int saveSoundVolumeFile(IntPtr LuaState)
+    static int saveSoundVolumeFile(IntPtr luaState)
     {
-        string type = LuaDLL.lua_tostring(LuaState, 1);
-        float value = (float)LuaDLL.lua_tonumber(LuaState, 2);
+        string type = LuaDLL.lua_tostring(luaState, 1);
+        float value = (float)LuaDLL.lua_tonumber(luaState, 2);
 
         baselogic.soundSetting(type, value);
 
@@ -2982,7 +2981,7 @@ public class systemfunction {
         // does nothing when no volumes were saved.
         if (sEffectVolume != -1)
         {
-            YunVaImSDK.instance.RecordStopRequest((System.Action<ImRecordStopResp>)(data => { }));
+            YunVaImSDK.instance.RecordStopRequest(data => { });
             baselogic.soundEffectVolume = sEffectVolume;
             baselogic.musicVolume = sMusicVolume;
             sEffectVolume = -1;
@@ -3075,7 +3074,7 @@ public class systemfunction {
         
         // The callback runs after the SDK finishes the recording. An empty file path means nothing
         // was recorded and no onRecordStop is fired.
-        YunVaImSDK.instance.RecordStopRequest((System.Action<ImRecordStopResp>)(data => 
+        YunVaImSDK.instance.RecordStopRequest(data => 
         {
             if (!string.IsNullOrEmpty(data.strfilepath))
             {
@@ -3084,19 +3083,19 @@ public class systemfunction {
                 string recordText = string.Empty;
                 // onRecordStop fires whether or not speech-to-text succeeds; on failure the text
                 // is an empty string.
-                YunVaImSDK.instance.SpeechStartRequest(recordPath, DateTime.Now.ToFileTime().ToString(), (ImSpeechStopResp datat) =>
+                YunVaImSDK.instance.SpeechStartRequest(recordPath, DateTime.Now.ToFileTime().ToString(), (ImSpeechStopResp speech) =>
                 {
-                    if (datat.result == 0)
+                    if (speech.result == 0)
                     {
-                        recordText = datat.text;
-                        baselogic.fireGlobalEvent("onRecordStop", datat.url, recordTime, recordText);
+                        recordText = speech.text;
+                        baselogic.fireGlobalEvent("onRecordStop", speech.url, recordTime, recordText);
                     }
                     else {
-                        baselogic.fireGlobalEvent("onRecordStop", datat.url, recordTime, string.Empty);
+                        baselogic.fireGlobalEvent("onRecordStop", speech.url, recordTime, string.Empty);
                     }
                 }, 0, string.Empty);
             }
-        }));
+        });
         return 0;
     }
 
@@ -3238,7 +3237,7 @@ public class systemfunction {
     [MonoPInvokeCallback(typeof(LuaCSFunction))]
     static int TDSetAccount(IntPtr luaState)
     {
-        string account = LuaDLL.lua_tostring(luaState, 1); ;
+        string account = LuaDLL.lua_tostring(luaState, 1);
         baselogic.TDSetAccount(account);
         return 0;
     }
@@ -3246,7 +3245,7 @@ public class systemfunction {
     [MonoPInvokeCallback(typeof(LuaCSFunction))]
     static int TDAccountName(IntPtr luaState)
     {
-        string account = LuaDLL.lua_tostring(luaState, 1); ;
+        string account = LuaDLL.lua_tostring(luaState, 1);
         baselogic.TDAccountName(account);
         return 0;
     }
@@ -3333,8 +3332,8 @@ public class systemfunction {
     [MonoPInvokeCallback(typeof(LuaCSFunction))]
     static int enterPowerSaving(IntPtr luaState)
     {
-        bool b = LuaDLL.lua_toboolean(luaState, 1);
-        if (b)
+        bool enter = LuaDLL.lua_toboolean(luaState, 1);
+        if (enter)
         {
             baselogic.mUIRoot.OnEnterPowerSaving();
         }
@@ -3348,8 +3347,8 @@ public class systemfunction {
     [MonoPInvokeCallback(typeof(LuaCSFunction))]
     static int enterLowBrightness(IntPtr luaState)
     {
-        bool b = LuaDLL.lua_toboolean(luaState, 1);
-        if (b)
+        bool enter = LuaDLL.lua_toboolean(luaState, 1);
+        if (enter)
         {
             baselogic.mUIRoot.OnEnterLowBrightness();
         }
@@ -3384,8 +3383,8 @@ public class systemfunction {
     [MonoPInvokeCallback(typeof(LuaCSFunction))]
     static int setPadState(IntPtr luaState)
     {
-        bool b = LuaDLL.lua_toboolean(luaState, 1);
-        pad.state = b;
+        bool enabled = LuaDLL.lua_toboolean(luaState, 1);
+        pad.state = enabled;
         GameObject obj = windowfunction.getWindowObject("sceneframe/sceneframe/pad");
         if (obj == null)
         {
@@ -3396,7 +3395,7 @@ public class systemfunction {
         {
             return 0;
         }
-        co.enabled = b;
+        co.enabled = enabled;
         return 0;
     }
 
@@ -3415,12 +3414,12 @@ public class systemfunction {
 
         // The fields are joined with ':' into one string, so a ':' inside title, message or icon
         // shifts the fields that follow.
-        string lua = id.ToString() + ":" + width.ToString() + ":" + title + ":" + message + ":" + icon + ":" + year.ToString() + ":" + month.ToString() + ":" + day.ToString() + ":" + hour.ToString();
+        string notification = id.ToString() + ":" + width.ToString() + ":" + title + ":" + message + ":" + icon + ":" + year.ToString() + ":" + month.ToString() + ":" + day.ToString() + ":" + hour.ToString();
 
         AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
 
-        jo.Call("setNotification", lua);
+        jo.Call("setNotification", notification);
 
         return 0;
     }
@@ -3453,12 +3452,11 @@ public class systemfunction {
     static int isEntityExist(IntPtr luaState)
     {
         long actor = (long)LuaDLL.lua_tonumber(luaState, 1);
-        bool b = false;
         actorbase ab = baselogic.getActor(actor);
 
-        b = (ab == null) ? false : true;
+        bool exists = ab != null;
 
-        LuaDLL.lua_pushboolean(luaState, b);
+        LuaDLL.lua_pushboolean(luaState, exists);
         return 1;
     }
     [MonoPInvokeCallback(typeof(LuaCSFunction))]
