@@ -28,18 +28,18 @@ public class luckyfunction
 
 		// Only a window that carries a uilucky component is accepted; any other window is logged
 		// and skipped.
-		uilucky edit = parent.GetComponent<uilucky>();
+		uilucky lucky = parent.GetComponent<uilucky>();
 		
-		if (null == edit)
+		if (null == lucky)
 		{
 			MonoBehaviour.print("窗口对象 - " + name + "类型错误");
 			return 0;
 		}
 		
 		//将parent对象保存，供之后的动效来用
-		edit.setParentName(name);
+		lucky.setParentName(name);
 		
-		edit.addItem(itemId, popText);
+		lucky.addItem(itemId, popText);
 
         return 0;
 	}
@@ -58,8 +58,8 @@ public class luckyfunction
 			return 0;
 		}
 
-		uilucky edit = parent.GetComponent<uilucky>();
-		if (null == edit)
+		uilucky lucky = parent.GetComponent<uilucky>();
+		if (null == lucky)
 		{
 			MonoBehaviour.print("窗口对象 - " + name + "类型错误");
 			return 0;
@@ -67,7 +67,7 @@ public class luckyfunction
 		
 		// Arguments are read as name, state, kind, then disc count; each number is truncated
 		// toward zero by the int cast.
-		edit.startLucky(state, kind,disccount);
+		lucky.startLucky(state, kind,disccount);
 
 		return 0;
     }
