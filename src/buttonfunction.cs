@@ -12,7 +12,7 @@ public class buttonfunction
     static int setAtlas( IntPtr luaState)
     {
 	    string winname = LuaDLL.lua_tostring(luaState, 1);
-		string altasname = LuaDLL.lua_tostring(luaState, 2);
+		string atlasname = LuaDLL.lua_tostring(luaState, 2);
 		string normalsprite = LuaDLL.lua_tostring(luaState, 3);
 		string pressedsprite = LuaDLL.lua_tostring(luaState, 4);
 		string disablesprite = LuaDLL.lua_tostring(luaState, 5);
@@ -26,7 +26,7 @@ public class buttonfunction
 		// The atlas must be set before the button's sprite names are used, because those names are
 		// looked up in this atlas.
 		UISprite sprite = window.GetComponent<UISprite>();		
-		UIAtlas atlas = baselogic.getAtlas(altasname);
+		UIAtlas atlas = baselogic.getAtlas(atlasname);
 		sprite.atlas = atlas;						
 		
 		UIButton button = window.GetComponent<UIButton>();

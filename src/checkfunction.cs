@@ -12,7 +12,7 @@ public class checkfunction
     static int setAtlas( IntPtr luaState)
     {
 	    string winname = LuaDLL.lua_tostring(luaState, 1);
-		string altasname = LuaDLL.lua_tostring(luaState, 2);
+		string atlasname = LuaDLL.lua_tostring(luaState, 2);
 		string fieldsprite = LuaDLL.lua_tostring(luaState, 3);
 		string checksprite = LuaDLL.lua_tostring(luaState, 4);
 		GameObject window = windowfunction.getWindowObject(winname);
@@ -46,7 +46,7 @@ public class checkfunction
 			b.pressedSprite = string.Empty;
 		}
 				
-		UIAtlas atlas = baselogic.getAtlas(altasname);
+		UIAtlas atlas = baselogic.getAtlas(atlasname);
 		UISprite fieldsp = button.GetComponent<UISprite>();
 		// A nil third argument from Lua reads as null here and leaves the box with no artwork, so
 		// only the tick is drawn.

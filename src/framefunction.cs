@@ -12,7 +12,7 @@ public class framefunction
     static int setAtlas( IntPtr luaState)
     {
 	    string winname = LuaDLL.lua_tostring(luaState, 1);
-		string altasname = LuaDLL.lua_tostring(luaState, 2);
+		string atlasname = LuaDLL.lua_tostring(luaState, 2);
 		string spritename = LuaDLL.lua_tostring(luaState, 3);
 		bool makepixelperfect = false;
 		// The optional flag is read only when exactly four arguments are given; with five or more
@@ -27,7 +27,7 @@ public class framefunction
         }
 						
 		UISprite sprite = window.GetComponent<UISprite>();		
-		UIAtlas atlas = baselogic.getAtlas(altasname);
+		UIAtlas atlas = baselogic.getAtlas(atlasname);
 		sprite.atlas = atlas;			
 		sprite.spriteName = spritename;	
 		
@@ -42,7 +42,7 @@ public class framefunction
     static int setAtlasEx( IntPtr luaState)
     {
 	    string winname = LuaDLL.lua_tostring(luaState, 1);
-		string altasspritename = LuaDLL.lua_tostring(luaState, 2);
+		string atlasspritename = LuaDLL.lua_tostring(luaState, 2);
 		bool makepixelperfect = false;
 		// Same optional-flag rule as setAtlas, with exactly three arguments.
 		if(LuaDLL.lua_gettop(luaState) == 3)
@@ -56,7 +56,7 @@ public class framefunction
 		
 		// Argument 2 is "atlas:sprite"; for example "common:icon_gold" uses atlas "common" and
 		// sprite "icon_gold". Text with no colon leaves a one-item array, so index 1 throws.
-		string[] spriteinfos = altasspritename.Split(':');
+		string[] spriteinfos = atlasspritename.Split(':');
 						
 		UISprite sprite = window.GetComponent<UISprite>();		
 		UIAtlas atlas = baselogic.getAtlas(spriteinfos[0]);
