@@ -135,7 +135,7 @@ public class framefunction
     static int setProgress( IntPtr luaState)
     {
 	    string winname = LuaDLL.lua_tostring(luaState, 1);
-		float c = (float)LuaDLL.lua_tonumber(luaState,2);
+		float amount = (float)LuaDLL.lua_tonumber(luaState,2);
 		GameObject window = windowfunction.getWindowObject(winname);
 		if (window == null)
         {
@@ -145,7 +145,7 @@ public class framefunction
 						
 		UISprite sprite = window.GetComponent<UISprite>();		
 		// Fill amount only shows on a sprite drawn as Filled; NGUI keeps it in 0 to 1.
-		sprite.fillAmount = c;				
+		sprite.fillAmount = amount;				
 			
         return 0;
     }
@@ -178,7 +178,7 @@ public class framefunction
     {
 	    string winname = LuaDLL.lua_tostring(luaState, 1);
 		string type = LuaDLL.lua_tostring(luaState, 2);
-		int h = (int)LuaDLL.lua_tonumber(luaState,3);
+		int size = (int)LuaDLL.lua_tonumber(luaState,3);
 		GameObject window = windowfunction.getWindowObject(winname);
 		if (window == null)
         {
@@ -190,10 +190,10 @@ public class framefunction
 		if(type == "WIDTH"){
 			// With BasedOnWidth or BasedOnHeight set, changing one side also changes the other to
 			// keep the ratio.
-			sprite.width = h;
+			sprite.width = size;
 		}
 		if(type == "HEIGHT"){
-			sprite.height = h;
+			sprite.height = size;
 		}
 			
 			
