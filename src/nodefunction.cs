@@ -129,47 +129,47 @@ public class nodefunction
 	[MonoPInvokeCallback(typeof(LuaCSFunction))]
 	private static int setNodeQuality(IntPtr luaState)
 	{
-		string obj = LuaInterface.LuaDLL.lua_tostring(luaState, 1);
-		int iD = (int)(LuaInterface.LuaDLL.lua_tonumber(luaState, 2));
+		string name = LuaInterface.LuaDLL.lua_tostring(luaState, 1);
+		int quality = (int)(LuaInterface.LuaDLL.lua_tonumber(luaState, 2));
 
 		// An id of 0 returns before the window lookup, so the existing quality frame is left
 		// unchanged rather than cleared.
-		if(iD == 0)
+		if(quality == 0)
 		{
 			return 0;
 		}
 
-		GameObject gameobj = windowfunction.getWindowObject(obj);
-		if (null == gameobj) 
+		GameObject obj = windowfunction.getWindowObject(name);
+		if (null == obj) 
 		{
-			MonoBehaviour.print("窗口对象 - " + obj + "没有找到");
+			MonoBehaviour.print("窗口对象 - " + name + "没有找到");
 			return 0;
 		}
 		
-		uinode edit = gameobj.GetComponent<uinode>();
+		uinode n = obj.GetComponent<uinode>();
 		// "quality" and "sp_quality" are the two prefixes passed to setNodeQuality; the piece
 		// variant below uses the second.
-		edit.setNodeQuality(iD,"quality");
+		n.setNodeQuality(quality,"quality");
 		return 0;
 	}
 
     [MonoPInvokeCallback(typeof(LuaCSFunction))]
     private static int setNodePieceQuality(IntPtr luaState)
     {
-        string obj = LuaInterface.LuaDLL.lua_tostring(luaState, 1);
+        string name = LuaInterface.LuaDLL.lua_tostring(luaState, 1);
         // Unlike setNodeQuality, an id of 0 is not skipped and is passed on to setNodeQuality.
-        int iD = (int)(LuaInterface.LuaDLL.lua_tonumber(luaState, 2));
+        int quality = (int)(LuaInterface.LuaDLL.lua_tonumber(luaState, 2));
 
 
-        GameObject gameobj = windowfunction.getWindowObject(obj);
-        if (null == gameobj)
+        GameObject obj = windowfunction.getWindowObject(name);
+        if (null == obj)
         {
-            MonoBehaviour.print("窗口对象 - " + obj + "没有找到");
+            MonoBehaviour.print("窗口对象 - " + name + "没有找到");
             return 0;
         }
 
-        uinode edit = gameobj.GetComponent<uinode>();
-        edit.setNodeQuality(iD, "sp_quality");
+        uinode n = obj.GetComponent<uinode>();
+        n.setNodeQuality(quality, "sp_quality");
         return 0;
     }
 
@@ -241,7 +241,7 @@ public class nodefunction
 		int quality = (int)(LuaInterface.LuaDLL.lua_tonumber(luaState, 4));
 		bool bBind = LuaInterface.LuaDLL.lua_toboolean(luaState, 5);
 		bool bUsed = LuaInterface.LuaDLL.lua_toboolean(luaState, 6);
-		bool isHeight = LuaInterface.LuaDLL.lua_toboolean(luaState, 7);
+		bool isHighlight = LuaInterface.LuaDLL.lua_toboolean(luaState, 7);
 		string pvpitemCampIcon = LuaInterface.LuaDLL.lua_tostring(luaState, 8);
 		float r = (float)LuaInterface.LuaDLL.lua_tonumber(luaState, 9);
 		float g = (float)LuaInterface.LuaDLL.lua_tonumber(luaState, 10);
@@ -265,7 +265,7 @@ public class nodefunction
 		uinode.setNumber(number);
 		// Unlike setNodeQuality, a quality of 0 is passed through here rather than skipped.
 		uinode.setNodeQuality(quality,"quality");
-		uinode.showNodeRedFrame(isHeight);
+		uinode.showNodeRedFrame(isHighlight);
 		uinode.setNodeColour(r,g,b);
 		
 		//找到下面的bindpic控件设置是否可见
@@ -327,7 +327,7 @@ public class nodefunction
         int quality = (int)(LuaInterface.LuaDLL.lua_tonumber(luaState, 4));
         bool bBind = LuaInterface.LuaDLL.lua_toboolean(luaState, 5);
         bool bUsed = LuaInterface.LuaDLL.lua_toboolean(luaState, 6);
-        bool isHeight = LuaInterface.LuaDLL.lua_toboolean(luaState, 7);
+        bool isHighlight = LuaInterface.LuaDLL.lua_toboolean(luaState, 7);
         string pvpitemCampIcon = LuaInterface.LuaDLL.lua_tostring(luaState, 8);
         float r = (float)LuaInterface.LuaDLL.lua_tonumber(luaState, 9);
         float g = (float)LuaInterface.LuaDLL.lua_tonumber(luaState, 10);
@@ -348,7 +348,7 @@ public class nodefunction
         uinode.setNodeFrame(Frame);
         uinode.setNumber(number);
         uinode.setNodeQuality(quality, "sp_quality");
-        uinode.showNodeRedFrame(isHeight);
+        uinode.showNodeRedFrame(isHighlight);
         uinode.setNodeColour(r, g, b);
 
         //找到下面的bindpic控件设置是否可见
