@@ -299,10 +299,10 @@ public class nodefunction
 				// a UISprite.
 				UISprite sprite = fatherpvpitem.gameObject.GetComponent<UISprite>();
 				// The icon string must be "atlas:sprite"; without a ':' the array has one element
-				// and _temp[1] throws.
-				string[] _temp = pvpitemCampIcon.Split(':');
-				sprite.atlas = baselogic.getAtlas(_temp[0]);
-				sprite.spriteName = _temp[1];
+				// and spriteinfos[1] throws.
+				string[] spriteinfos = pvpitemCampIcon.Split(':');
+				sprite.atlas = baselogic.getAtlas(spriteinfos[0]);
+				sprite.spriteName = spriteinfos[1];
 			}
 		}
 		else
@@ -379,9 +379,9 @@ public class nodefunction
                 UISprite sprite = fatherpvpitem.gameObject.GetComponent<UISprite>();
                 // Same "atlas:sprite" format as setItemNode; the text after the first ':' is the
                 // sprite name.
-                string[] _temp = pvpitemCampIcon.Split(':');
-                sprite.atlas = baselogic.getAtlas(_temp[0]);
-                sprite.spriteName = _temp[1];
+                string[] spriteinfos = pvpitemCampIcon.Split(':');
+                sprite.atlas = baselogic.getAtlas(spriteinfos[0]);
+                sprite.spriteName = spriteinfos[1];
             }
         }
         else
