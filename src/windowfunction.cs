@@ -641,7 +641,7 @@ public class windowfunction {
                 index = 3;
             }
             if (cmd == "global:moveto") {
-                string val5 = (string)LuaDLL.lua_tostring(luaState, i + 1);
+                string val5 = LuaDLL.lua_tostring(luaState, i + 1);
                 float val2 = (float)LuaDLL.lua_tonumber(luaState, i + 2);
                 GameObject global = getWindowObject(val5);
                 float val3 = global.transform.position.x;
@@ -795,7 +795,7 @@ public class windowfunction {
                 index = 3;
             }
             if (cmd == "callback") {
-                string val2 = (string)LuaDLL.lua_tostring(luaState, i + 1);
+                string val2 = LuaDLL.lua_tostring(luaState, i + 1);
                 ByteArray funArg = new ByteArray(128);
                 luahelper.luaPushData(luaState, funArg, i + 2);
                 // actionArg.add stores the Lua function name with one packed argument (taken from
