@@ -235,8 +235,8 @@ public class windowfunction {
         if (panel != null) {
             panel.alpha = alpha;
         }
-        ParticleSystem[] array = wnd.GetComponentsInChildren<ParticleSystem>();
-        foreach (ParticleSystem item in array)
+        ParticleSystem[] particleArray = wnd.GetComponentsInChildren<ParticleSystem>();
+        foreach (ParticleSystem item in particleArray)
         {
             // The particle renderers are turned off only when alpha is exactly 0 and on when it is
             // 1; the particle systems keep running.
@@ -1000,9 +1000,9 @@ public class windowfunction {
             MonoBehaviour.print("窗口对象 - " + strName + "没有找到");
             return 0;
         }
-        UIPanel widget = wnd.GetComponent<UIPanel>();
-        if (widget == null) return 0;
-        LuaDLL.lua_pushnumber(luaState, widget.depth);
+        UIPanel panel = wnd.GetComponent<UIPanel>();
+        if (panel == null) return 0;
+        LuaDLL.lua_pushnumber(luaState, panel.depth);
         return 1;
     }
     [MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
@@ -1014,9 +1014,9 @@ public class windowfunction {
             MonoBehaviour.print("窗口对象 - " + strName + "没有找到");
             return 0;
         }
-        UIPanel widget = wnd.GetComponent<UIPanel>();
-        if (widget == null) return 0;
-        widget.depth = depth;
+        UIPanel panel = wnd.GetComponent<UIPanel>();
+        if (panel == null) return 0;
+        panel.depth = depth;
         return 0;
     }
     [MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
@@ -1043,47 +1043,47 @@ public class windowfunction {
     /// "Window" under the name given here.
     /// </summary>
     public static void registerFunc() {
-        List<LuaMethod> array = new List<LuaMethod>();
-        array.Add(new LuaMethod("test", new LuaInterface.LuaCSFunction(test)));
+        List<LuaMethod> funcList = new List<LuaMethod>();
+        funcList.Add(new LuaMethod("test", new LuaInterface.LuaCSFunction(test)));
 
-        array.Add(new LuaMethod("getUISize", new LuaInterface.LuaCSFunction(getUISize)));
-        array.Add(new LuaMethod("isExist", new LuaInterface.LuaCSFunction(isExist)));
-        array.Add(new LuaMethod("setWindowEvent", new LuaInterface.LuaCSFunction(setWindowEvent)));
-        array.Add(new LuaMethod("setWindowStyle", new LuaInterface.LuaCSFunction(setWindowStyle)));
-        array.Add(new LuaMethod("getRotate", new LuaInterface.LuaCSFunction(getRotate)));
-        array.Add(new LuaMethod("setVisible", new LuaInterface.LuaCSFunction(setVisible)));
-        array.Add(new LuaMethod("setVisibleEx", new LuaInterface.LuaCSFunction(setVisibleEx)));
-        array.Add(new LuaMethod("setPosition", new LuaInterface.LuaCSFunction(setPosition)));
-        array.Add(new LuaMethod("getPosition", new LuaInterface.LuaCSFunction(getPosition)));
-        array.Add(new LuaMethod("setBoxColSize", new LuaInterface.LuaCSFunction(setBoxColSize)));
-        array.Add(new LuaMethod("setBoxColVisible", new LuaInterface.LuaCSFunction(setBoxColVisible)));
-        array.Add(new LuaMethod("setBoxColCenter", new LuaInterface.LuaCSFunction(setBoxColCenter)));
+        funcList.Add(new LuaMethod("getUISize", new LuaInterface.LuaCSFunction(getUISize)));
+        funcList.Add(new LuaMethod("isExist", new LuaInterface.LuaCSFunction(isExist)));
+        funcList.Add(new LuaMethod("setWindowEvent", new LuaInterface.LuaCSFunction(setWindowEvent)));
+        funcList.Add(new LuaMethod("setWindowStyle", new LuaInterface.LuaCSFunction(setWindowStyle)));
+        funcList.Add(new LuaMethod("getRotate", new LuaInterface.LuaCSFunction(getRotate)));
+        funcList.Add(new LuaMethod("setVisible", new LuaInterface.LuaCSFunction(setVisible)));
+        funcList.Add(new LuaMethod("setVisibleEx", new LuaInterface.LuaCSFunction(setVisibleEx)));
+        funcList.Add(new LuaMethod("setPosition", new LuaInterface.LuaCSFunction(setPosition)));
+        funcList.Add(new LuaMethod("getPosition", new LuaInterface.LuaCSFunction(getPosition)));
+        funcList.Add(new LuaMethod("setBoxColSize", new LuaInterface.LuaCSFunction(setBoxColSize)));
+        funcList.Add(new LuaMethod("setBoxColVisible", new LuaInterface.LuaCSFunction(setBoxColVisible)));
+        funcList.Add(new LuaMethod("setBoxColCenter", new LuaInterface.LuaCSFunction(setBoxColCenter)));
 
-        array.Add(new LuaMethod("setUserData", new LuaInterface.LuaCSFunction(setUserData)));
-        array.Add(new LuaMethod("cleanParent", new LuaInterface.LuaCSFunction(cleanParent)));
-        array.Add(new LuaMethod("getUserData", new LuaInterface.LuaCSFunction(getUserData)));
-        array.Add(new LuaMethod("isVisible", new LuaInterface.LuaCSFunction(isVisible)));
-        array.Add(new LuaMethod("runAction", new LuaInterface.LuaCSFunction(runAction)));
-        array.Add(new LuaMethod("stopAction", new LuaInterface.LuaCSFunction(stopAction)));
+        funcList.Add(new LuaMethod("setUserData", new LuaInterface.LuaCSFunction(setUserData)));
+        funcList.Add(new LuaMethod("cleanParent", new LuaInterface.LuaCSFunction(cleanParent)));
+        funcList.Add(new LuaMethod("getUserData", new LuaInterface.LuaCSFunction(getUserData)));
+        funcList.Add(new LuaMethod("isVisible", new LuaInterface.LuaCSFunction(isVisible)));
+        funcList.Add(new LuaMethod("runAction", new LuaInterface.LuaCSFunction(runAction)));
+        funcList.Add(new LuaMethod("stopAction", new LuaInterface.LuaCSFunction(stopAction)));
 
-        array.Add(new LuaMethod("getWindowDepth", new LuaInterface.LuaCSFunction(getWindowDepth)));
-        array.Add(new LuaMethod("setWindowDepth", new LuaInterface.LuaCSFunction(setWindowDepth)));
-        array.Add(new LuaMethod("setPanelDepth", new LuaInterface.LuaCSFunction(setPanelDepth)));
-        array.Add(new LuaMethod("getPanelDepth", new LuaInterface.LuaCSFunction(getPanelDepth)));
-        array.Add(new LuaMethod("enablePushAnim", new LuaInterface.LuaCSFunction(enablePushAnim)));
+        funcList.Add(new LuaMethod("getWindowDepth", new LuaInterface.LuaCSFunction(getWindowDepth)));
+        funcList.Add(new LuaMethod("setWindowDepth", new LuaInterface.LuaCSFunction(setWindowDepth)));
+        funcList.Add(new LuaMethod("setPanelDepth", new LuaInterface.LuaCSFunction(setPanelDepth)));
+        funcList.Add(new LuaMethod("getPanelDepth", new LuaInterface.LuaCSFunction(getPanelDepth)));
+        funcList.Add(new LuaMethod("enablePushAnim", new LuaInterface.LuaCSFunction(enablePushAnim)));
 
-        array.Add(new LuaMethod("setWinShowAll", new LuaInterface.LuaCSFunction(setWinShowAll)));
+        funcList.Add(new LuaMethod("setWinShowAll", new LuaInterface.LuaCSFunction(setWinShowAll)));
 
-        array.Add(new LuaMethod("loadLayout", new LuaInterface.LuaCSFunction(loadLayout)));
-        array.Add(new LuaMethod("createWindow", new LuaInterface.LuaCSFunction(createWindow)));
-        array.Add(new LuaMethod("createMultiItemNode", new LuaInterface.LuaCSFunction(createMultiItemNode)));
-        array.Add(new LuaMethod("createOneItemNode", new LuaInterface.LuaCSFunction(createOneItemNode)));
-        array.Add(new LuaMethod("destroyWindow", new LuaInterface.LuaCSFunction(destroyWindow)));
-        array.Add(new LuaMethod("keepMoveView", new LuaInterface.LuaCSFunction(keepMoveView)));
-        array.Add(new LuaMethod("setMostFront", new LuaInterface.LuaCSFunction(setMostFront)));
-        array.Add(new LuaMethod("setViewInRightPosition", new LuaInterface.LuaCSFunction(setViewInRightPosition)));
-        array.Add(new LuaMethod("destroyChildren", new LuaInterface.LuaCSFunction(destroyChildren)));
+        funcList.Add(new LuaMethod("loadLayout", new LuaInterface.LuaCSFunction(loadLayout)));
+        funcList.Add(new LuaMethod("createWindow", new LuaInterface.LuaCSFunction(createWindow)));
+        funcList.Add(new LuaMethod("createMultiItemNode", new LuaInterface.LuaCSFunction(createMultiItemNode)));
+        funcList.Add(new LuaMethod("createOneItemNode", new LuaInterface.LuaCSFunction(createOneItemNode)));
+        funcList.Add(new LuaMethod("destroyWindow", new LuaInterface.LuaCSFunction(destroyWindow)));
+        funcList.Add(new LuaMethod("keepMoveView", new LuaInterface.LuaCSFunction(keepMoveView)));
+        funcList.Add(new LuaMethod("setMostFront", new LuaInterface.LuaCSFunction(setMostFront)));
+        funcList.Add(new LuaMethod("setViewInRightPosition", new LuaInterface.LuaCSFunction(setViewInRightPosition)));
+        funcList.Add(new LuaMethod("destroyChildren", new LuaInterface.LuaCSFunction(destroyChildren)));
 
-        LuaScriptMgr.RegisterLib(luahelper.luaModule.L, "Window", array.ToArray());
+        LuaScriptMgr.RegisterLib(luahelper.luaModule.L, "Window", funcList.ToArray());
     }
 }
