@@ -265,11 +265,11 @@ public class windowfunction {
     [MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
     static int setUserData(IntPtr luaState) {
         string strName = LuaDLL.lua_tostring(luaState, 1);
-        int strKey = (int)LuaDLL.lua_tonumber(luaState, 2);
+        int key = (int)LuaDLL.lua_tonumber(luaState, 2);
         // A nil at argument 3 deletes the key; otherwise every argument from 3 to the top is
         // packed into one buffer under that key.
         bool bnil = LuaDLL.lua_isnil(luaState, 3);
-        int mTop = LuaDLL.lua_gettop(luaState);
+        int top = LuaDLL.lua_gettop(luaState);
         GameObject wnd = getWindowObject(strName);
         if (wnd == null) {
             MonoBehaviour.print("窗口对象 - " + strName + "没有找到");
@@ -282,13 +282,13 @@ public class windowfunction {
         if (!bnil) {
             // 128 is the starting capacity of the buffer.
             ByteArray pkg = new ByteArray(128);
-            for (int i = 3; i <= mTop; ++i) {
+            for (int i = 3; i <= top; ++i) {
                 luahelper.luaPushData(luaState, pkg, i);
             }   
-            data.setData(strKey, pkg);
+            data.setData(key, pkg);
         }
         else {
-            data.removeData(strKey);
+            data.removeData(key);
         }
         return 0;
     }
@@ -296,7 +296,7 @@ public class windowfunction {
     [MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
     static int getUserData(IntPtr luaState) {
         string strName = LuaDLL.lua_tostring(luaState, 1);
-        int strKey = (int)LuaDLL.lua_tonumber(luaState, 2);
+        int key = (int)LuaDLL.lua_tonumber(luaState, 2);
         GameObject wnd = getWindowObject(strName);
         if (wnd == null) {
             MonoBehaviour.print("窗口对象 - " + strName + "没有找到");
@@ -306,7 +306,7 @@ public class windowfunction {
         if (data == null) {
             return 0;
         }
-        ByteArray pkg = data.getData(strKey);
+        ByteArray pkg = data.getData(key);
         if(pkg == null) {
             return 0;
         }
@@ -534,14 +534,14 @@ public class windowfunction {
         // Callback entries left from an earlier runAction on the same window are cleared before a
         // new sequence is built.
         actionArg.clear();
-        int mTop = LuaDLL.lua_gettop(luaState);
+        int top = LuaDLL.lua_gettop(luaState);
         Sequence mySequence = DOTween.Sequence();
         // Arguments from index 3 on form a flat command list: each command name is followed by its
         // own parameters. For example runAction("w", 1, "moveto", 0.5, 10, 20, "delay", 1) has top
         // 8; "moveto" at 3 reads 4..6, then i becomes 7 for "delay", which reads 8.
-        for (int i = 3; i < mTop; ) {
+        for (int i = 3; i < top; ) {
             string cmd = LuaDLL.lua_tostring(luaState, i);
-            int index = 0;
+            int argCount = 0;
             if (cmd == "fadeout") {
                 float val2 = (float)LuaDLL.lua_tonumber(luaState, i + 1);
 
@@ -562,7 +562,7 @@ public class windowfunction {
                 }
                 tw = tw.SetEase(Ease.Linear);
                 mySequence.Append(tw);
-                index = 1;
+                argCount = 1;
             }
             if (cmd == "fadein") {
                 float val2 = (float)LuaDLL.lua_tonumber(luaState, i + 1);
@@ -583,7 +583,7 @@ public class windowfunction {
                 tw = tw.SetEase(Ease.Linear);
                 mySequence.Append(tw);
 
-                index = 1;
+                argCount = 1;
             }
             if (cmd == "fadeto") {
                 float val2 = (float)LuaDLL.lua_tonumber(luaState, i + 1);
@@ -599,12 +599,12 @@ public class windowfunction {
       
                 tw = tw.SetEase(Ease.Linear);
                 mySequence.Append(tw);
-                index = 2;
+                argCount = 2;
             }
             if (cmd == "delay") {
                 float val2 = (float)LuaDLL.lua_tonumber(luaState, i + 1);
                 mySequence.AppendInterval(val2);
-                index = 1;
+                argCount = 1;
             }
             if (cmd == "scaleto") {
                 float val2 = (float)LuaDLL.lua_tonumber(luaState, i + 1);
@@ -612,7 +612,7 @@ public class windowfunction {
                 // Scale keeps z at 0, the same as setWindowStyle "scale".
                 Tweener tw = wnd.transform.DOScale(new Vector3(val3,val3,0), val2);
                 mySequence.Append(tw);
-                index = 2;
+                argCount = 2;
             }
             if (cmd == "elasticout:scaleto") {
                 float val2 = (float)LuaDLL.lua_tonumber(luaState, i + 1);
@@ -620,7 +620,7 @@ public class windowfunction {
                 Tweener tw = wnd.transform.DOScale(new Vector3(val3, val3, 0), val2);
                 tw = tw.SetEase(Ease.OutElastic);
                 mySequence.Append(tw);
-                index = 2;
+                argCount = 2;
             }
             if (cmd == "sineIn:scaleto") {
                 float val2 = (float)LuaDLL.lua_tonumber(luaState, i + 1);
@@ -628,7 +628,7 @@ public class windowfunction {
                 Tweener tw = wnd.transform.DOScale(new Vector3(val3, val3, 0), val2);
                 tw = tw.SetEase(Ease.InSine, 0);
                 mySequence.Append(tw);
-                index = 2;
+                argCount = 2;
             }
 
             if (cmd == "sineinout:moveto") {
@@ -638,7 +638,7 @@ public class windowfunction {
                 Tweener tw = wnd.transform.DOLocalMove(new Vector3(val3, val4, 0), val2, false);
                 tw = tw.SetEase(Ease.InOutSine, 0);
                 mySequence.Append(tw);
-                index = 3;
+                argCount = 3;
             }
             if (cmd == "global:moveto") {
                 string val5 = LuaDLL.lua_tostring(luaState, i + 1);
@@ -651,7 +651,7 @@ public class windowfunction {
                 Tweener tw = wnd.transform.DOMove(new Vector3(val3, val4, 0), val2, false);
                 tw = tw.SetEase(Ease.InSine, 0);
                 mySequence.Append(tw);
-                index = 2;
+                argCount = 2;
             }
             if (cmd == "sinein:moveto") {
                 float val2 = (float)LuaDLL.lua_tonumber(luaState, i + 1);
@@ -660,7 +660,7 @@ public class windowfunction {
                 Tweener tw = wnd.transform.DOLocalMove(new Vector3(val3, val4, 0), val2, false);
                 tw = tw.SetEase(Ease.InSine, 0);
                 mySequence.Append(tw);
-                index = 3;
+                argCount = 3;
             }
             if (cmd == "sineout:moveto") {
                 float val2 = (float)LuaDLL.lua_tonumber(luaState, i + 1);
@@ -669,7 +669,7 @@ public class windowfunction {
                 Tweener tw = wnd.transform.DOLocalMove(new Vector3(val3, val4, 0), val2, false);
                 tw = tw.SetEase(Ease.OutSine, 0);
                 mySequence.Append(tw);
-                index = 3;
+                argCount = 3;
             }
             if (cmd == "sineout:moveby") {
                 float val2 = (float)LuaDLL.lua_tonumber(luaState, i + 1);
@@ -681,7 +681,7 @@ public class windowfunction {
                 // which is what separates "moveby" from "moveto".
                 tw.SetRelative();
                 mySequence.Append(tw);
-                index = 3;
+                argCount = 3;
             }
             if (cmd == "sinein:moveby") {
                 float val2 = (float)LuaDLL.lua_tonumber(luaState, i + 1);
@@ -691,7 +691,7 @@ public class windowfunction {
                 tw = tw.SetEase(Ease.InSine, 0);
                 tw.SetRelative();
                 mySequence.Append(tw);
-                index = 3;
+                argCount = 3;
             }
             if (cmd == "sineinout:moveby") {
                 float val2 = (float)LuaDLL.lua_tonumber(luaState, i + 1);
@@ -701,7 +701,7 @@ public class windowfunction {
                 tw = tw.SetEase(Ease.InOutSine, 0);
                 tw.SetRelative();
                 mySequence.Append(tw);
-                index = 3;
+                argCount = 3;
             }
 
             if (cmd == "rotateto") {
@@ -712,7 +712,7 @@ public class windowfunction {
                 Tweener tw = wnd.transform.DORotate(new Vector3(0, 0, val3), val2, RotateMode.Fast);
                 tw = tw.SetEase(Ease.Linear, 0);
                 mySequence.Append(tw);
-                index = 2;
+                argCount = 2;
             }
             if (cmd == "rotateby") {
                 float val2 = (float)LuaDLL.lua_tonumber(luaState, i + 1);
@@ -721,7 +721,7 @@ public class windowfunction {
                 tw = tw.SetEase(Ease.Linear, 0);
                 tw.SetRelative();
                 mySequence.Append(tw);
-                index = 2;
+                argCount = 2;
             }
             if (cmd == "sinein:rotateto") {
                 float val2 = (float)LuaDLL.lua_tonumber(luaState, i + 1);
@@ -729,7 +729,7 @@ public class windowfunction {
                 Tweener tw = wnd.transform.DORotate(new Vector3(0, 0, val3), val2, RotateMode.Fast);
                 tw = tw.SetEase(Ease.InSine, 0);
                 mySequence.Append(tw);
-                index = 2;
+                argCount = 2;
             }
             if (cmd == "sinein:rotateby") {
                 float val2 = (float)LuaDLL.lua_tonumber(luaState, i + 1);
@@ -738,7 +738,7 @@ public class windowfunction {
                 tw = tw.SetEase(Ease.InSine, 0);
                 tw.SetRelative();
                 mySequence.Append(tw);
-                index = 2;
+                argCount = 2;
             }
             if (cmd == "sineout:rotateto") {
                 float val2 = (float)LuaDLL.lua_tonumber(luaState, i + 1);
@@ -746,7 +746,7 @@ public class windowfunction {
                 Tweener tw = wnd.transform.DORotate(new Vector3(0, 0, val3), val2, RotateMode.Fast);
                 tw = tw.SetEase(Ease.OutSine, 0);
                 mySequence.Append(tw);
-                index = 2;
+                argCount = 2;
             }
             if (cmd == "sineout:rotateby") {
                 float val2 = (float)LuaDLL.lua_tonumber(luaState, i + 1);
@@ -755,7 +755,7 @@ public class windowfunction {
                 tw = tw.SetEase(Ease.OutSine, 0);
                 tw.SetRelative();
                 mySequence.Append(tw);
-                index = 2;
+                argCount = 2;
             }
             if (cmd == "sineinout:rotateto") {
                 float val2 = (float)LuaDLL.lua_tonumber(luaState, i + 1);
@@ -763,7 +763,7 @@ public class windowfunction {
                 Tweener tw = wnd.transform.DORotate(new Vector3(0, 0, val3), val2, RotateMode.Fast);
                 tw = tw.SetEase(Ease.InOutSine, 0);
                 mySequence.Append(tw);
-                index = 2;
+                argCount = 2;
             }
             if (cmd == "sineinout:rotateby") {
                 float val2 = (float)LuaDLL.lua_tonumber(luaState, i + 1);
@@ -772,7 +772,7 @@ public class windowfunction {
                 tw = tw.SetEase(Ease.InOutSine, 0);
                 tw.SetRelative();
                 mySequence.Append(tw);
-                index = 2;
+                argCount = 2;
             }
 
             if (cmd == "moveto") {
@@ -782,7 +782,7 @@ public class windowfunction {
                 Tweener tw = wnd.transform.DOLocalMove(new Vector3(val3, val4, 0), val2, false);
                 tw = tw.SetEase(Ease.Linear, 0);
                 mySequence.Append(tw);
-                index = 3;
+                argCount = 3;
             }
             if (cmd == "moveby") {
                 float val2 = (float)LuaDLL.lua_tonumber(luaState, i + 1);
@@ -792,7 +792,7 @@ public class windowfunction {
                 tw = tw.SetEase(Ease.Linear, 0);
                 tw.SetRelative();
                 mySequence.Append(tw);
-                index = 3;
+                argCount = 3;
             }
             if (cmd == "callback") {
                 string val2 = LuaDLL.lua_tostring(luaState, i + 1);
@@ -802,18 +802,18 @@ public class windowfunction {
                 // the slot after the name) and returns the delegate the sequence calls when it
                 // reaches this point.
                 mySequence.AppendCallback(actionArg.add(val2, funArg));
-                index = 2;
+                argCount = 2;
             }
 
-            // A name that no branch matched leaves index at 0, and a Lua error is raised naming
+            // A name that no branch matched leaves argCount at 0, and a Lua error is raised naming
             // the command.
-            if (index == 0) {
+            if (argCount == 0) {
                 LuaDLL.luaL_error(luaState, "不支持动作命令 - " + cmd);
                 return 0;
             }
-            // Skips the command name plus the "index" parameters it consumed, so "index" must
+            // Skips the command name plus the argCount parameters it consumed, so argCount must
             // match the number of values each branch reads.
-            i = i + index + 1;
+            i = i + argCount + 1;
         }
         // Action ids start at 100 and grow by one per sequence; the id is returned to Lua so
         // stopAction can kill this sequence alone.
