@@ -79,8 +79,8 @@ public class viewfunction
 
         // The content node must sit directly under the view at path + "/content"; if it is
         // missing, nothing is moved.
-        GameObject targetObj2 = windowfunction.getWindowObject(path + "/content");
-        if (targetObj2 == null)
+        GameObject contentObj = windowfunction.getWindowObject(path + "/content");
+        if (contentObj == null)
         {
             MonoBehaviour.print("窗口对象 - " + path + "/content没有找到");
             return 0;
@@ -89,8 +89,8 @@ public class viewfunction
         // The view's position is passed as a target relative to the content node: the content's
         // local offset is subtracted first. For example, a target of (0, 300) with content at (0,
         // 50) is sent as (0, 250).
-        posX = posX - targetObj2.transform.localPosition.x;
-        posY = posY - targetObj2.transform.localPosition.y;
+        posX = posX - contentObj.transform.localPosition.x;
+        posY = posY - contentObj.transform.localPosition.y;
 
         obj.setPosition(posX, posY, 0f);
         return 0;
@@ -117,8 +117,8 @@ public class viewfunction
             return 0;
         }
 
-        GameObject targetObj2 = windowfunction.getWindowObject(path + "/content");
-        if (targetObj2 == null)
+        GameObject contentObj = windowfunction.getWindowObject(path + "/content");
+        if (contentObj == null)
         {
             MonoBehaviour.print("窗口对象 - " + path + "/content没有找到");
             return 0;
