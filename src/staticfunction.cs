@@ -169,16 +169,16 @@ public class staticfunction
 
         // Includes a label on the window object itself as well as those in its children; an empty
         // result just leaves the loop with nothing to do.
-        UILabel[] _label = _window.GetComponentsInChildren<UILabel>();
-        if (_label == null)
+        UILabel[] _labels = _window.GetComponentsInChildren<UILabel>();
+        if (_labels == null)
         {
             MonoBehaviour.print("窗口对象 - " + _windowName + "类型不是edit");
             return 0;
         }
 
-        for (int _i = 0; _i < _label.Length; _i++)
+        for (int _i = 0; _i < _labels.Length; _i++)
         {
-            _label[_i].color = new Color(_red, _green, _blue);
+            _labels[_i].color = new Color(_red, _green, _blue);
         }
 
         return 0;
