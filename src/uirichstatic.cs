@@ -814,7 +814,7 @@ public class uirichstatic : MonoBehaviour
                 break;
             }
             node.mLineHeight=mLineHeight;
-            (node.mUICtrl as UIWidget).transform.localPosition=new Vector2(node.mWidth/2+node.mX,-node.mY-mLineHeight+node.mHeight/2);//adjust height
+            node.mUICtrl.transform.localPosition=new Vector2(node.mWidth/2+node.mX,-node.mY-mLineHeight+node.mHeight/2);//adjust height
         }
     }
     /// <summary>
