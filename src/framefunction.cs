@@ -12,7 +12,7 @@ public class framefunction
     static int setAtlas( IntPtr luaState)
     {
 	    string winname = LuaDLL.lua_tostring(luaState, 1);
-		string altasname = LuaDLL.lua_tostring(luaState, 2);
+		string atlasname = LuaDLL.lua_tostring(luaState, 2);
 		string spritename = LuaDLL.lua_tostring(luaState, 3);
 		bool makepixelperfect = false;
 		// The optional flag is read only when exactly four arguments are given; with five or more
@@ -27,7 +27,7 @@ public class framefunction
         }
 						
 		UISprite sprite = window.GetComponent<UISprite>();		
-		UIAtlas atlas = baselogic.getAtlas(altasname);
+		UIAtlas atlas = baselogic.getAtlas(atlasname);
 		sprite.atlas = atlas;			
 		sprite.spriteName = spritename;	
 		
@@ -42,7 +42,7 @@ public class framefunction
     static int setAtlasEx( IntPtr luaState)
     {
 	    string winname = LuaDLL.lua_tostring(luaState, 1);
-		string altasspritename = LuaDLL.lua_tostring(luaState, 2);
+		string atlasspritename = LuaDLL.lua_tostring(luaState, 2);
 		bool makepixelperfect = false;
 		// Same optional-flag rule as setAtlas, with exactly three arguments.
 		if(LuaDLL.lua_gettop(luaState) == 3)
@@ -56,7 +56,7 @@ public class framefunction
 		
 		// Argument 2 is "atlas:sprite"; for example "common:icon_gold" uses atlas "common" and
 		// sprite "icon_gold". Text with no colon leaves a one-item array, so index 1 throws.
-		string[] spriteinfos = altasspritename.Split(':');
+		string[] spriteinfos = atlasspritename.Split(':');
 						
 		UISprite sprite = window.GetComponent<UISprite>();		
 		UIAtlas atlas = baselogic.getAtlas(spriteinfos[0]);
@@ -135,7 +135,7 @@ public class framefunction
     static int setProgress( IntPtr luaState)
     {
 	    string winname = LuaDLL.lua_tostring(luaState, 1);
-		float c = (float)LuaDLL.lua_tonumber(luaState,2);
+		float amount = (float)LuaDLL.lua_tonumber(luaState,2);
 		GameObject window = windowfunction.getWindowObject(winname);
 		if (window == null)
         {
@@ -145,7 +145,7 @@ public class framefunction
 						
 		UISprite sprite = window.GetComponent<UISprite>();		
 		// Fill amount only shows on a sprite drawn as Filled; NGUI keeps it in 0 to 1.
-		sprite.fillAmount = c;				
+		sprite.fillAmount = amount;				
 			
         return 0;
     }
@@ -178,7 +178,7 @@ public class framefunction
     {
 	    string winname = LuaDLL.lua_tostring(luaState, 1);
 		string type = LuaDLL.lua_tostring(luaState, 2);
-		int h = (int)LuaDLL.lua_tonumber(luaState,3);
+		int size = (int)LuaDLL.lua_tonumber(luaState,3);
 		GameObject window = windowfunction.getWindowObject(winname);
 		if (window == null)
         {
@@ -190,10 +190,10 @@ public class framefunction
 		if(type == "WIDTH"){
 			// With BasedOnWidth or BasedOnHeight set, changing one side also changes the other to
 			// keep the ratio.
-			sprite.width = h;
+			sprite.width = size;
 		}
 		if(type == "HEIGHT"){
-			sprite.height = h;
+			sprite.height = size;
 		}
 			
 			
