@@ -179,7 +179,7 @@ public class baselogic
 	/// <summary>
 	/// posX/posY are ground x/z; the height is sampled from the terrain.
 	/// </summary>
-	public static void ChangeToNigth(bool night, float posX, float posY) {
+	public static void ChangeToNight(bool night, float posX, float posY) {
 		string resName = night ? "base_nightbox" : "base_skybox";
 		SetSkybox(resName);
 		Transform staticPar = curscene.transform.FindChild("static");
@@ -2181,7 +2181,7 @@ public class baselogic
 		fileStream.Dispose();
 	}
 
-	public static Dictionary<string, RuntimeAnimatorController> sAnimControllor = new Dictionary<string, RuntimeAnimatorController>();
+	public static Dictionary<string, RuntimeAnimatorController> sAnimController = new Dictionary<string, RuntimeAnimatorController>();
 	public static Dictionary<string, atlasLoad> sAtlas = new Dictionary<string, atlasLoad>();
 	public static Dictionary<string, AudioClip> sAudioClip = new Dictionary<string, AudioClip>();
 	public static Dictionary<string, Material> sMaterial = new Dictionary<string, Material>();
@@ -2579,11 +2579,11 @@ public class baselogic
 		mUIRoot.StartCoroutine(loadEffectAsyncHelper(starParent, effect, effect, tran.position, tran.rotation, new Vector3(scale, scale, scale), 0.0f, showType, cb));
 	}
 
-	public static RuntimeAnimatorController getControllor(string animName) {
+	public static RuntimeAnimatorController getController(string animName) {
 		// Controllers, audio and materials are cached for the whole session and never released
 		// here.
-		if(sAnimControllor.ContainsKey(animName)) {
-            return sAnimControllor[animName];
+		if(sAnimController.ContainsKey(animName)) {
+            return sAnimController[animName];
 		}
 		actorbase.textBuilder.Length = 0;
 		actorbase.textBuilder.Append(aniPath);
@@ -2594,7 +2594,7 @@ public class baselogic
 			return null;
 		}
 		RuntimeAnimatorController ctrl = bundle.mainAsset as RuntimeAnimatorController;
-		sAnimControllor.Add(animName, ctrl);
+		sAnimController.Add(animName, ctrl);
 		bundle.Unload(false);
 		return ctrl;
 	}

@@ -1592,7 +1592,7 @@ public class systemfunction {
         {
             return 0;
         }
-        RuntimeAnimatorController rc = baselogic.getControllor(controllerName);
+        RuntimeAnimatorController rc = baselogic.getController(controllerName);
         if (rc == null)
         {
             return 0;
@@ -2640,7 +2640,7 @@ public class systemfunction {
         bool night = LuaDLL.lua_toboolean(luaState, 1);
         float posX = (float)LuaDLL.lua_tonumber(luaState, 2);
         float posY = (float)LuaDLL.lua_tonumber(luaState, 3);
-        baselogic.ChangeToNigth(night, posX, posY);
+        baselogic.ChangeToNight(night, posX, posY);
         return 0;
     }
     [MonoPInvokeCallback(typeof(LuaCSFunction))]
