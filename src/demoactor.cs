@@ -88,23 +88,23 @@ public class demoactor : MonoBehaviour
 
     public void sceneEffect(string param)
     {
-        // The format is "effID|bindSlot|x|showTime". The third field is ignored, and showTime
+        // The format is "slot|effect|x|showTime". The third field is ignored, and showTime
         // stays 5 unless there are exactly four fields.
         string[] tempTable = param.Split('|');
-        string effID = tempTable[0];
-        string bindSlot = tempTable[1];
+        string slot = tempTable[0];
+        string effect = tempTable[1];
         float showTime = 5;
         if (tempTable.Length == 4)
             showTime = float.Parse(tempTable[3]);
 
-        baselogic.createSceneEffect(mEntityID.ToString(), effID, bindSlot, showTime, baselogic.effShowType.DontDeal, null);
+        baselogic.createSceneEffect(mEntityID.ToString(), slot, effect, showTime, baselogic.effShowType.DontDeal, null);
     }
 
     public void actorEffect(string param)
     {
         string[] tempTable = param.Split('|');
-        string effID = tempTable[0];
-        string bindSlot = tempTable[1];
+        string slot = tempTable[0];
+        string effect = tempTable[1];
         float showTime = 5;
         if (tempTable.Length == 4)
             showTime = float.Parse(tempTable[3]);
@@ -116,7 +116,7 @@ public class demoactor : MonoBehaviour
             Destroy(eff.GetChild(i).gameObject, 0f);
         }
 
-        baselogic.createActorEffect(mEntityID.ToString(), effID, bindSlot, Vector3.zero, showTime, baselogic.effShowType.DontDeal, null);
+        baselogic.createActorEffect(mEntityID.ToString(), slot, effect, Vector3.zero, showTime, baselogic.effShowType.DontDeal, null);
     }
 
     public void hangWeapon(string text)

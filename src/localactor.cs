@@ -778,28 +778,28 @@ public class localactor : MonoBehaviour
 	public void sceneEffect(string param)
 	{
 		string[] split = param.Split('|');
-		string effect = split[0];
-		string bind = split[1];
+		string slot = split[0];
+		string effect = split[1];
 		float dur = 5.0f;
 		// The duration is read only when there are exactly four fields; otherwise 5 seconds is
 		// used and the third field is ignored.
 		if (split.Length == 4) {
 			dur = float.Parse(split[3]);
 		}
-        baselogic.createSceneEffect(mEntityID.ToString(), effect, bind, dur, baselogic.effShowType.Priority, null);
+        baselogic.createSceneEffect(mEntityID.ToString(), slot, effect, dur, baselogic.effShowType.Priority, null);
 	}
 	
 	
 	public void actorEffect(string param)
 	{
 		string[] split = param.Split('|');
-		string effect = split[0];
-		string bind = split[1];
+		string slot = split[0];
+		string effect = split[1];
 		float dur = 5.0f;
 		if (split.Length == 4) {
 			dur = float.Parse(split[3]);
 		}
-        baselogic.createActorEffect(mEntityID.ToString(), effect, bind, Vector3.zero, dur, baselogic.effShowType.Priority, null);
+        baselogic.createActorEffect(mEntityID.ToString(), slot, effect, Vector3.zero, dur, baselogic.effShowType.Priority, null);
 	}
 
 	/// <summary>
